@@ -7,6 +7,7 @@ using Valtelor;
 /// by difficulty.
 /// </summary>
 public class ChallengeGameController:GameController {
+	public new enum Difficulty { EASY, MEDIUM, HARD, VERY_HARD } // nested: hides the inherited int field here
     private const string CHALLENGE_POINTS_TAG = "submit_challenge";
     private const string CHALLENGE_WON_TAG = "challenge_won";
 

@@ -264,9 +264,9 @@ public class CheckStartupType : MonoBehaviour {
 				
 				// This only saves lastEmail when the request is a LoginRequest, which lets the
 				// handler be shared with other login types.
-				LoginRequest lr = request as LoginRequest;
+				LoginRequestEncoded lr = request as LoginRequestEncoded;
 				if (lr != null) 
-					PlayerPrefs.SetString("lastEmail", lr.Username);
+					PlayerPrefs.SetString("lastEmail", lr.GetUsernameUnencoded());
 				
 				LoginFBStatus = AssetStatus.COMPLETE;
 			} else if (!profile.valid) {

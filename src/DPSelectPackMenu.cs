@@ -509,13 +509,13 @@ public class DPSelectPackMenu : MonoBehaviour
 		DialogManager.Instance.ShowChoice(
 			LocalizationManager.Instance["Dialog.Choice.NotLoggedIn.Title"], 
 			LocalizationManager.Instance["Dialog.Choice.NotLoggedIn.Message"], 
-			positiveButton:LocalizationManager.Instance["Dialog.Choice.Positive.Login"], 
-			positiveCallback: () => {
+			false, true, LocalizationManager.Instance["Dialog.Choice.Positive.Login"], 
+			() => {
 			MenuManager.Navigation.ClearBackStack();
 			MenuManager.Navigation.NavigateTo(MenuManager.Navigation.LogInMenu, false);
 		},
-			negativeButton:LocalizationManager.Instance["Dialog.Choice.Negative.Signup"], 
-			negativeCallback: () => {
+			LocalizationManager.Instance["Dialog.Choice.Negative.Signup"], 
+			() => {
 			MenuManager.Navigation.ClearBackStack();
 			MenuManager.Navigation.NavigateTo(MenuManager.Navigation.SignUpMenu, false);
 		});

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Valtelor;
 
 /// <summary>
 /// Lists the default theme plus every purchase item named "Theme - ..." that ThemeManager knows,

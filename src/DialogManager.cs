@@ -425,7 +425,7 @@ public class DialogManager : MonoBehaviour
     #endregion
 
     #region Tutorial View
-    public void ShowTutorial(string tutorialName, Action onConfirm)
+    public void ShowTutorial(string tutorialName, Action onConfirm = null)
     {
         ShowTutorial(MenuManager.Instance.tutorials.GetTutorial(tutorialName), onConfirm, null);
     }

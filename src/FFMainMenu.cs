@@ -475,7 +475,7 @@ public class FFMainMenu : MonoBehaviour, IShowsTutorialAtStartup
 					// A new sync starts only when the last one succeeded. Either way the loading
 					// dialog is shown and then hidden by the coroutine once the status is SUCCESS
 					// again.
-					if (UpdaterService.Instance.SyncStatus == SyncStatus.SUCCESS)
+					if (UpdaterService.Instance.SyncStatus == UpdaterServiceSyncStatus.SUCCESS)
 					{
 						UpdaterService.Instance.StartSync(true, true);
 						DialogManager.Instance.ShowLoading(true, true, false, LocalizationManager.Instance["Dialog.Loading.Sync"]);
@@ -573,7 +573,7 @@ public class FFMainMenu : MonoBehaviour, IShowsTutorialAtStartup
 	/// </summary>
 	IEnumerator HideLoadingDialogCoroutine()
 	{
-		while (UpdaterService.Instance.SyncStatus != SyncStatus.SUCCESS)
+		while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.SUCCESS)
 		{
 			yield return new WaitForEndOfFrame();
 		}

@@ -741,11 +741,11 @@ public class LogInMenu : MonoBehaviour {
 		}
 		
 		DialogManager.Instance.ShowLoading(true, true, false, LocalizationManager.Instance["API.Load.GetUpdates"]);
-		while (UpdaterService.Instance.SyncStatus != UpdaterService.SyncType.Nothing) {
+		while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Nothing) {
 			yield return null;
 		}
 		UpdaterService.Instance.StartSync(true, false);
-		while (UpdaterService.Instance.SyncStatus != UpdaterService.SyncType.Nothing) {
+		while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Nothing) {
 			yield return null;
 		}
 		DialogManager.Instance.HideDialog<LoadingDialog>();
@@ -917,7 +917,7 @@ public class LogInMenu : MonoBehaviour {
 	}
 	
 	public void guestAccountSync() {
-		if (UpdaterService.Instance.SyncStatus == UpdaterService.SyncType.Nothing) {
+		if (UpdaterService.Instance.SyncStatus == UpdaterServiceSyncStatus.Nothing) {
 			UpdaterService.Instance.StartSync(true, true);
 			DialogManager.Instance.ShowLoading(true, true, false, LocalizationManager.Instance["Dialog.Loading.Sync"]);
 			// Wait until done to close this menu
@@ -930,7 +930,7 @@ public class LogInMenu : MonoBehaviour {
 	}
 	
 	private IEnumerator HideLoadingDialogCoroutine() {
-		while (UpdaterService.Instance.SyncStatus != UpdaterService.SyncType.Nothing) {
+		while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Nothing) {
 			yield return new WaitForEndOfFrame();
 		}
 		DialogManager.Instance.HideDialog<LoadingDialog>();

@@ -402,7 +402,7 @@ public class MissionPreviewMenu : MonoBehaviour
         {
             // The viewer's starting content rect is kept so the Description tab can restore it
             // after the Tasks tab resizes the content.
-            _defaultRect = tabLayout.scrollViewer.viewer.scrollViewARRect;
+            _defaultRect = tabLayout.scrollViewer.viewer.scrollViewARRect.rect;
 
             TabLayoutItem item = tabLayout.FindLayoutItem<TabLayoutItem>("DescriptionTab");
             item.CurrentState = true;
@@ -494,7 +494,7 @@ public class MissionPreviewMenu : MonoBehaviour
     private void onDescriptionBegin()
     {
         // This puts back the content size saved at init, undoing the height set by onTasksBegin.
-        tabLayout.scrollViewer.viewer.scrollViewARRect = _defaultRect;
+        tabLayout.scrollViewer.viewer.scrollViewARRect.rect = _defaultRect;
     }
 
     /// <summary>
@@ -541,7 +541,7 @@ public class MissionPreviewMenu : MonoBehaviour
 
         // The content height is one row per level. For example, 12 levels with 80-pixel rows give
         // a height of 960. An empty list gives zero height.
-        tabLayout.scrollViewer.viewer.scrollViewARRect = new Rect(0, 0, _rowRect.width, count * _rowRect.height);
+        tabLayout.scrollViewer.viewer.scrollViewARRect.rect = new Rect(0, 0, _rowRect.width, count * _rowRect.height);
     }
 
     /// <summary>

@@ -393,7 +393,7 @@ public class MissionViewExtension : MonoBehaviour {
         // Content height must match what the Render* methods actually draw. Example: 3 active
         // missions matching the search, 2 cyclers with ads, 1 pending, 0 completed, available
         // hidden: 3+2+1 + 1+1 + 0+1 = 9 rows, so height = 9 * rowRect.height.
-        scrollViewWindow.scrollViewer.viewer.scrollViewARRect = new Rect(0, 0, rowRect.width, numOfLines * rowRect.height);  
+        scrollViewWindow.scrollViewer.viewer.scrollViewARRect.rect = new Rect(0, 0, rowRect.width, numOfLines * rowRect.height);  
     }
 
     /// <summary>

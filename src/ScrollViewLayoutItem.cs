@@ -5,24 +5,24 @@ using System;
 [Serializable]public class ScrollViewLayoutItem : LayoutItem
 {
 
-    public TouchScrollViewer viewer;
+    public ScrollViewer viewer;
 
     /// <summary>
     /// Each setter replaces any handler already set on the viewer rather than adding to it.
     /// </summary>
     public Action OnRenderListBegin
     {
-        set{viewer.OnRenderListBegin = value;}
+        set{viewer.onRenderListBegin = value;}
     }
 
     public Action OnRenderList
     {
-        set{viewer.OnRenderList = value;}
+        set{viewer.onRenderList = value;}
     }
 
     public Action OnRenderListEnd
     {
-        set{viewer.OnRenderListEnd = value;}
+        set{viewer.onRenderListEnd = value;}
     }
 
     /// <summary>

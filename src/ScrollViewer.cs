@@ -19,9 +19,9 @@ public class ScrollViewer
     public ARRect scrollARRect;
     public ARRect scrollViewARRect;
 
-    public event Action onRenderListBegin;
-    public event Action onRenderList;
-    public event Action onRenderListEnd;
+    public Action onRenderListBegin;
+    public Action onRenderList;
+    public Action onRenderListEnd;
     /// <summary>
     /// Holds the last touch between frames. Moves are measured against it, and it keeps the Began
     /// phase until the sensitivity threshold is passed.

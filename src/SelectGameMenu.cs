@@ -390,7 +390,7 @@ public class SelectGameMenu : MonoBehaviour, IShowsTutorialAtStartup
 				// Only a sync in the NOT_STARTED state is started. If one is already running, only
 				// the loading dialog is shown again, and a second coroutine waits for the same
 				// sync to end.
-				if(UpdaterService.Instance.SyncStatus == UpdaterService.eSyncStatus.NOT_STARTED){
+				if(UpdaterService.Instance.SyncStatus == UpdaterServiceSyncStatus.NOT_STARTED){
 					UpdaterService.Instance.StartSync(force: true, rescindProfileDeletions: true);
 					DialogManager.Instance.ShowLoading(true, true, false, LocalizationManager.Instance["Dialog.Loading.Sync"]);
 					StartCoroutine(HideLoadingDialogCoroutine());
@@ -498,7 +498,7 @@ public class SelectGameMenu : MonoBehaviour, IShowsTutorialAtStartup
 	private IEnumerator HideLoadingDialogCoroutine() {
 		// This polls until the updater goes back to NOT_STARTED. If a sync never finishes, the
 		// loading dialog stays up and this coroutine keeps running.
-		while(UpdaterService.Instance.SyncStatus != UpdaterService.eSyncStatus.NOT_STARTED) {
+		while(UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.NOT_STARTED) {
 			yield return new WaitForEndOfFrame();
 		}
 		

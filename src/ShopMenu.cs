@@ -417,7 +417,7 @@ public class ShopMenu : MonoBehaviour, IShowsTutorialAtStartup
 		TicketUpdateRequest request = new TicketUpdateRequest();
 		// Shows a loading message and allows the no-connection and generic error dialogs while the
 		// ticket update runs.
-		request.ExternalData = new APILoadingData(isCached:true, showNoConnection:true, showGenericError:true, message:LocalizationManager.Instance["API.Load.ProfileUpdate"]);
+		request.ExternalData = new APILoadingData(true, true, false, LocalizationManager.Instance["API.Load.ProfileUpdate"]);
 		request.ActionType = TicketActionType.REDEEMED;
 		request.ObjectId = product.Id;
 		request.ObjectType = TicketObjectType.APPLICATION;

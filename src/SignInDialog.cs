@@ -818,14 +818,14 @@ public class SignInDialog : MonoBehaviour, IDialogRenderer
 
         DialogManager.Instance.ShowLoading(true, true, false, LocalizationManager.Instance["API.Load.GetUpdates"]);
         // 2014-06-25 - We now have to wait until a sync is available to perform it, as all syncs are now invoked in this way
-        while (UpdaterService.Instance.SyncStatus != UpdaterStatus.Idle)
+        while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Idle)
         {
             yield return null;
         }
         UpdaterService.Instance.StartSync(true, false);
         // StartSync does not block. Idle is read again here as the sign that this sync has
         // finished; the loading screen is hidden and the dialog closed only after that.
-        while (UpdaterService.Instance.SyncStatus != UpdaterStatus.Idle)
+        while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Idle)
         {
             yield return null;
         }

@@ -564,12 +564,12 @@ public class SignUpMenu : MonoBehaviour {
     DialogManager.Instance.ShowLoading(true, true, false, LocalizationManager.Instance["API.Load.GetUpdates"]);
 
     // Wait for update service to not be busy
-    while (UpdaterService.Instance.SyncStatus != UpdaterService.SyncStatusType.Idle) { yield return null; }
+    while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Idle) { yield return null; }
 
     UpdaterService.Instance.StartSync(true, false);
 
     // Wait for update service to finish
-    while (UpdaterService.Instance.SyncStatus != UpdaterService.SyncStatusType.Idle) { yield return null; }
+    while (UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Idle) { yield return null; }
 
     DialogManager.Instance.HideDialog<LoadingDialog>();
     if (MenuManager.Instance.AppSettings.ContestBuild) {
@@ -669,7 +669,7 @@ public class SignUpMenu : MonoBehaviour {
   public void guestAccountSync() {
     // Ensures a synch between the device and server
 
-    if(UpdaterService.Instance.SyncStatus == UpdaterService.SyncStatusType.Idle) {
+    if(UpdaterService.Instance.SyncStatus == UpdaterServiceSyncStatus.Idle) {
       UpdaterService.Instance.StartSync( true, true );
       DialogManager.Instance.ShowLoading( true, true, false, LocalizationManager.Instance["Dialog.Loading.Sync"] );
       StartCoroutine( HideLoadingDialogCoroutine() );
@@ -680,7 +680,7 @@ public class SignUpMenu : MonoBehaviour {
   }
 
   private IEnumerator HideLoadingDialogCoroutine() {
-    while( UpdaterService.Instance.SyncStatus != UpdaterService.SyncStatusType.Idle ) { yield return new WaitForEndOfFrame(); }
+    while( UpdaterService.Instance.SyncStatus != UpdaterServiceSyncStatus.Idle ) { yield return new WaitForEndOfFrame(); }
     DialogManager.Instance.HideDialog<LoadingDialog>();
     MenuManager.Navigation.ClearBackStack();
     ValtelorAPI.SendAnalytic("Sign_In_Back_Pressed");

@@ -496,7 +496,7 @@ public class UserAudienceMenu : MonoBehaviour, IShowsTutorialAtStartup
 			// Display names arrive URL-escaped, for example "Jo%20Lee" becomes "Jo Lee".
 			cData.display = WWW.UnEscapeURL(conn.getDisplay());
 			cData.type = ConnectionType.FRIEND;
-			cData.connection = (Valtelor.Services.Multiplayer.ConnectionData)conn;
+			cData.connection = (ConnectionData)conn;
 			
 			friendsList.Add(cData);
 		}
@@ -507,7 +507,7 @@ public class UserAudienceMenu : MonoBehaviour, IShowsTutorialAtStartup
 		cData.id = conn.connectionGroupId;
 		cData.display = WWW.UnEscapeURL(conn.getName());
 		cData.type = ConnectionType.GROUP;
-		cData.connectionGroup = (Valtelor.Services.Multiplayer.ConnectionGroupData) conn;
+		cData.connectionGroup = (ConnectionGroupData) conn;
 		
 		groupsList.Add(cData);
 	}

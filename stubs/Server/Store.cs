@@ -1,0 +1,157 @@
+// Stands in for the game's backend web API: the in-memory stores behind the answers (no database).
+using System.Text.Json.Nodes;
+
+namespace Server
+{
+	public class Account
+	{
+		public long Id;
+		public string Email = "", Name = "", Password = "";
+		public Dictionary<string, string> Fields = new Dictionary<string, string>();
+		public long AssetId;
+		public double Latitude, Longitude;
+		public int Tickets = Store.StartTickets;
+		public Dictionary<long, int> Owned = new Dictionary<long, int>();
+		public HashSet<long> Packs = new HashSet<long>();
+		public string PushToken = "", PushType = "";
+	}
+
+	// The relation of Owner to Other, seen from Owner's side.
+	public class Link
+	{
+		public long Id, Owner, Other, PendingId, ViewedDate;
+		public bool Friend, Requested, Pending, Following, Blocked, Trusted;
+		public bool Any { get { return Friend || Requested || Pending || Following || Blocked || Trusted; } }
+	}
+
+	public class Group
+	{
+		public long Id, OwnerId, AssetId;
+		public string Name = "", Description = "", GroupType = "PRIVATE";
+		public bool CanViewProfileInfo = true, CanViewGameInfo = true, CanViewFriendInfo = true;
+		public List<long> Members = new List<long>();
+	}
+
+	public class Media
+	{
+		public long Id, OwnerId;
+		public byte[] Data;
+		public string ContentType = "image/png", Caption = "";
+	}
+
+	public class Mission
+	{
+		public long Id, OwnerId, GameId, Created, Start, End;
+		public string Type = "CHALLENGE", Name = "", Description = "";
+		public List<long> LevelIds = new List<long>();
+		public Dictionary<long, string> Invites = new Dictionary<long, string>();
+		public List<Round> Rounds = new List<Round>();
+	}
+
+	public class Round
+	{
+		public long RoundId, MissionId, Start, End;
+		public string Name = "";
+		public List<long> MatchIds = new List<long>();
+	}
+
+	public class Score
+	{
+		public long Id, AccountId, MissionId, GameId, PackId, LevelId, Date;
+		public int Points, TimeTaken;
+	}
+
+	public class Note
+	{
+		public long Id, AccountId, Date;
+		public string Type = "", Text = "";
+		public long NotableId;
+	}
+
+	public class CatalogueItem
+	{
+		public long Id;
+		public string Name, PurchaseCode, Price, PurchaseType;
+		public int Tickets, PurchaseLimit;
+	}
+
+	public class Store
+	{
+		public const int StartTickets = 20;
+		long nextId = 1;
+		public long NextId() { return nextId++; }
+		public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }
+
+		public Dictionary<long, Account> Accounts = new Dictionary<long, Account>();
+		public Dictionary<string, long> Sessions = new Dictionary<string, long>();
+		public Dictionary<(long, long), Link> Links = new Dictionary<(long, long), Link>();
+		public Dictionary<long, Group> Groups = new Dictionary<long, Group>();
+		public Dictionary<long, Media> Media = new Dictionary<long, Media>();
+		public Dictionary<long, JsonObject> Levels = new Dictionary<long, JsonObject>();
+		public Dictionary<long, Mission> Missions = new Dictionary<long, Mission>();
+		public List<Score> Scores = new List<Score>();
+		public List<Note> Notes = new List<Note>();
+		public Dictionary<(string, long, long), bool> Likes = new Dictionary<(string, long, long), bool>();
+		public Dictionary<(string, long, long), string> Flags = new Dictionary<(string, long, long), string>();
+		public Dictionary<string, int> Analytics = new Dictionary<string, int>();
+		public Dictionary<string, string> FbTokens = new Dictionary<string, string>();
+
+		// Packs the game offers and their ticket cost.
+		public Dictionary<long, (string Title, int Cost)> PackCatalogue = new Dictionary<long, (string, int)>
+		{
+			{ 1, ("Starter", 0) }, { 2, ("Pro", 5) }, { 3, ("Legend", 15) },
+		};
+
+		// Store bundles give Tickets; VALTELOR items cost Tickets.
+		public List<CatalogueItem> Catalogue = new List<CatalogueItem>();
+
+		public Store()
+		{
+			nextId = 100;
+			foreach (string type in new[] { "IOS", "GOOGLE", "AMAZON", "MAC", "WP8" })
+			{
+				Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "10 Tickets", PurchaseCode = "tickets_10", Price = "0.99", PurchaseType = type, Tickets = 10 });
+				Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "50 Tickets", PurchaseCode = "tickets_50", Price = "3.99", PurchaseType = type, Tickets = 50 });
+			}
+			Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "Theme - Night", PurchaseCode = "theme_night", Price = "10", PurchaseType = "VALTELOR", Tickets = 10, PurchaseLimit = 1 });
+			Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "Theme - Snow", PurchaseCode = "theme_snow", Price = "15", PurchaseType = "VALTELOR", Tickets = 15, PurchaseLimit = 1 });
+			Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "Accuracy Bonus", PurchaseCode = "hint_accuracy", Price = "2", PurchaseType = "VALTELOR", Tickets = 2 });
+
+			long day = 24L * 3600 * 1000;
+			string[] names = { "Spring Cup", "Summer Shoot-out" };
+			for (int t = 0; t < names.Length; t++)
+			{
+				Mission m = new Mission { Id = NextId(), GameId = NextId(), Type = "TOURNAMENT", Name = names[t], Description = names[t] + " knockout", Created = Now, Start = Now + (t + 1) * day, End = Now + (t + 8) * day };
+				for (int r = 1; r <= 2; r++)
+				{
+					Round round = new Round { RoundId = NextId(), MissionId = m.Id, Name = "Round " + r, Start = m.Start + (r - 1) * 3 * day, End = m.Start + r * 3 * day };
+					round.MatchIds.Add(NextId());
+					round.MatchIds.Add(NextId());
+					m.Rounds.Add(round);
+				}
+				Missions[m.Id] = m;
+			}
+		}
+
+		public Link L(long owner, long other)
+		{
+			Link link;
+			if (!Links.TryGetValue((owner, other), out link))
+			{
+				link = new Link { Id = NextId(), Owner = owner, Other = other };
+				Links[(owner, other)] = link;
+			}
+			return link;
+		}
+
+		public Account ByEmail(string email)
+		{
+			return Accounts.Values.FirstOrDefault(a => string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
+		}
+
+		public IEnumerable<long> Friends(long id)
+		{
+			return Links.Values.Where(l => l.Owner == id && l.Friend).Select(l => l.Other);
+		}
+	}
+}
