@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Threading;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
 	static void Main()
 	{
@@ -55,7 +55,7 @@ static class Program
 	}
 
 	// Carries out one command; returns how long (seconds) to run before printing the screen.
-	static double Run(string command, string rest)
+	public static double Run(string command, string rest)
 	{
 		string[] a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		switch (command)

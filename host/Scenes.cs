@@ -1,14 +1,26 @@
 // Stand-in for the engine's scene files: each scene name the code loads gets a builder that creates its objects in code.
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Register()
 	{
 		EngineLoop.RegisterScene("EntryScene", EntryScene);
+		RegisterGameScenes();
+		RegisterMultiplayerScenes();
 	}
+
+	// The single-player scenes (AICoinToss, AIGamePlay) and the multiplayer ones (MPCoinToss, MPGamePlay).
+	static partial void RegisterGameScenes();
+	static partial void RegisterMultiplayerScenes();
+
+	// The custom menus of play, added to the entry scene beside the other menus.
+	static partial void AddPlayMenus();
+	static partial void AddMultiplayerMenus();
 
 	static void EntryScene()
 	{
+		AddPlayMenus();
+		AddMultiplayerMenus();
 	}
 }

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+// Drives the program as the host does: its scene builders, frames, and console commands.
+static class Play
+{
+	public static void Start()
+	{
+		EngineLoop.Reset();
+		Scenes.Register();
+		EngineLoop.LoadScene("EntryScene");
+	}
+
+	// Runs frames of 1/30 s; real time passes too, so that web requests can be answered.
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			EngineLoop.Step(1f / 30f);
+			Thread.Sleep(2);
+		}
+	}
+
+	// Runs frames until the condition holds; false after the given seconds of simulated time.
+	public static bool Until(Func<bool> condition, float seconds = 20)
+	{
+		for (int i = 0; i < seconds * 30; i++)
+		{
+			if (condition())
+				return true;
+			Frames(1);
+		}
+		return condition();
+	}
+
+	// A console command (click, type, key, touch, drag, wait), then the frames the host would run.
+	public static void Do(string line)
+	{
+		string[] words = line.Split(' ', 2);
+		double seconds = Program.Run(words[0], words.Length > 1 ? words[1] : string.Empty);
+		Frames(5 + (int)(seconds * 30));
+	}
+
+	public static bool Shows(string text)
+	{
+		return ScreenControls.Current().Any(c => c.Text != null && c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+	}
+}
