@@ -5,7 +5,8 @@ public static partial class Scenes
 {
 	public static void Register()
 	{
-		EngineLoop.RegisterScene("EntryScene", EntryScene);
+		EngineLoop.RegisterScene("EntryScene", AddStartup);
+		EngineLoop.RegisterScene("MainMenu", MainMenu);
 		RegisterGameScenes();
 		RegisterMultiplayerScenes();
 	}
@@ -14,12 +15,15 @@ public static partial class Scenes
 	static partial void RegisterGameScenes();
 	static partial void RegisterMultiplayerScenes();
 
-	// The custom menus of play, added to the entry scene beside the other menus.
+	// The custom menus of play, added to the menu scene beside the other menus.
 	static partial void AddPlayMenus();
 	static partial void AddMultiplayerMenus();
 
-	static void EntryScene()
+	// The menu scene (the settings' MainMenuScene): the dialogs and every menu; the managers come from the entry scene.
+	static void MainMenu()
 	{
+		AddDialogs();
+		AddMenus();
 		AddPlayMenus();
 		AddMultiplayerMenus();
 	}

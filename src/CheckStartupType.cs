@@ -306,7 +306,7 @@ public class CheckStartupType : MonoBehaviour {
 	{
 		MenuManager.Instance.LoginStatus = false;
 		MenuManager.Navigation.ClearBackStack();
-		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.ProfileMenu, false);
+		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[1], false);
 	}
 	
 	/// <summary>

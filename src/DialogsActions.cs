@@ -16,6 +16,7 @@ public class DialogsActions : MonoBehaviour
 
 	MessageListener listener = null;
 	GameObject activeDialog = null;
+	GameObject activePrefab = null;
 
 	public void Start () 
 	{
@@ -39,6 +40,7 @@ public class DialogsActions : MonoBehaviour
 		onDestroyDialog((MessageParams)null);
 
 		activeDialog = Instantiate(pp) as GameObject;
+		activePrefab = pp;
 
 		try 
 		{
@@ -93,7 +95,8 @@ public class DialogsActions : MonoBehaviour
 		}
 		else 
 		{
-			if( activeDialog != null )
+			// A message naming a prefab (HideLoading names the loading one) closes only a dialog made from it.
+			if( activeDialog != null && (mp == null || mp[DIALOG_PREFAB] == null || mp[DIALOG_PREFAB] == (object)activePrefab) )
 			{
 				Destroy(activeDialog);
 			}

@@ -65,6 +65,13 @@ public class MPGameController : GameController {
 		base.SetupTeams();
 	}
 	
+	// The device on turn is the one whose side shoots.
+	public override void switchTeam(Vector3 strikerPosition, bool showOptions)
+	{
+		teamController.switchTeam();
+		base.switchTeam(strikerPosition, showOptions);
+	}
+
 	public void sendSynchronizeMessage()
 	{
 		ArrayList arrayList = new ArrayList();

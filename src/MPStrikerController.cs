@@ -28,6 +28,19 @@ public class MPStrikerController : StrikerController {
 		}
 	}
 	
+	protected override void OnActionStarted()
+	{
+		SendPFFlickStrikerMessage(actionLocation.Value);
+		base.OnActionStarted();
+	}
+
+	// FLICK_STRIKER x y z from the device on turn: the same shot is taken here.
+	public override void ReceivedMessage(ArrayList parameters)
+	{
+		actionLocation = new Vector3(float.Parse((string)parameters[2]), float.Parse((string)parameters[3]), float.Parse((string)parameters[4]));
+		flickStriker(actionLocation.Value);
+	}
+
 	private void SendPFFlickStrikerMessage(Vector3 endposition)
 	{
 		if(teamController.getIsActiveTeamOnDevice())

@@ -63,6 +63,7 @@ public class MenuNavigation
 		for (int i = 0; i < CustomMenus.Length; i++)
 			CustomMenus[i] = Add(null);
 		CustomMenus[0].menuName = "GameModeActions";
+		CustomMenus[1].menuName = "EditProfileActions";
 	}
 
 	private MenuIdentifier Add(string menuName)
@@ -111,7 +112,9 @@ public class MenuNavigation
 	{
 		if (backStack.Count == 0)
 		{
-			Debug.Log("MenuNavigation: nothing to go back to");
+			// Nothing behind this menu (the stack was cleared): back leads to the main menu.
+			if (current != MainMenu)
+				Show(MainMenu, new BackStackObject(MainMenu));
 			return;
 		}
 		BackStackObject entry = backStack.pop();
@@ -180,7 +183,6 @@ public class MenuNavigation
 	/// </summary>
 	public void SceneLoaded()
 	{
-		found.Clear();
 		foreach (MenuIdentifier menu in all)
 			if (menu != pending && menu != current)
 				SetVisible(menu, false, false);

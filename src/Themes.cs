@@ -5,6 +5,7 @@ using UnityEngine;
 /// A look the player can buy (a purchase item named "Theme - ..."): its name, description and
 /// image names under ThemeManager.ImageResourceLocation.
 /// </summary>
+[System.Serializable]
 public class ThemeData
 {
 	public string themeName = string.Empty;

@@ -67,17 +67,73 @@ namespace UnityEngine
 		public Material[] materials = new Material[0];
 	}
 
+	public sealed class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
+	}
+
 	public class AnimationClip : Object
 	{
 		public float length;
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			events.Add(evt);
+			events.Sort((x, y) => x.time.CompareTo(y.time));
+		}
 	}
 
-	// Animations are not played: Play succeeds at once and nothing stays playing.
+	// Nothing is drawn: Play(name) runs the named clip's clock, and each of its events is sent to the object
+	// (SendMessage of its functionName) once the clip's time passes the event's time. A name never added plays nothing;
+	// playing the clip that already plays goes on without rewinding.
 	public class Animation : Behaviour
 	{
+		static readonly List<Animation> running = new List<Animation>();
+		Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+		AnimationClip playing;
+		float started;
+		int fired;
+
 		public AnimationClip clip = new AnimationClip();
-		public bool isPlaying { get { return false; } }
-		public bool Play(string animation) { return true; }
+		public bool isPlaying { get { return playing != null; } }
+
+		public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
+
+		public bool Play(string animation)
+		{
+			AnimationClip next;
+			if (!clips.TryGetValue(animation, out next))
+				return false;
+			if (playing == next)
+				return true;
+			playing = next;
+			started = Time.time;
+			fired = 0;
+			if (!running.Contains(this))
+				running.Add(this);
+			return true;
+		}
+
+		// Each frame, after LateUpdate: the events now due, in time order; the clip ends once its length has passed.
+		internal static void Step()
+		{
+			foreach (Animation a in running.ToArray())
+			{
+				AnimationClip c = a.playing;
+				float t = Time.time - a.started;
+				while (!a.destroyed && c != null && a.playing == c && a.fired < c.events.Count && c.events[a.fired].time <= t)
+					a.gameObject.SendMessage(c.events[a.fired++].functionName);
+				if (a.destroyed || a.playing == null)
+					running.Remove(a);
+				else if (a.playing == c && t >= c.length && a.fired >= c.events.Count)
+				{
+					a.playing = null;
+					running.Remove(a);
+				}
+			}
+		}
 	}
 
 	public class AudioClip : Object

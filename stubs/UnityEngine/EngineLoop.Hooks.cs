@@ -10,6 +10,7 @@ namespace UnityEngine
 
 		static partial void PhysicsHook()
 		{
+			Animation.Step();
 			Physics.Step();
 		}
 

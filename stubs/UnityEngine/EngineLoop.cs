@@ -155,10 +155,10 @@ namespace UnityEngine
 			return Live<T>(false);
 		}
 
-		// A GameObject kept out of the scene (like an engine prefab asset): no lifecycle, not found; Instantiate makes live copies
+		// A GameObject kept out of the scene (like an engine prefab asset): no lifecycle, not found, kept across loads; Instantiate makes live copies
 		public static GameObject NewPrefab(string name)
 		{
-			return new GameObject(name) { prefab = true };
+			return new GameObject(name) { prefab = true, keepOnLoad = true };
 		}
 
 		static List<T> Live<T>(bool enabledOnly) where T : Component

@@ -61,10 +61,10 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return released.Contains(key); }
 
-		// A tap: pressed on the next frame, released on the one after.
+		// A tap: pressed on the next frame, held in place (a move that stays put) on the one after, then released.
 		public static void SimulateTouch(float x, float y)
 		{
-			SimulateDrag(x, y, x, y, 0);
+			SimulateDrag(x, y, x, y, 1);
 		}
 
 		// Press at (x1, y1), move to (x2, y2) over `frames` frames, release there.

@@ -107,12 +107,43 @@ namespace UnityEngine
 				{
 					if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || t.Assembly == typeof(Object).Assembly))
 						continue;
-					object v = f.GetValue(from);
-					Object mapped;
-					if (v is Object && map.TryGetValue((Object)v, out mapped))
-						v = mapped;
-					f.SetValue(to, v);
+					f.SetValue(to, Copy(f.GetValue(from), map, 0));
 				}
+		}
+
+		// A reference into the cloned hierarchy becomes the clone's; lists, arrays and [Serializable] classes of the game
+		// (e.g. a button's callbacks) are copied by value, as the engine serializes them, with the references inside remapped.
+		static object Copy(object v, Dictionary<Object, Object> map, int depth)
+		{
+			Object mapped;
+			if (v is Object)
+				return map.TryGetValue((Object)v, out mapped) ? mapped : v;
+			if (v == null || depth > 7 || !ByValue(v.GetType().IsArray ? v.GetType().GetElementType() : v.GetType().IsGenericType && v is System.Collections.IList ? v.GetType().GetGenericArguments()[0] : v.GetType()))
+				return v;
+			if (v is Array)
+			{
+				Array array = (Array)((Array)v).Clone();
+				for (int i = 0; i < array.Length; i++)
+					array.SetValue(Copy(array.GetValue(i), map, depth + 1), i);
+				return array;
+			}
+			if (v is System.Collections.IList)
+			{
+				var list = (System.Collections.IList)Activator.CreateInstance(v.GetType());
+				foreach (object item in (System.Collections.IList)v)
+					list.Add(Copy(item, map, depth + 1));
+				return list;
+			}
+			object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(v.GetType());
+			for (Type t = v.GetType(); t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					f.SetValue(copy, Copy(f.GetValue(v), map, depth + 1));
+			return copy;
+		}
+
+		static bool ByValue(Type t)
+		{
+			return typeof(Object).IsAssignableFrom(t) || (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly);
 		}
 	}
 

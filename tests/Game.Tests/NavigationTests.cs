@@ -15,8 +15,9 @@ public class NavigationTests
 		MenuA a = new GameObject("A").AddComponent<MenuA>();
 		MenuB b = new GameObject("B").AddComponent<MenuB>();
 		a.enabled = b.enabled = false;
-		MenuIdentifier menuA = new MenuIdentifier("MenuA"), menuB = new MenuIdentifier("MenuB");
 		MenuNavigation nav = MenuManager.Navigation;
+		MenuIdentifier menuA = new MenuIdentifier("MenuA"), menuB = new MenuIdentifier("MenuB");
+		nav.MainMenu = menuA;
 
 		nav.NavigateTo(menuA, false);
 		Assert.True(a.enabled);
@@ -34,10 +35,11 @@ public class NavigationTests
 		Assert.False(b.enabled);
 		Assert.Equal(5, MenuManager.Instance.tempBackStackObject.getInt("scroll"));
 
+		// With the stack cleared, back leads to the main menu.
 		nav.NavigateTo(menuB);
 		nav.ClearBackStack();
 		nav.NavigateBack();
-		Assert.True(b.enabled);
-		Assert.False(a.enabled);
+		Assert.True(a.enabled);
+		Assert.False(b.enabled);
 	}
 }

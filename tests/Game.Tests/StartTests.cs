@@ -1,0 +1,22 @@
+using System;
+using System.IO;
+using Xunit;
+
+[Collection("Engine")]
+public class StartTests
+{
+	// A first start on a clean device: progress, the push question, the team-identity screen, then (as a guest) the main menu.
+	[Fact]
+	public void FirstStartReachesTheMainMenu()
+	{
+		if (File.Exists(Environment.GetEnvironmentVariable("GAME_PREFS")))
+			File.Delete(Environment.GetEnvironmentVariable("GAME_PREFS"));
+		Play.Start();
+		Assert.True(Play.Until(() => Play.Shows("Initializing...")));
+		Assert.True(Play.Until(() => Play.Shows("Would you like to receive notifications?")));
+		Play.Do("click No");
+		Assert.True(Play.Until(() => Play.Shows("Create Account")));
+		Play.Do("click Skip");
+		Assert.True(Play.Until(() => Play.Shows("Settings") && Play.Shows("Sync")));
+	}
+}
