@@ -131,9 +131,14 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent == null)
-					DestroyNow(go);
+			// Objects made by OnDisable/OnDestroy calls on the way (a singleton asked for again) go too.
+			for (int before = -1; objects.Count > 0 && objects.Count != before; )
+			{
+				before = objects.Count;
+				foreach (GameObject go in objects.ToArray())
+					if (go.transform.parent == null)
+						DestroyNow(go);
+			}
 			objects.Clear();
 			components.Clear();
 			coroutines.Clear();

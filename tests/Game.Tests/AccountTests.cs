@@ -11,9 +11,7 @@ public class AccountTests
 	// A clean device at the team-identity screen (the push question answered No).
 	static void FirstStart()
 	{
-		if (File.Exists(Environment.GetEnvironmentVariable("GAME_PREFS")))
-			File.Delete(Environment.GetEnvironmentVariable("GAME_PREFS"));
-		Play.Start();
+		Play.Start(true);
 		Assert.True(Play.Until(() => Play.Shows("Would you like to receive notifications?")));
 		Play.Do("click No");
 		Assert.True(Play.Until(() => Play.Shows("Create Account")));

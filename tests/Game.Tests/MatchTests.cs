@@ -88,9 +88,7 @@ public class MatchTests
 	// A clean device's entry scene, then Play's game-mode menu, Single Player, Start, the coin toss (heads), into the match.
 	static void StartMatch(long account = 0)
 	{
-		if (File.Exists(Environment.GetEnvironmentVariable("GAME_PREFS")))
-			File.Delete(Environment.GetEnvironmentVariable("GAME_PREFS"));
-		Play.Start();
+		Play.Start(true);
 		Play.Frames(5);
 		PlayerPrefs.SetInt("PLAYS_PER_PERIOD", 1);
 		if (account > 0)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -6,9 +7,15 @@ using UnityEngine;
 // Drives the program as the host does: its scene builders, frames, and console commands.
 static class Play
 {
-	public static void Start()
+	// cleanDevice: no PlayerPrefs, as on a new device (read again after the reset, whose OnDestroy calls may still write some).
+	public static void Start(bool cleanDevice = false)
 	{
 		EngineLoop.Reset();
+		if (cleanDevice && File.Exists(Environment.GetEnvironmentVariable("GAME_PREFS")))
+		{
+			File.Delete(Environment.GetEnvironmentVariable("GAME_PREFS"));
+			EngineLoop.Reset();
+		}
 		Scenes.Register();
 		EngineLoop.LoadScene("EntryScene");
 	}

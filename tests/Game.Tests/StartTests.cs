@@ -9,9 +9,7 @@ public class StartTests
 	[Fact]
 	public void FirstStartReachesTheMainMenu()
 	{
-		if (File.Exists(Environment.GetEnvironmentVariable("GAME_PREFS")))
-			File.Delete(Environment.GetEnvironmentVariable("GAME_PREFS"));
-		Play.Start();
+		Play.Start(true);
 		Assert.True(Play.Until(() => Play.Shows("Initializing...")));
 		Assert.True(Play.Until(() => Play.Shows("Would you like to receive notifications?")));
 		Play.Do("click No");
