@@ -6,8 +6,6 @@ using Valtelor.Services.Responses.Games;
 
 public static partial class Scenes
 {
-	static bool networkFactoriesRegistered;
-
 	static partial void RegisterMultiplayerScenes()
 	{
 		EngineLoop.RegisterScene(SceneLoader.MODE_MULTI, MPCoinTossScene);
@@ -20,10 +18,9 @@ public static partial class Scenes
 		Inactive("TournamentMenu").AddComponent<TournamentMenu>().gameObject.SetActive(true);
 		MenuManager.Navigation.CustomMenus[12].menuName = "QuickPlayMenu";
 		MenuManager.Navigation.CustomMenus[14].menuName = "TournamentMenu";
-		if (networkFactoriesRegistered)
+		// The network singletons are made on first use; their factories (made with the first menu scene of a run) give them the session and the lost-connection dialog.
+		if (GameObject.Find("NetworkFactories") != null)
 			return;
-		// The network singletons are made on first use; their factories give them the session and the lost-connection dialog.
-		networkFactoriesRegistered = true;
 		GameObject factories = new GameObject("NetworkFactories");
 		Object.DontDestroyOnLoad(factories);
 		PlayfieldSettings settings = ScriptableObject.CreateInstance<PlayfieldSettings>();

@@ -17,7 +17,7 @@ public class MultiplayerTests
 	const string Goal = "drag 512 120 400 350", Saved = "drag 512 120 512 372";
 
 	// J14: both find each other through Quick Play, play the toss and the match, see the same score; quitting one shows the other the disconnect.
-	[Fact(Skip = "Not yet reliable in the full suite")]
+	[Fact]
 	public void QuickPlayMatchBetweenTwoCopies()
 	{
 		using Copy other = StartBoth();
@@ -31,7 +31,7 @@ public class MultiplayerTests
 	}
 
 	// J15: two accounts join a tournament and play its first match; the score is recorded by the backend.
-	[Fact(Skip = "Not yet reliable in the full suite")]
+	[Fact]
 	public void TournamentMatchScoreIsRecorded()
 	{
 		using Copy other = StartBoth();
@@ -63,21 +63,20 @@ public class MultiplayerTests
 		// A match that ended frozen (stats, lost connection) leaves the time scale at 0.
 		Time.timeScale = 1;
 		Play.Start(true);
-		foreach (Action<string> act in new Action<string>[] { c => Play.Do(c), other.Do })
+		// Side by side: a text both copies show, then what each does.
+		foreach (string[] step in new[] { new[] { "Would you like to receive notifications?", "click No" }, new[] { "Create Account", "click Create Account" }, new[] { "Team Name", "click Save" }, new[] { "Sync", "click Play" }, new[] { "Quick Play" } })
 		{
-			Func<string, bool> shows = act == other.Do ? t => other.Shows(t) : t => Both(() => Play.Shows(t), 20);
-			Assert.True(shows("Would you like to receive notifications?"));
-			act("click No");
-			Assert.True(shows("Create Account"));
-			act("click Create Account");
-			Assert.True(shows("Team Name"));
-			string name = act == other.Do ? "Bob" : "Ann", screen = act == other.Do ? other.Screen() : string.Join("\n", ScreenControls.Current().Select((c, i) => "[" + i + "] " + c.Kind + " \"" + c.Text + "\""));
-			foreach (string[] field in new[] { new[] { "Team Name", name }, new[] { "Email", Guid.NewGuid().ToString("N") + "@example.com" }, new[] { "Password", "secret1" } })
-				act("type " + (int.Parse(Regex.Match(screen, "\\[(\\d+)\\] label \"" + field[0] + "\"").Groups[1].Value) + 1) + " " + field[1]);
-			act("click Save");
-			Assert.True(shows("Sync"));
-			act("click Play");
-			Assert.True(shows("Quick Play"));
+			Assert.True(other.Shows(step[0]));
+			Assert.True(Both(() => Play.Shows(step[0]), 20));
+			foreach (Action<string> act in new Action<string>[] { c => Play.Do(c), other.Do })
+			{
+				string name = act == other.Do ? "Bob" : "Ann", screen = act == other.Do ? other.Screen() : string.Join("\n", ScreenControls.Current().Select((c, i) => "[" + i + "] " + c.Kind + " \"" + c.Text + "\""));
+				if (step[0] == "Team Name")
+					foreach (string[] field in new[] { new[] { "Team Name", name }, new[] { "Email", Guid.NewGuid().ToString("N") + "@example.com" }, new[] { "Password", "secret1" } })
+						act("type " + (int.Parse(Regex.Match(screen, "\\[(\\d+)\\] label \"" + field[0] + "\"").Groups[1].Value) + 1) + " " + field[1]);
+				if (step.Length > 1)
+					act(step[1]);
+			}
 		}
 		PlayerPrefs.SetInt("PLAYS_PER_PERIOD", 1);
 		return other;
@@ -107,14 +106,18 @@ public class MultiplayerTests
 		for (int kick = 0; kick < 2; kick++)
 		{
 			string shot = kick == 0 ? Goal : Saved;
-			if ((kick == 0) == first)
+			bool mine = (kick == 0) == first;
+			// The other copy shows the turn too: it has left the toss, whose scene would drop the shot's message.
+			Assert.True(other.Shows(mine ? new[] { "Drag on the gloves to block the ball!", "Take your shot Ann" } : new[] { "Drag on the ball to shoot!", "Take your shot Bob" }), other.Screen());
+			if (mine)
 			{
 				Assert.True(Both(() => Mine() && PlayerPrefs.GetInt("GAME_TURNS") > kick, 30));
 				Play.Do(shot);
 			}
 			else
 			{
-				Assert.True(other.Shows("Drag on the ball to shoot!", "Take your shot Bob"), other.Screen());
+				// Its touch comes on 2/3 s after the prompt (a player takes a moment).
+				other.Do("wait 1");
 				other.Do(shot);
 			}
 			Assert.True(Both(() => Turns() > kick, 30));
