@@ -38,16 +38,20 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// The coin toss against the computer: the two teams, the coin (clip "idle") with its three
-	/// materials and face textures, and the choice and info dialogs (DialogsActions comes with the
-	/// entry scene's DialogManager).
+	/// The coin toss against the computer (DialogsActions comes with the entry scene's DialogManager).
 	/// </summary>
 	static void AICoinTossScene()
 	{
 		GameObject go = new GameObject("CoinToss");
 		go.SetActive(false);
 		go.AddComponent<MessageListener>();
-		AICoinToss toss = go.AddComponent<AICoinToss>();
+		Coin(go.AddComponent<AICoinToss>());
+		go.SetActive(true);
+	}
+
+	// What either coin toss holds: the two teams, the coin (clip "idle") with its three materials and face textures, the dialogs.
+	static void Coin(CoinToss toss)
+	{
 		toss.leftSide_Team = new GameObject("LeftSide_Team").AddComponent<Team>();
 		toss.rightSide_Team = new GameObject("RightSide_Team").AddComponent<Team>();
 		toss.coin = new GameObject("Coin");
@@ -59,7 +63,6 @@ public static partial class Scenes
 		toss.texarray = new Texture2D[] { Resources.Load<Texture2D>("Heads"), Resources.Load<Texture2D>("Tails") };
 		toss.ChoiceDialogPrefab = GameField.ChoiceDialog("ChoiceDialog");
 		toss.InfoDialogPrefab = GameField.InfoDialog();
-		go.SetActive(true);
 	}
 
 	/// <summary>

@@ -42,17 +42,7 @@ public static partial class Scenes
 	{
 		GameObject go = Inactive("CoinToss");
 		MPCoinToss toss = go.AddComponent<MPCoinToss>();
-		toss.leftSide_Team = new GameObject("LeftSide_Team").AddComponent<Team>();
-		toss.rightSide_Team = new GameObject("RightSide_Team").AddComponent<Team>();
-		toss.coin = new GameObject("Coin");
-		Animation spin = toss.coin.AddComponent<Animation>();
-		spin.clip = new AnimationClip { name = "idle", length = 1 };
-		spin.AddClip(spin.clip, "idle");
-		toss.coinMesh = new GameObject("CoinMesh");
-		toss.coinMesh.AddComponent<Renderer>().materials = new Material[] { new Material(null), new Material(null), new Material(null) };
-		toss.texarray = new Texture2D[] { Resources.Load<Texture2D>("Heads"), Resources.Load<Texture2D>("Tails") };
-		toss.ChoiceDialogPrefab = GameField.ChoiceDialog("ChoiceDialog");
-		toss.InfoDialogPrefab = GameField.InfoDialog();
+		Coin(toss);
 		toss.messageSender = Relay(go, toss);
 		toss.teamController = TeamSides(go, toss.leftSide_Team, toss.rightSide_Team);
 		go.SetActive(true);
