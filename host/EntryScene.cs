@@ -15,7 +15,7 @@ public static partial class Scenes
 		managers.AddComponent<APIHandler>();
 		managers.AddComponent<UpdaterService>();
 		managers.AddComponent<LocationContainer>();
-		IAPSingleton.Instance.purchaseScript = managers.AddComponent<InAppPurchaseScript>();
+		managers.AddComponent<IAPSingleton>();
 		Fill(managers.AddComponent<FFMasterConfigurationFactoryScript>()).Register();
 
 		GameObject dialogs = new GameObject("DialogManager");
@@ -195,9 +195,22 @@ public static partial class Scenes
 			else if (t.IsArray)
 				f.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
 			else if (t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
-				f.SetValue(component, Activator.CreateInstance(t));
+				f.SetValue(component, New(t, 1));
 		}
 		return component;
+	}
+
+	// A serializable class as the serializer makes it: its own class fields (not of its own type, such as ARRect.parent) made too.
+	static object New(Type t, int depth)
+	{
+		object o = Activator.CreateInstance(t);
+		foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type ft = f.FieldType;
+			if (depth > 0 && ft != t && ft.IsClass && ft != typeof(string) && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && f.GetValue(o) == null)
+				f.SetValue(o, New(ft, depth - 1));
+		}
+		return o;
 	}
 }
 

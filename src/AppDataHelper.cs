@@ -128,6 +128,7 @@ public class AppDataHelper
 		mission.owner = response.owner;
 		mission.icon = (AssetData)response.icon;
 		mission.image = (AssetData)response.image;
+		mission.rewards = response.rewards ?? mission.rewards;
 		if (!string.IsNullOrEmpty(response.inviteStatus))
 		{
 			mission.InviteStatus = (MissionInviteStatus)Enum.Parse(typeof(MissionInviteStatus), response.inviteStatus, true);

@@ -144,6 +144,16 @@ public class ChallengeGameController:GameController {
         Invoke("PrepareShotPlacement", 0);
     }
 
+    /// <summary>
+    /// The challenger takes every shot: when a shot is over the turn comes back to the left side
+    /// instead of going to the other team, who has no shooter here.
+    /// </summary>
+    public override void switchTeam(Vector3 strikerPosition, bool showOptions)
+    {
+        activeTeam = rightSide_Team;
+        base.switchTeam(strikerPosition, showOptions);
+    }
+
     private void ResetShotPlacement()
     {
         Invoke("PrepareShotPlacement", 0);

@@ -251,19 +251,20 @@ public class DialogManager : MonoBehaviour
 
     public void ShowAlert(string message)
     {
-        ShowAlert(message, "alertDialogConfirmed");
+        ShowAlert(null, message);
     }
 
     /// <summary>
     /// The string-based overloads only post a CreateDialog message; the listener that builds the
-    /// prefab decides when it appears, and onConfirm is the name of the message posted back.
+    /// prefab decides when it appears. The callers pass a title and a message.
     /// </summary>
-    public void ShowAlert(string message, string onConfirm)
+    public void ShowAlert(string title, string message)
     {
         MessageParams msg = new MessageParams("CreateDialog");
         msg["Prefab"] = alertDialogPrefab;
         msg["Message"] = message;
-        msg["ConfirmMessage"] = onConfirm;
+        msg["Title"] = title;
+        msg["ConfirmMessage"] = "alertDialogConfirmed";
         MessengerService.Instance.PostMessage(msg);
     }
 

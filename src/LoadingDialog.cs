@@ -38,6 +38,8 @@ public class LoadingDialog : MonoBehaviour, IDialogRenderer
 		dialogActive = active;
 		if (active)
 			Init();
+		else
+			DialogManager.Instance.HideLoading(); // ShowLoading(...) shows the loading prefab: hiding the loading dialog closes it too
 		currentRotation = 0;
 	}
 

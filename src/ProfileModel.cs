@@ -90,11 +90,12 @@ public class AppInfoData
 	}
 
 	/// <summary>
-	/// The items of this platform's store (Google Play here; Amazon in an Amazon build).
+	/// The items of the platform itself (VALTELOR), which are redeemed with coins rather than bought in a
+	/// store (ShopMenu's themes).
 	/// </summary>
 	public List<PurchaseItemData> GetPurchaseItemsForPlatform()
 	{
-		return GetPurchaseItemsByType(ApplicationSettings.Instance.AmazonBuild ? PurchaseType.AMAZON : PurchaseType.GOOGLE);
+		return GetPurchaseItemsByType(PurchaseType.VALTELOR);
 	}
 }
 
@@ -177,7 +178,10 @@ public class DefaultGamePack
 
 	public static explicit operator DefaultGamePack(PackResponse pack)
 	{
-		return DataCopy.To<DefaultGamePack>(pack);
+		DefaultGamePack data = DataCopy.To<DefaultGamePack>(pack);
+		if (data != null && pack.gameLevels != null)
+			data.Levels = pack.gameLevels.items.ConvertAll(l => (DefaultGameLevel)l);
+		return data;
 	}
 }
 
@@ -223,7 +227,7 @@ public class DefaultGameLevelObject
 public class Comment
 {
 	public string comment = string.Empty;
-	public long createdDate;
+	public string createdDate = string.Empty;
 	public AccountShortResponse owner;
 
 	public Comment()

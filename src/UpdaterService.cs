@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Valtelor;
+using Valtelor.Services.Responses.Common;
 using Valtelor.Services.Responses.Games;
 
 /// <summary>
@@ -22,7 +23,8 @@ public enum UpdaterServiceSyncStatus
 
 /// <summary>
 /// Brings the current profile up to date with the server: its app data (/app/get, merged by
-/// AppDataHelper), the items it can buy (/purchase/list) and its achievements, then saves it.
+/// AppDataHelper), its coin balance (its profile), the items it can buy (/purchase/list), then saves
+/// it; and the account's achievements, which the scene's AchievementMapper keeps.
 /// </summary>
 public class UpdaterService : SingletonScript<UpdaterService>
 {
@@ -64,6 +66,15 @@ public class UpdaterService : SingletonScript<UpdaterService>
 					new AppDataHelper().ParseAppResponse(profiles.currentProfile, response);
 			};
 			yield return StartCoroutine(Send(request));
+			// The own profile brings the coin balance (appInfo) up to date.
+			ProfileRequest profile = new ProfileRequest();
+			profile.OnRequestCompletion += (APIRequest obj) =>
+			{
+				ProfileResponse response = obj.GetResponse<ProfileResponse>();
+				if (response != null && response.valid && response.appInfo != null)
+					profiles.currentProfile.appInfo.ticketsAvailable = response.appInfo.ticketsAvailable;
+			};
+			yield return StartCoroutine(Send(profile));
 			yield return StartCoroutine(StartIAPFetch());
 			if (rescindProfileDeletions)
 				profiles.currentProfile.RemoveItemsReadyForDeletion();
@@ -105,6 +116,13 @@ public class UpdaterService : SingletonScript<UpdaterService>
 	{
 		AchievementUpdateStatus = Status.Updating;
 		GetAchievementsRequest request = new GetAchievementsRequest(accountId == MenuManager.Instance.LoginAccountId ? 0 : accountId);
+		request.OnRequestCompletion += (APIRequest obj) =>
+		{
+			List<AchievementProgressResponse> list = ItemList<AchievementProgressResponse>(obj.Response);
+			AchievementMapper map = (AchievementMapper)FindObjectOfType(typeof(AchievementMapper));
+			if (list != null && map != null)
+				map.SetAchievements(list);
+		};
 		yield return StartCoroutine(Send(request));
 		AchievementUpdateStatus = Status.Idle;
 		if (notify)

@@ -20,7 +20,7 @@ namespace Valtelor
 		[FieldData("q")]
 		[Optional]
 		[DefaultValue("")]
-		[FieldRequiresValidation(null)]
+		[FieldRequiresValidation(null, "")]
 		public string SearchString { get; set; }
 
 		[FieldData("_i")]

@@ -108,13 +108,33 @@ namespace Valtelor
 		}
 
 		/// <summary>
-		/// Makes the mission the active one and goes on with onResumed.
+		/// Makes the mission the active one and plays its first level not completed yet (the first
+		/// level when all are) as a challenge (SceneLoader's scene to load); without a level, goes
+		/// on with onNoLevel.
 		/// </summary>
-		public void ResumeMission(int missionId, Action onResumed)
+		public void ResumeMission(int missionId, Action onNoLevel)
 		{
-			if (getMissionByID(missionId) != null)
+			DefaultMission mission = getMissionByID(missionId);
+			MissionLevelDescriptor next = null;
+			if (mission != null)
+			{
 				MenuManager.Instance.MissionId = missionId;
-			onResumed.SafeFire();
+				foreach (DefaultGame game in mission.games)
+					foreach (DefaultGamePack pack in game.packs)
+						foreach (DefaultGameLevel level in pack.Levels)
+							if (next == null || (next.Level.Completed && !level.Completed))
+								next = new MissionLevelDescriptor(missionId, game.gameId, pack.packId, level);
+			}
+			if (next == null)
+			{
+				onNoLevel.SafeFire();
+				return;
+			}
+			MenuManager.Instance.GameId = next.GameId;
+			MenuManager.Instance.PackId = next.PackId;
+			MenuManager.Instance.LevelId = next.Level.GameLevelId;
+			SingletonScript<ValtelorChallengeSingleton>.Instance.SetChallengeValues();
+			DialogManager.Instance.ShowLoadLevel(next.Level.LevelName, FFUtility.GetGamePlayVar(SceneLoader.LEVEL_TO_LOAD, SceneLoader.MODE_CHALLENGE));
 		}
 	}
 }

@@ -126,6 +126,7 @@ namespace Valtelor
 		public void SetChallengeValues()
 		{
 			ChallengeIsCompleted = false;
+			SceneLoader.SetGamePlayToChallenge();
 		}
 
 		public void ChallengeCompleted()

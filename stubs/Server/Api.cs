@@ -58,7 +58,7 @@ namespace Server
 				{ "score/get", ScoreGet },
 				{ "ranking", Ranking },
 				{ "ticket/update", TicketUpdate },
-				{ "purchase/list", r => Ok(new { item = Items(null, r.S("purchaseType")) }) },
+				{ "purchase/list", r => Ok(new { item = Items(Me(r), r.S("purchaseType")) }) },
 				{ "appconfig/getbyversion", AppConfig },
 				{ "config/get", r => Ok(new { item = new { globalConfigId = r.L("globalConfigId"), ticketsOnSignup = Store.StartTickets, packs = db.PackCatalogue.Count } }) },
 				{ "analytics/usage", Analytic },
@@ -167,7 +167,7 @@ namespace Server
 			{
 				profileInfo = Info(a, r),
 				appInfo = new { ticketsAvailable = a.Tickets, points = Points(a.Id), rank = Rank(a), purchaseItems = Items(a, "") },
-				friendInfo = new { friendCount = db.Friends(a.Id).Count(), privateGroupCount = groups.Count(g => g.GroupType == "PRIVATE"), groups = groups.Select(g => GroupJson(g, r)).ToList() },
+				friendInfo = new { friendCount = db.Friends(a.Id).Count(), privateGroupCount = groups.Count(g => g.GroupType == "PRIVATE"), groups = groups.Select(g => GroupJson(g, r)).Prepend(FriendsGroup(a, r)).ToList() },
 				isFriend = link.Friend, isFollowing = link.Following, isBlocked = link.Blocked, isTrusted = link.Trusted,
 				isFriendRequested = link.Requested, isFriendRequestPending = link.Pending,
 				isFlagged = viewer != null && db.Flags.ContainsKey(("ACCOUNT", a.Id, viewer.Id)),
@@ -183,6 +183,7 @@ namespace Server
 				return Fail("An account with this email already exists");
 			Account a = new Account { Id = db.NextId(), Email = email, Name = name, Password = password, Latitude = r.D("latitude"), Longitude = r.D("longitude") };
 			db.Accounts[a.Id] = a;
+			StarterLevels(a);
 			return Ok(Info(a, r), "Account created");
 		}
 
@@ -381,7 +382,8 @@ namespace Server
 			l.Blocked = blocked;
 			if (!blocked)
 				return;
-			l.Friend = l.Following = l.Requested = l.Pending = back.Friend = back.Requested = back.Pending = false;
+			// Friendship and follow stay: the game asks afterwards whether to drop them.
+			l.Requested = l.Pending = back.Requested = back.Pending = false;
 			if (removeFromGroups)
 				foreach (Group g in db.Groups.Values.Where(g => g.OwnerId == me.Id))
 					g.Members.Remove(other.Id);
@@ -478,8 +480,9 @@ namespace Server
 				g.Description = r.S("description");
 			if (r.L("assetId") > 0)
 				g.AssetId = r.L("assetId");
+			// The game sends the connection ids of the caller's own list.
 			if (r.Has("connections"))
-				g.Members = r.Ids("connections").Where(id => db.Accounts.ContainsKey(id) && id != me.Id).Distinct().ToList();
+				g.Members = r.Ids("connections").Select(id => db.Links.Values.Where(l => l.Owner == me.Id && l.Id == id).Select(l => l.Other).FirstOrDefault()).Where(id => db.Accounts.ContainsKey(id) && id != me.Id).Distinct().ToList();
 			g.CanViewProfileInfo = r.B("canViewProfileInfo", g.CanViewProfileInfo);
 			g.CanViewGameInfo = r.B("canViewGameInfo", g.CanViewGameInfo);
 			g.CanViewFriendInfo = r.B("canViewFriendInfo", g.CanViewFriendInfo);

@@ -30,7 +30,7 @@ namespace Server
 
 		List<object> Items(Account a, string type)
 		{
-			return db.Catalogue.Where(c => type == "" || c.PurchaseType.Equals(type, StringComparison.OrdinalIgnoreCase)).Select(c =>
+			return db.Catalogue.Where(c => type == "" || type.Split(',', '|').Contains(c.PurchaseType, StringComparer.OrdinalIgnoreCase)).Select(c =>
 			{
 				int owned = a == null ? 0 : a.Owned.GetValueOrDefault(c.Id);
 				return (object)new Dictionary<string, object>
@@ -92,14 +92,14 @@ namespace Server
 			long id = N(level["gameLevelId"]);
 			if (!withGameData)
 				level.Remove("gameData");
-			level["owner"] = JsonSerializer.SerializeToNode(Short(db.Accounts.GetValueOrDefault(N(level["ownerId"])), r));
+			level["owner"] = JsonSerializer.SerializeToNode(Owner(N(level["ownerId"]), r));
 			level["likesCount"] = LikeCount("GAME_LEVEL", id, true);
 			level["dislikesCount"] = LikeCount("GAME_LEVEL", id, false);
 			level["hasLiked"] = me != null && db.Likes.ContainsKey(("GAME_LEVEL", id, me.Id));
 			level["hasFlagged"] = me != null && db.Flags.ContainsKey(("GAME_LEVEL", id, me.Id));
 			List<Note> notes = db.Notes.Where(n => n.Type == "GAME_LEVEL" && n.NotableId == id).ToList();
 			level["commentsCount"] = notes.Count;
-			level["comments"] = JsonSerializer.SerializeToNode(notes.Select(n => new { noteId = n.Id, comment = n.Text, owner = Short(db.Accounts.GetValueOrDefault(n.AccountId), r), createdDate = n.Date }).ToList());
+			level["comments"] = JsonSerializer.SerializeToNode(notes.Select(n => new { noteId = n.Id, comment = n.Text, owner = Short(db.Accounts.GetValueOrDefault(n.AccountId), r), createdDate = DateTimeOffset.FromUnixTimeMilliseconds(n.Date).ToString("yyyy-MM-dd HH:mm") }).ToList());
 			if (withScores)
 			{
 				List<object> scores = db.Scores.Where(s => s.LevelId == id).OrderByDescending(s => s.Points).Select(ScoreJson).ToList();
@@ -119,9 +119,9 @@ namespace Server
 			bool known = db.PackCatalogue.TryGetValue(packId, out pack);
 			return new
 			{
-				packId, title = known ? pack.Title : title, description = "", packType = known ? "BUILTIN" : "NONE", costToReedeem = known ? pack.Cost : 0,
+				packId, title = known ? pack.Title : title, description = "", packType = known ? (pack.Cost == 0 ? "BUILTIN" : "UNITY") : "NONE", costToReedeem = known ? pack.Cost : 0,
 				downloaded = !known || pack.Cost == 0 || (me != null && me.Packs.Contains(packId)),
-				levels = List(levels.Select(l => LevelJson(l, me, r, withScores, withGameData)).ToList()),
+				gameLevels = List(levels.Select(l => LevelJson(l, me, r, withScores, withGameData)).ToList()),
 			};
 		}
 
@@ -142,7 +142,8 @@ namespace Server
 			return new
 			{
 				missionId = m.Id, type = m.Type, title = m.Name, description = m.Description, inviteStatus = status,
-				completed = status == "COMPLETED" || (m.End > 0 && m.End < Store.Now), owner = Short(db.Accounts.GetValueOrDefault(m.OwnerId), r),
+				completed = status == "COMPLETED" || (m.End > 0 && m.End < Store.Now), owner = Owner(m.OwnerId, r),
+				icon = new { fullURL = "" }, image = new { fullURL = "" }, rewards = m.Rewards.Select(c => new { redemptionCode = c }).ToList(),
 				startDate = m.Start, endDate = m.End, games = List(games),
 				invites = m.Invites.Where(i => db.Accounts.ContainsKey(i.Key)).Select(i => new { accountId = i.Key, display = db.Accounts[i.Key].Name, inviteStatus = i.Value }).ToList(),
 			};
@@ -162,11 +163,12 @@ namespace Server
 			IEnumerable<JsonObject> levels = db.Levels.Values.Where(l =>
 				(owners.Count == 0 || owners.Contains(N(l["ownerId"])))
 				&& (levelIds.Count == 0 || levelIds.Contains(N(l["gameLevelId"])))
-				&& (packIds.Count == 0 || packIds.Contains(N(l["packId"])))
+				&& (packIds.Count == 0 || packIds.Contains(N(l["packId"])) || (packIds.Contains(-2) && N(l["missionId"]) == 0 && IsPublic(l)))
+				&& (!r.S("filter").ToUpperInvariant().Contains("OWNER") || (me != null && N(l["ownerId"]) == me.Id))
 				&& (gameIds.Count == 0 || gameIds.Contains(N(l["gameId"])))
 				&& (missionIds.Count == 0 || missionIds.Contains(N(l["missionId"])))
 				&& (groups.Contains("LEVELS_COMMUNITY") || owners.Count > 0 || N(l["missionId"]) != 0 || (me != null && N(l["ownerId"]) == me.Id))
-				&& (!groups.Contains("LEVELS_COMMUNITY") || me == null || N(l["ownerId"]) != me.Id || owners.Contains(me.Id))
+				&& (!groups.Contains("LEVELS_COMMUNITY") || me == null || N(l["ownerId"]) != me.Id || owners.Contains(me.Id) || r.S("filter").ToUpperInvariant().Contains("OWNER"))
 				&& N(l["dateCreated"]) > r.L("dateCreated")
 				&& (q == "" || Str(l["name"]).Contains(q, StringComparison.OrdinalIgnoreCase) || Str(l["description"]).Contains(q, StringComparison.OrdinalIgnoreCase)));
 			string sort = r.S("sortField").ToUpperInvariant();
@@ -216,6 +218,8 @@ namespace Server
 				JsonObject sent = entry["level"] as JsonObject ?? new JsonObject();
 				long id = N(sent["gameLevelId"]);
 				JsonObject stored = db.Levels.GetValueOrDefault(id);
+				if (stored != null && N(stored["ownerId"]) != me.Id && ShareChallenge(me, entry, stored))
+					continue;
 				if (stored != null && N(stored["ownerId"]) != me.Id)
 					return Fail("You do not own level " + id);
 				string action = Str(entry["action"]).ToUpperInvariant();
@@ -281,6 +285,7 @@ namespace Server
 			Account me = Me(r);
 			if (me == null)
 				return Fail("Please log in");
+			InviteToOpenMissions(me);
 			Dictionary<string, object> answer = (Dictionary<string, object>)AppGet(r, null);
 			answer["missions"] = db.Missions.Values.Where(m => m.Type == "CHALLENGE" && m.Invites.ContainsKey(me.Id) && m.Created > r.L("addedSince"))
 				.Select(m => MissionJson(m, me, r, false)).ToList();
@@ -372,6 +377,7 @@ namespace Server
 			if (!db.Accounts.ContainsKey(account))
 				return Fail("Account not found");
 			Score s = AddScore(account, r.L("missionId"), r.L("gameId"), r.L("packId"), r.L("gameLevelId"), (int)r.L("points"), (int)r.L("timeTaken"));
+			ChallengeScored(s);
 			return Ok(new { item = ScoreJson(s) }, "Score saved");
 		}
 
@@ -385,10 +391,11 @@ namespace Server
 		}
 
 		// ranking: GLOBAL ranks everyone, LOCAL the caller and friends (or withinAccountIds); ordered by the value.
+		// What is not sent takes the defaults GLOBAL, POINTS, TOTAL, and the answer names the board it gives.
 		object Ranking(Req r)
 		{
 			Account me = Me(r);
-			string mode = r.S("leaderboardMode", "NONE").ToUpperInvariant(), type = r.S("rankType", "NONE").ToUpperInvariant(), sort = r.S("sortField", "NONE").ToUpperInvariant(), q = r.S("keyword");
+			string mode = r.S("leaderboardMode", "GLOBAL").ToUpperInvariant(), type = r.S("rankType", "POINTS").ToUpperInvariant(), sort = r.S("sortField", "TOTAL").ToUpperInvariant(), q = r.S("keyword");
 			List<long> within = r.Ids("withinAccountIds");
 			if (within.Count == 0 && mode == "LOCAL" && me != null)
 				within = db.Friends(me.Id).Append(me.Id).ToList();
@@ -473,9 +480,12 @@ namespace Server
 			}
 			Dictionary<string, object> app = (Dictionary<string, object>)AppGet(r, new List<object> { new { code = 6010, updateValue = me.Tickets.ToString(), missionId = 0, gameId = 0, packId = objectType == "PACK" ? objectId : 0 } });
 			app["message"] = message;
+			app["profile"] = Profile(me, null, r);
 			return app;
 		}
 
+		// consumer/achievement/get: the account's badges, completed from what it has sent (scores, friends, levels,
+		// coins redeemed); each badge's locker assets (photos IMAGE, videos APPLICATION) unlock with it.
 		object Achievements(Req r)
 		{
 			Account a = Target(r, "connectionAccountId", "connectionAccountEmail");
@@ -484,15 +494,25 @@ namespace Server
 			int plays = db.Scores.Count(s => s.AccountId == a.Id);
 			var all = new[]
 			{
-				new { achievementTierId = 1, title = "First Match", completed = plays >= 1 },
-				new { achievementTierId = 2, title = "Ten Matches", completed = plays >= 10 },
-				new { achievementTierId = 3, title = "Team Mate", completed = db.Friends(a.Id).Any() },
-				new { achievementTierId = 4, title = "Level Maker", completed = db.Levels.Values.Any(l => N(l["ownerId"]) == a.Id) },
+				new { achievementTierId = 1L, title = "First Match", completed = plays >= 1, assets = new[] { ("IMAGE", "First goal") } },
+				new { achievementTierId = 2L, title = "Ten Matches", completed = plays >= 10, assets = new[] { ("APPLICATION", "Best saves") } },
+				new { achievementTierId = 3L, title = "Team Mate", completed = db.Friends(a.Id).Any(), assets = new (string, string)[0] },
+				new { achievementTierId = 4L, title = "Level Maker", completed = db.Levels.Values.Any(l => N(l["ownerId"]) == a.Id), assets = new (string, string)[0] },
+				new { achievementTierId = 5L, title = "Collector", completed = a.Owned.Values.Any(n => n > 0), assets = new[] { ("IMAGE", "Trophy room"), ("APPLICATION", "Cup final") } },
 			};
+			string media = r.BaseUrl + "/game/locker/";
 			return Ok(new
 			{
-				item = all.Where(x => x.completed || r.B("includeUndiscovered", true))
-					.Select(x => new { x.achievementTierId, x.title, x.completed, icon = new { thumbnailURL = "", fullURL = "" }, assets = new object[0] }).ToList(),
+				item = all.Where(x => x.completed || r.B("includeUndiscovered", true)).Select(x => new
+				{
+					x.achievementTierId, x.title, x.completed,
+					icon = new { assetId = x.achievementTierId, thumbnailURL = "", fullURL = "" },
+					assets = x.assets.Select((y, i) => new
+					{
+						assetId = x.achievementTierId * 10 + i, assetType = y.Item1, caption = y.Item2, thumbnailURL = "", fullURL = "",
+						attachedAssetURL = y.Item1 == "APPLICATION" ? media + x.achievementTierId + "_" + i + ".mp4" : "",
+					}).ToList(),
+				}).ToList(),
 			});
 		}
 

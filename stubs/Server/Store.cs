@@ -46,6 +46,9 @@ namespace Server
 		public List<long> LevelIds = new List<long>();
 		public Dictionary<long, string> Invites = new Dictionary<long, string>();
 		public List<Round> Rounds = new List<Round>();
+		// A mission of the game itself: every account asking for its missions is invited with this status.
+		public string OpenStatus = "";
+		public List<string> Rewards = new List<string>();
 	}
 
 	public class Round
@@ -99,7 +102,7 @@ namespace Server
 		// Packs the game offers and their ticket cost.
 		public Dictionary<long, (string Title, int Cost)> PackCatalogue = new Dictionary<long, (string, int)>
 		{
-			{ 1, ("Starter", 0) }, { 2, ("Pro", 5) }, { 3, ("Legend", 15) },
+			{ 1, ("Starter", 0) }, { 2, ("Pro", 5) }, { 3, ("Legend", 15) }, { 4, ("Champion", 50) },
 		};
 
 		// Store bundles give Tickets; VALTELOR items cost Tickets.
@@ -112,6 +115,7 @@ namespace Server
 			{
 				Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "10 Tickets", PurchaseCode = "tickets_10", Price = "0.99", PurchaseType = type, Tickets = 10 });
 				Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "50 Tickets", PurchaseCode = "tickets_50", Price = "3.99", PurchaseType = type, Tickets = 50 });
+				Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "Remove Ads", PurchaseCode = "disable_ads", Price = "1.99", PurchaseType = type, PurchaseLimit = 1 });
 			}
 			Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "Theme - Night", PurchaseCode = "theme_night", Price = "10", PurchaseType = "VALTELOR", Tickets = 10, PurchaseLimit = 1 });
 			Catalogue.Add(new CatalogueItem { Id = NextId(), Name = "Theme - Snow", PurchaseCode = "theme_snow", Price = "15", PurchaseType = "VALTELOR", Tickets = 15, PurchaseLimit = 1 });
@@ -129,6 +133,33 @@ namespace Server
 					round.MatchIds.Add(NextId());
 					m.Rounds.Add(round);
 				}
+				Missions[m.Id] = m;
+			}
+			SeedChallenges();
+		}
+
+		// The game's own challenge missions, one level each (gameData "timer,canMiss,shots,tokens,bonus").
+		void SeedChallenges()
+		{
+			string[][] seeds =
+			{
+				new[] { "Warm-Up", "Score a goal in 8 seconds.", "ACCEPTED", "8,1,1,1,5", "EASY", "" },
+				new[] { "Sharp Shooter", "3 goals in 45 seconds without a miss.", "PENDING", "45,0,3,1,0", "MEDIUM", "" },
+				new[] { "Beat the Clock", "3 goals in 20 seconds.", "PENDING", "20,1,3,0,0", "HARD", "" },
+				new[] { "Cup Qualifier", "5 goals in a minute wins the cup badge.", "ACTIVE", "60,1,5,1,5", "VERY_HARD", "cup_badge" },
+			};
+			foreach (string[] seed in seeds)
+			{
+				Mission m = new Mission { Id = NextId(), GameId = NextId(), Name = seed[0], Description = seed[1], OpenStatus = seed[2], Created = Now, Start = Now };
+				long level = NextId();
+				m.LevelIds.Add(level);
+				if (seed[5] != "")
+					m.Rewards.Add(seed[5]);
+				Levels[level] = new JsonObject
+				{
+					["gameLevelId"] = level, ["ownerId"] = 0, ["missionId"] = m.Id, ["gameId"] = m.GameId, ["packId"] = NextId(), ["name"] = seed[0],
+					["description"] = seed[1], ["gameData"] = seed[3], ["difficulty"] = seed[4], ["dateCreated"] = Now, ["updatedDate"] = Now,
+				};
 				Missions[m.Id] = m;
 			}
 		}

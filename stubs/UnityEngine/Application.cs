@@ -48,17 +48,20 @@ namespace UnityEngine
 			get
 			{
 				if (store == null)
-					store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
+					store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath), Floats) : new Store();
 				return store;
 			}
 		}
 
 		internal static void Reload() { store = null; }
 
+		// Any float is kept, NaN and infinity too (e.g. an accuracy of 0 of 0 shots), as the engine does.
+		static readonly JsonSerializerOptions Floats = new JsonSerializerOptions { NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals };
+
 		static void Save()
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
-			File.WriteAllText(FilePath, JsonSerializer.Serialize(store));
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(store, Floats));
 		}
 
 		static void Set<T>(Dictionary<string, T> into, string key, T value)

@@ -112,7 +112,8 @@ namespace UnityEngine
 			string key;
 			ScreenControl c = Record(kind, text, r, out key);
 			c.On = on;
-			c.Click = () => pendingClicks.Add(key);
+			// A click is a tap on the control, as on a device (touch lists check that the pointer is down).
+			c.Click = () => { pendingClicks.Add(key); Input.SimulateTouch(c.Rect.x + c.Rect.width / 2, Screen.height - c.Rect.y - c.Rect.height / 2); };
 			return clicks.Remove(key);
 		}
 
@@ -136,16 +137,21 @@ namespace UnityEngine
 			return style != null ? style.name : string.Empty;
 		}
 
+		// Inside a group or window the pointer is in the group's coordinates, as the engine gives it.
 		static void Push(Vector2 by)
 		{
 			offsets.Push(offset);
 			offset += by;
+			Event.current.mousePosition -= by;
 		}
 
 		static void Pop()
 		{
 			if (offsets.Count > 0)
+			{
+				Event.current.mousePosition += offset - offsets.Peek();
 				offset = offsets.Pop();
+			}
 		}
 
 		public static void BeginGroup(Rect position) { Push(new Vector2(position.x, position.y)); }

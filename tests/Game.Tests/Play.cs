@@ -54,4 +54,26 @@ static class Play
 	{
 		return ScreenControls.Current().Any(c => c.Text != null && c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
 	}
+
+	// A new device, a new account made on the team screen (Create Account), then the main menu.
+	public static void SignUp(string name)
+	{
+		Start(true);
+		Xunit.Assert.True(Until(() => Shows("Would you like to receive notifications?")));
+		Do("click No");
+		Xunit.Assert.True(Until(() => Shows("Create Account")));
+		Do("click Create Account");
+		foreach (string[] field in new[] { new[] { "Team Name", name }, new[] { "Email", Guid.NewGuid().ToString("N") + "@example.com" }, new[] { "Password", "secret1" } })
+			Do("type " + (ScreenControls.Current().FindIndex(c => c.Kind == "label" && c.Text == field[0]) + 1) + " " + field[1]);
+		Do("click Save");
+		Xunit.Assert.True(Until(() => Shows("Sync")));
+	}
+
+	// Clicks the control that stands offset places after the label.
+	public static void Row(string label, int offset)
+	{
+		int index = ScreenControls.Current().FindIndex(c => c.Kind == "label" && c.Text == label);
+		Xunit.Assert.True(index >= 0, label);
+		Do("click " + (index + offset));
+	}
 }

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Valtelor.Services.Responses.Common
 {
 	/// <summary>
-	/// Holds the account's achievements and maps their album assets: every asset of every achievement, in
-	/// order, has an album index, and the asset is unlocked when its achievement is completed.
+	/// Holds the achievements UpdaterService fetched last and maps their album assets: every asset of every
+	/// achievement, in order, has an album index, and the asset is unlocked when its achievement is completed.
 	/// </summary>
 	public class AchievementMapper : MonoBehaviour
 	{
@@ -13,21 +13,7 @@ namespace Valtelor.Services.Responses.Common
 		private List<Asset> album = new List<Asset>();
 		private List<AchievementProgressResponse> albumOwners = new List<AchievementProgressResponse>();
 
-		void Start()
-		{
-			GetAchievementsRequest request = new GetAchievementsRequest();
-			request.OnRequestCompletion += (APIRequest obj) =>
-			{
-				WrappedValtelorResponse<List<AchievementProgressResponse>> response = obj.GetResponse<WrappedValtelorResponse<List<AchievementProgressResponse>>>();
-				if (response != null && response.valid && response.item != null)
-				{
-					SetAchievements(response.item);
-				}
-			};
-			APIHandler.Instance.MakeAPIRequest(request);
-		}
-
-		private void SetAchievements(List<AchievementProgressResponse> list)
+		public void SetAchievements(List<AchievementProgressResponse> list)
 		{
 			achievements = list;
 			album.Clear();

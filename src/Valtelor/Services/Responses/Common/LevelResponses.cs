@@ -107,7 +107,7 @@ namespace Valtelor.Services.Responses.Common
 	public class NoteResponse
 	{
 		public string comment;
-		public long createdDate;
+		public string createdDate;
 		public AccountShortResponse owner;
 	}
 

@@ -28,6 +28,7 @@ namespace Valtelor.Services.Responses.Games
 		public AssetShortResponse icon;
 		public AssetShortResponse image;
 		public ItemListResponse<GameResponse> games;
+		public List<DefaultMission.Reward> rewards;
 	}
 
 	public class GameResponse

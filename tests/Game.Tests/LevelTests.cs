@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+
+// The level jobs from the main menu: a new account's saved levels (the backend stand-in gives it
+// "Practice 1" and "Practice 2"), the level play scene, publishing, the preview, rating and packs.
+[Collection("Engine")]
+public class LevelTests
+{
+	// J26 and J30: a saved level is played (editor mode), then published to everyone; an empty
+	// name is refused with the NeedText alert.
+	[Fact]
+	public void SavedLevelIsPlayedAndPublished()
+	{
+		SignUpAndOpenSavedLevels();
+		Play.Row("Practice 2", 3);
+		Assert.True(Play.Until(() => Play.Shows("Level: Practice 2")));
+		Assert.Equal(ApplicationSettings.Instance.GameScene, Application.loadedLevelName);
+		Publish("Top Corner", "Aim for the top corner");
+		Assert.True(Play.Until(() => Play.Shows("Select User Level") && Play.Shows("Top Corner")));
+		Assert.Contains("\"publicPermissions\":{\"read\":true}", Post("app/get", ("filter", "OWNER"), ("packIds", "-2"), ("responseGroups", "MISSION_DEFAULT_LEVELS_COMMUNITY")));
+	}
+
+	// J29: Cancel keeps the level; OK deletes it on the backend.
+	[Fact]
+	public void SavedLevelIsDeletedAfterTheConfirm()
+	{
+		SignUpAndOpenSavedLevels();
+		Play.Row("Practice 1", 2);
+		Play.Do("click Cancel");
+		Assert.True(Play.Shows("Practice 1"));
+		Play.Row("Practice 1", 2);
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Play.Shows("Congratulations") && !Play.Shows("Practice 1")));
+		string saved = Post("app/get", ("filter", "OWNER"), ("packIds", "-1"), ("responseGroups", "MISSION_DEFAULT_LEVELS_SAVED"));
+		Assert.DoesNotContain("Practice 1", saved);
+		Assert.Contains("Practice 2", saved);
+	}
+
+	// J31-J36: the published level from the profile: favourite, flag (dialog) and unflag, comments,
+	// share, play; the winner dialog's rate with nothing chosen sends nothing, then a like and a
+	// comment that the preview shows afterwards.
+	[Fact]
+	public void PreviewRatePlayAndComment()
+	{
+		SignUpAndOpenSavedLevels();
+		Play.Row("Practice 2", 3);
+		Assert.True(Play.Until(() => Play.Shows("Level: Practice 2")));
+		Publish("Top Corner", "Aim for the top corner");
+		Assert.True(Play.Until(() => Play.Shows("Top Corner")));
+		Play.Do("click Back");
+		OpenPreview();
+		Play.Do("click Favorite");
+		Assert.True(Play.Until(() => Play.Shows("Unfavorite")));
+		Play.Do("click Flag");
+		Play.Do("type 2 Too easy");
+		Play.Do("click Submit");
+		Assert.True(Play.Until(() => Play.Shows("Flag Level done.") && Play.Shows("Unflag")));
+		Assert.True(Play.Until(() => !Play.Shows("Flag Level done.")));
+		Assert.True(Play.Until(() => Level().Contains("\"hasLiked\":true") && Level().Contains("\"hasFlagged\":true")));
+		Play.Do("click Unflag");
+		Assert.True(Play.Until(() => Level().Contains("\"hasFlagged\":false")));
+		Play.Do("click 0 Comments");
+		Assert.True(Play.Until(() => Play.Shows("Nothing here yet.")));
+		Play.Do("click Back");
+		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Top Corner\" by Lev", Printed("click Share"));
+		Play.Do("click Play");
+		Assert.True(Play.Until(() => Play.Shows("Level: Top Corner")));
+		Assert.False(Play.Shows("Publish"));
+		Play.Do("click Finish");
+		Play.Do("click Comment/Rate");
+		Play.Do("click OK");
+		Assert.False(Play.Shows("Thanks for rating!"));
+		Play.Do("click Comment/Rate");
+		Play.Do("click 0 Dislikes");
+		Play.Do("type 4 Great level");
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Play.Shows("Thanks for rating!")));
+		Assert.True(Play.Until(() => Level().Contains("\"dislikesCount\":1") && Level().Contains("Great level")));
+		Play.Do("click Main Menu");
+		Assert.True(Play.Until(() => Play.Shows("Profile")));
+		OpenPreview();
+		Play.Do("click 1 Comment");
+		Assert.True(Play.Until(() => Play.Shows("Lev: Great level")));
+	}
+
+	// J37 (and J36's share from it): the winner dialog of a saved level: Share, Favorite sends a like,
+	// Play Again plays the level again, Main Menu leads to the main menu. (Next and Rewards need a
+	// mission game.)
+	[Fact]
+	public void WinnerDialogButtons()
+	{
+		SignUpAndOpenSavedLevels();
+		Play.Row("Practice 1", 3);
+		Assert.True(Play.Until(() => Play.Shows("Level: Practice 1")));
+		Play.Do("click Finish");
+		Assert.True(Play.Shows("Winner") && !Play.Shows("Next") && !Play.Shows("Rewards"));
+		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Practice 1\"", Printed("click Share"));
+		Play.Do("click Favorite");
+		Assert.True(Play.Until(() => Play.Shows("Favorited")));
+		Play.Do("click Play Again");
+		Assert.True(Play.Until(() => Play.Shows("Level: Practice 1") && !Play.Shows("Winner")));
+		Assert.True(Play.Until(() => Post("app/get", ("filter", "OWNER"), ("packIds", "-1"), ("responseGroups", "MISSION_DEFAULT_LEVELS_SAVED")).Contains("\"likesCount\":1")));
+		Play.Do("click Finish");
+		Play.Do("click Main Menu");
+		Assert.True(Play.Until(() => Play.Shows("Profile") && Play.Shows("Sync")));
+	}
+
+	// J25: the pack menu (as the winner dialog opens it): a free pack is open, Pro is bought with
+	// 5 of the 20 tickets, Champion (50) is refused and the tickets dialog is offered.
+	[Fact]
+	public void PackIsUnlockedWithCoinsOrRefused()
+	{
+		Play.SignUp("Lev");
+		Play.Do("click Sync");
+		Assert.True(Play.Until(() => MenuManager.Instance.profiles.currentProfile.packs.Count >= 4));
+		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.PackMenu);
+		Assert.True(Play.Until(() => After("Pro") == "5 Tickets"));
+		Play.Row("Pro", 2);
+		Assert.True(Play.Shows("Get 5 for Tickets tickets?"));
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable == 15 && After("Pro") == "0 of 0 levels completed"));
+		Play.Row("Champion", 2);
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Play.Shows("You do not have enough Tickets.")));
+		Play.Do("click Yes");
+		Assert.True(Play.Until(() => DialogManager.Instance.GetDialog<TicketsDialog>().isActive()));
+		Assert.Contains("\"ticketsAvailable\":15", Post("consumer/profile/get"));
+	}
+
+	static void SignUpAndOpenSavedLevels()
+	{
+		Play.SignUp("Lev");
+		// The saved-levels button is the second one labelled "Digital Locker".
+		Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Text == "Digital Locker"));
+		Assert.True(Play.Until(() => Play.Shows("Practice 1") && Play.Shows("Practice 2")));
+	}
+
+	// What the console command prints (the Facebook stand-in prints its posts).
+	static string Printed(string command)
+	{
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try
+		{
+			Play.Do(command);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return printed.ToString();
+	}
+
+	// The text of the control after the label.
+	static string After(string label)
+	{
+		List<ScreenControl> screen = ScreenControls.Current();
+		int index = screen.FindIndex(c => c.Kind == "label" && c.Text == label);
+		return index >= 0 && index + 1 < screen.Count ? screen[index + 1].Text : null;
+	}
+
+	// From the level play scene: Publish, Everyone, the dialog with an empty name, then name and description.
+	static void Publish(string name, string description)
+	{
+		Play.Do("click Publish");
+		Assert.True(Play.Until(() => Play.Shows("User Audience")));
+		Play.Row("Everyone", 1);
+		Play.Do("click Publish");
+		Assert.True(Play.Shows("Description"));
+		Play.Do("type 2");
+		Play.Do("click 7");
+		Assert.True(Play.Shows("Need Text"));
+		Play.Do("click OK");
+		Play.Do("type 2 " + name);
+		Play.Do("type 4 " + description);
+		Play.Do("click 7");
+		Assert.True(Play.Until(() => Play.Shows("Congratulations")));
+		Play.Do("click OK");
+		Play.Do("click No");
+	}
+
+	// From the main menu: Profile, then the level's row.
+	static void OpenPreview()
+	{
+		Assert.True(Play.Until(() => Play.Shows("Profile")));
+		Play.Do("click Profile");
+		Assert.True(Play.Until(() => Play.Shows("Top Corner by Lev")));
+		Play.Do("click ScrollViewItem");
+		Assert.True(Play.Until(() => Play.Shows("Level Preview")));
+	}
+
+	// The published level as the backend gives it to its owner.
+	static string Level()
+	{
+		return Post("app/get", ("filter", "OWNER"), ("packIds", "-2"), ("responseGroups", "MISSION_DEFAULT_LEVELS_COMMUNITY"));
+	}
+
+	// A request to the backend stand-in as the logged-in account.
+	static string Post(string path, params (string, string)[] fields)
+	{
+		using HttpClient http = new HttpClient();
+		FormUrlEncodedContent form = new FormUrlEncodedContent(fields.Append(("accountId", MenuManager.Instance.LoginAccountId.ToString())).Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+		return http.PostAsync(TestSetup.Host + "/api/1-0-0/" + path, form).Result.Content.ReadAsStringAsync().Result;
+	}
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Valtelor;
+using Xunit;
+
+// The mission jobs from the main menu, against the backend stand-in's own missions (Warm-Up: 1 goal in
+// 8 s, accepted; Sharp Shooter and Beat the Clock: pending; Cup Qualifier: active, with a reward).
+[Collection("Engine")]
+public class MissionTests
+{
+	// J21 and J19: the list by section, the preview, Start into the timed challenge, its result (the
+	// score reaches the backend, the mission is then completed) and Try Again.
+	[Fact]
+	public void BrowsePreviewStartAndPlayTheChallenge()
+	{
+		long account = SignUpAndOpenMissions();
+		Assert.True(Play.Shows("Active (2)") && Play.Shows("Pending (2)") && Play.Shows("Completed (0)"));
+		Play.Row("Warm-Up", -1);
+		Assert.True(Play.Until(() => Play.Shows("Coach: Warm-Up") && Play.Shows("Score a goal in 8 seconds.")));
+		Play.Do("click Tasks");
+		Assert.True(Play.Shows("To do"));
+		Play.Do("click Start");
+		Assert.True(Play.Until(() => Play.Shows("Complete 1 shot in 8 seconds!")));
+		Assert.Equal("ChallengeGamePlay", Application.loadedLevelName);
+		Play.Do("click OK");
+		Play.Do("drag 512 120 393 408");
+		Assert.True(Play.Until(() => Play.Shows("You scored 1 goals!"), 400));
+		Assert.Contains("\"points\":1", Post("score/get", ("accountId", account.ToString())));
+		Play.Do("click Try Again");
+		Assert.True(Play.Until(() => Play.Shows("Complete 1 shot in 8 seconds!")));
+		Assert.Equal(0, GameObject.Find("LeftSide_Team").GetComponent<Team>().goals);
+		Play.Do("click OK");
+		Play.Do("click Pause");
+		Play.Do("click QUIT");
+		Assert.True(Play.Until(() => Play.Shows("You scored 0 goals!")));
+		Play.Do("click Quit");
+		Assert.True(Play.Until(() => Play.Shows("Missions")));
+		Play.Do("click Missions");
+		Assert.True(Play.Until(() => Play.Shows("Completed (1)") && Play.Shows("Active (1)")));
+	}
+
+	// J22 and J23: the status icon of a pending row accepts it, the quit icon of another drops it (no confirmation).
+	[Fact]
+	public void AcceptOneInviteAndQuitAnother()
+	{
+		SignUpAndOpenMissions();
+		Play.Row("Sharp Shooter", 4);
+		Assert.True(Play.Until(() => Play.Shows("Active (3)") && Play.Shows("Pending (1)")));
+		Play.Row("Beat the Clock", 2);
+		Assert.True(Play.Until(() => Play.Shows("Pending (0)") && !Play.Shows("Beat the Clock")));
+		Play.Do("click Back");
+		Play.Do("click Missions");
+		Assert.True(Play.Until(() => Play.Shows("Active (3)") && Play.Shows("Pending (0)")));
+	}
+
+	// J24 with the share checks: a mission with a reward is not shared; with no friend or group there is
+	// no audience; with a friend the backend stores the share as an invite for that friend.
+	[Fact]
+	public void ShareAMission()
+	{
+		SignUpAndOpenMissions();
+		Play.Row("Cup Qualifier", -1);
+		Play.Do("click More");
+		Play.Do("click Share");
+		Assert.True(Play.Until(() => Play.Shows("Share Mission Error")));
+		Play.Do("click OK");
+		Play.Do("click Back");
+		Play.Row("Warm-Up", -1);
+		Play.Do("click More");
+		Play.Do("click Share");
+		Assert.True(Play.Until(() => Play.Shows("My Friends")));
+		Play.Do("click Share");
+		Assert.True(Play.Until(() => Play.Shows("Need Audience")));
+		Play.Do("click OK");
+
+		// A friend (made on the backend: both ask), whom the own profile brings when it is opened.
+		string friend = "friend-" + Guid.NewGuid().ToString("N");
+		long bo = SignUp(friend + "@example.com", "Bo");
+		Post("consumer/login", ("username", friend + "@example.com"), ("password", "pw"), ("deviceId", friend));
+		Post("consumer/connection/friend/request", ("deviceId", friend), ("connectionAccountId", MenuManager.Instance.LoginAccountId.ToString()));
+		Post("consumer/connection/friend/request", ("deviceId", SystemInfo.deviceUniqueIdentifier), ("connectionAccountId", bo.ToString()));
+		Play.Do("click Back");
+		Play.Do("click Back");
+		Play.Do("click Back");
+		Assert.True(Play.Until(() => Play.Shows("Profile") && Play.Shows("Sync")));
+		Play.Do("click Profile");
+		Assert.True(Play.Until(() => Friends() != null && Friends().groups.Any(g => g.groupType == "FRIENDS" && g.connections.Count == 1)));
+		Play.Do("click Back");
+		Assert.True(Play.Until(() => Play.Shows("Missions") && Play.Shows("Sync")));
+		Play.Do("click Missions");
+		Assert.True(Play.Until(() => Play.Shows("Warm-Up")));
+		Play.Row("Warm-Up", -1);
+		Play.Do("click More");
+		Play.Do("click Share");
+		Play.Do("click Share");
+		Assert.True(Play.Until(() => ScreenControls.Current().Any(c => c.Kind == "label" && c.Text == "Friends")));
+		Assert.Matches("\"title\":\"Warm-Up\"[^{}]*\"inviteStatus\":\"PENDING\"", Post("challenge/get", ("deviceId", friend)));
+	}
+
+	static FriendInfoData Friends()
+	{
+		return MenuManager.Instance.profiles.currentProfile.friendInfo;
+	}
+
+	// A new account (the team screen's Create Account), then Missions on the main menu.
+	static long SignUpAndOpenMissions()
+	{
+		Play.SignUp("Ann");
+		Play.Do("click Missions");
+		Assert.True(Play.Until(() => Play.Shows("Warm-Up")));
+		return MenuManager.Instance.LoginAccountId;
+	}
+
+	static long SignUp(string email, string name)
+	{
+		string reply = Post("consumer/signup", ("email", email), ("name", name), ("password", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("pw"))));
+		return long.Parse(Regex.Match(reply, "\"accountId\":(\\d+)").Groups[1].Value);
+	}
+
+	static string Post(string path, params (string, string)[] fields)
+	{
+		using HttpClient http = new HttpClient();
+		FormUrlEncodedContent form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+		return http.PostAsync(TestSetup.Host + "/api/1-0-0/" + path, form).Result.Content.ReadAsStringAsync().Result;
+	}
+}

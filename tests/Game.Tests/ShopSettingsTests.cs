@@ -1,0 +1,260 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Valtelor;
+using Xunit;
+
+// The leaderboard, shop, locker, badges, settings, help and ad jobs from the start, as a new player types them.
+[Collection("Engine")]
+public class ShopSettingsTests
+{
+	// A new account made on the team screen, then the main menu with the start coins.
+	static string SignUp()
+	{
+		string name = "P" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		Play.SignUp(name);
+		Assert.True(Play.Until(() => Coins() == 20));
+		return name;
+	}
+
+	static int Coins()
+	{
+		return MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable;
+	}
+
+	static bool Has(string kind, string text)
+	{
+		return ScreenControls.Current().Any(c => c.Kind == kind && c.Text == text);
+	}
+
+	// Clicks the n-th control of that kind after the label (the list rows' own buttons have no text).
+	static void ClickAfter(string label, string kind, int n = 1)
+	{
+		var screen = ScreenControls.Current();
+		int at = screen.FindIndex(c => c.Kind == "label" && c.Text == label);
+		Assert.True(at >= 0, label);
+		for (int i = at + 1; i < screen.Count; i++)
+			if (screen[i].Kind == kind && --n == 0)
+			{
+				Play.Do("click " + i);
+				return;
+			}
+		Assert.Fail("no " + kind + " after " + label);
+	}
+
+	// What the device's movie player or browser stand-ins print while the action runs.
+	static string Printed(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return printed.ToString();
+	}
+
+	// J51 (by points, Global/Local) and J58 (the tutorial shows on first visit, and again once re-enabled).
+	[Fact]
+	public void LeaderboardAndTutorials()
+	{
+		string name = SignUp();
+		ValtelorAPI.CreateScore(APIHandler.Instance.AppSettings.AppKey, MenuManager.Instance.LoginAccountId, 0, 0, 0, 0, 40, 12);
+		Play.Frames(10);
+		Play.Do("click Leaderboard");
+		Assert.True(Play.Until(() => Play.Shows("See how your points rank against every player.")));
+		Play.Do("click Got it");
+		Assert.True(Play.Until(() => Has("label", name) && Has("label", "40")));
+		long[] points = ScreenControls.Current().Where(c => c.Text.StartsWith("Points: ")).Select(c => long.Parse(c.Text.Substring(8))).ToArray();
+		Assert.True(points.Length > 0 && points.SequenceEqual(points.OrderByDescending(p => p)));
+		Play.Do("click Local");
+		Assert.True(Play.Until(() => Has("label", "Local") && ScreenControls.Current().Count(c => c.Text.StartsWith("Points: ")) == 1));
+		Assert.True(Has("label", name));
+
+		Play.Do("click NavButton");
+		Play.Do("click Settings");
+		Play.Do("click Show Tutorials Again");
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Play.Shows("Reset")));
+		Play.Do("click OK");
+		Play.Do("click Back");
+		Play.Do("click Leaderboard");
+		Assert.True(Play.Until(() => Play.Shows("See how your points rank against every player.")));
+		Play.Do("click Next");
+		Assert.True(Play.Until(() => Play.Shows("Local shows you and your friends.")));
+		Play.Do("click Got it");
+		Assert.False(TutorialContainer.IsTutorialEnabled(1));
+	}
+
+	// J50 and J49 (locked, then unlocked by what the account did), J52 (unpaid), J53 (enough and too few coins), J54 (only a completed purchase).
+	[Fact]
+	public void ShopLockerAndBadges()
+	{
+		SignUp();
+		Play.Do("click Digital Locker");
+		Play.Do("click Badges");
+		Assert.True(Play.Until(() => Has("choice", "Locked")));
+		Assert.False(Has("choice", "Collector"));
+		Play.Do("click Locked");
+		Assert.True(Play.Until(() => Play.Shows("Content Locked")));
+		Play.Do("click OK");
+		Play.Do("click Back");
+
+		Play.Do("click Shop");
+		Assert.True(Play.Until(() => Play.Shows("Theme - Snow") && Play.Shows("Remove Ads")));
+		Play.Do("click 0.99");
+		Assert.True(Play.Until(() => Play.Shows("Buy 10 Tickets for 0.99?")));
+		Play.Do("click OK");
+		Play.Frames(30);
+		Assert.Equal(20, Coins());
+		Play.Do("click 15 Tickets");
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Coins() == 5 && Has("button", "Purchased") && Has("label", "5")));
+		Play.Do("click 10 Tickets");
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Play.Shows("Not enough tickets")));
+		Play.Do("click OK");
+		Assert.Equal(5, Coins());
+
+		InAppPurchaseScript store = IAPSingleton.Instance.purchaseScript;
+		Assert.Equal(0, PlayerPrefs.GetInt("AdsDisabled", 0));
+		store.CompletePurchaseForTest(store.products.Find(p => p.PurchaseCode == "disable_ads"));
+		Assert.Equal(1, PlayerPrefs.GetInt("AdsDisabled", 0));
+		Assert.False(ValtelorAdService.Instance.AdsAvailableFor(AdLayoutType.click_full));
+		PlayerPrefs.DeleteKey("AdsDisabled");
+		Play.Do("click Back");
+
+		Play.Do("click Digital Locker");
+		Play.Do("click Badges");
+		Assert.True(Play.Until(() => Has("choice", "Collector")));
+		Play.Do("click Collector");
+		Assert.True(Play.Until(() => Has("window", "Badge") && Has("label", "Collector")));
+		Play.Do("click Back");
+		Play.Do("click Videos");
+		Assert.True(Play.Until(() => Has("choice", "Videos")));
+		Play.Do("click Videos");
+		Assert.True(Play.Until(() => Has("window", "Video") && Has("label", "Cup final")));
+		string played = Printed(() => Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Kind == "button")));
+		Assert.Contains("PlayMovie: ", played);
+		Assert.Contains(".mp4", played);
+		Play.Do("click Back");
+		Play.Do("click Back");
+
+		// The profile's Badges link, as ProfileMenu sends it.
+		MenuManager.Navigation.SetForwardParameter("ACCOUNT_ID", MenuManager.Instance.LoginAccountId);
+		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.BadgesMenu);
+		Assert.True(Play.Until(() => Has("window", "Your Badges") && Has("choice", "Collector") && Has("choice", "Locked")));
+		// The badge grid's alert is called as (title, message), which binds to (message, confirm message): it shows the title only.
+		Play.Do("click Locked");
+		Assert.True(Play.Until(() => Has("label", LocalizationManager.Instance["Dialog.Alert.Default.Title"]) && Has("button", "OK")));
+	}
+
+	// J60, J59, J57, J56 (download with enough coins, too few offers the coin shop, open), J55.
+	[Fact]
+	public void SettingsVersionVolumeThemeAndLanguage()
+	{
+		SignUp();
+		Play.Do("click Settings");
+		Assert.True(Play.Until(() => Has("label", "Version " + MenuManager.Instance.AppSettings.AppVersion + " (" + MenuManager.Instance.AppSettings.revision + ")")));
+		// J59: the push and location rows are hidden by the menu itself.
+		Assert.False(Play.Shows(LocalizationManager.Instance["Menu.AppSettings.EnableAPNS.Text"]) || Play.Shows(LocalizationManager.Instance["Menu.AppSettings.EnableLocation.Text"]));
+		Play.Do("type " + ScreenControls.Current().FindIndex(c => c.Kind == "slider") + " 0.25");
+		Assert.Equal(0.25f, MenuManager.Instance.AppSettings.VolumeSFX);
+		Assert.Equal(0.25f, AudioListener.volume);
+
+		Play.Do("click Change Theme");
+		Assert.True(Play.Until(() => Play.Shows("Theme - Snow")));
+		ClickAfter("Theme - Snow", "button");
+		Assert.True(Play.Until(() => Play.Shows("Spend 15 Tickets on theme?")));
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Coins() == 5));
+		ClickAfter("Theme - Night", "button");
+		Play.Do("click OK");
+		Assert.True(Play.Until(() => Play.Shows("You do not have enough Tickets.")));
+		Play.Do("click Yes");
+		Assert.True(Play.Until(() => Play.Shows("50 Tickets") && Play.Shows("3.99")));
+		Assert.False(Play.Shows("Remove Ads"));
+		Play.Do("click CancelXButton");
+		Assert.True(Play.Until(() => !Play.Shows("50 Tickets")));
+		ClickAfter("Theme - Snow", "button");
+		Assert.True(Play.Until(() => Has("label", "Snow") && !Play.Shows("Default Theme Selector")));
+		Assert.Equal("Theme - Snow", ThemeManager.Instance.UserDefaultTheme);
+
+		try
+		{
+			Play.Do("click Change Language");
+			Play.Do("click Spanish");
+			Assert.True(Play.Until(() => Play.Shows("Cambiar idioma") && Play.Shows("Ajustes")));
+			Play.Do("click Cambiar idioma");
+			Play.Do("click English");
+			Assert.True(Play.Until(() => Play.Shows("Change Language")));
+		}
+		finally
+		{
+			LocalizationManager.Instance.ChangeLanguage("English");
+		}
+	}
+
+	// J51 (the NGUI twin), J20 and J61: the custom menus that nothing in src navigates to, set up as a scene would hold them.
+	[Fact]
+	public void NguiLeaderboardHowToAndAds()
+	{
+		string name = SignUp();
+		GameObject board = new GameObject("LeaderboardActions");
+		board.SetActive(false);
+		LeaderboardActions actions = board.AddComponent<LeaderboardActions>();
+		actions.grid = new GameObject("Grid").AddComponent<UIGrid>();
+		actions.points = new GameObject("Points").AddComponent<UILabel>();
+		actions.rank = new GameObject("Rank").AddComponent<UILabel>();
+		actions.message = new GameObject("Message").AddComponent<UILabel>();
+		actions.pointTab = Tab(actions, "Points", "OnChangePointTab");
+		actions.challengeTab = Tab(actions, "Challenge", "OnChangeChallengeTab");
+		actions.tournamentTab = Tab(actions, "Tournament", "OnChangeTournamentTab");
+		actions.listItemPrefab = EngineLoop.NewPrefab("RankItem");
+		SetupRankItem row = actions.listItemPrefab.AddComponent<SetupRankItem>();
+		row.rankLabel = actions.listItemPrefab.AddComponent<UILabel>();
+		row.nameLabel = new GameObject("Name").AddComponent<UILabel>();
+		row.nameLabel.transform.parent = actions.listItemPrefab.transform;
+		row.pointsLabel = new GameObject("Score").AddComponent<UILabel>();
+		row.pointsLabel.transform.parent = actions.listItemPrefab.transform;
+		board.SetActive(true);
+		actions.OnShow();
+		Assert.True(Play.Until(() => actions.grid.transform.childCount > 0 && !actions.message.gameObject.activeSelf));
+		Assert.Contains(name, Enumerable.Range(0, actions.grid.transform.childCount).Select(i => actions.grid.transform.GetChild(i).GetComponent<SetupRankItem>().nameLabel.text));
+		Play.Do("click Tournament");
+		Assert.Equal(5, actions.tournamentTab.depth);
+		Assert.True(Play.Until(() => !actions.message.gameObject.activeSelf && actions.grid.transform.childCount > 0));
+
+		GameObject help = new GameObject("HowToActions");
+		help.SetActive(false);
+		HowToActions howTo = help.AddComponent<HowToActions>();
+		howTo.names = new[] { "overview.mp4" };
+		howTo.videoPlayer = new GameObject("Video").AddComponent<PlayVideo>();
+		help.SetActive(true);
+		Assert.Contains("PlayMovie: overview.mp4", Printed(() => howTo.OnClickVideo("0")));
+		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/game/fingerfootball/rules.html", Printed(() => howTo.OnClickDocument("rules.html")));
+
+		// No ad anywhere: the tutorial's banner and an NGUI slot stay empty, and the manager has no service to offer.
+		GameObject slot = new GameObject("AdSlot");
+		NGUIAdCycler nguiAds = slot.AddComponent<NGUIAdCycler>();
+		nguiAds.NGUIAdPlacement = slot.AddComponent<UITexture>();
+		nguiAds.EnableCycling = true;
+		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.LeaderboardMenu);
+		Assert.True(Play.Until(() => Play.Shows("See how your points rank against every player.")));
+		Play.Frames(30);
+		TutorialDialog tutorial = DialogManager.Instance.GetDialog<TutorialDialog>();
+		Assert.True(tutorial.adCycler.isEnabled);
+		Assert.Null(tutorial.adCycler.CurrentAd);
+		Assert.Null(nguiAds.NGUIAdPlacement.mainTexture);
+		Assert.Equal(AdServices.ANY, ValtelorAdManager.Instance.NextAdService(AdLayoutType.click_banner));
+	}
+
+	static UIWidget Tab(LeaderboardActions actions, string text, string method)
+	{
+		UIToggle tab = new GameObject(text).AddComponent<UIToggle>();
+		tab.group = 3;
+		tab.gameObject.AddComponent<UILabel>().text = text;
+		tab.onChange.Add(new EventDelegate(actions, method));
+		return tab.gameObject.AddComponent<UIWidget>();
+	}
+}

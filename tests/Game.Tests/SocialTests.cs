@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+
+// The social jobs with two accounts, each on its own device (prefs, data, device id) as two copies of the program.
+[Collection("Engine")]
+public class SocialTests : IDisposable
+{
+	static readonly string[] Settings = { "GAME_PREFS", "GAME_DATA", "GAME_DEVICE_ID" };
+	readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+	readonly string run = Guid.NewGuid().ToString("N").Substring(0, 6);
+	readonly string ann, bob;
+
+	public SocialTests()
+	{
+		foreach (string s in Settings)
+			saved[s] = Environment.GetEnvironmentVariable(s);
+		ann = "Ann" + run;
+		bob = "Bob" + run;
+	}
+
+	public void Dispose()
+	{
+		foreach (string s in Settings)
+			Environment.SetEnvironmentVariable(s, saved[s]);
+	}
+
+	// Starts the program as this account; the first time, signs it up on a new device.
+	void As(string name, bool signUp = false)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId, name);
+		Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(dir, "prefs.json"));
+		Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(dir, "data"));
+		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", "device-" + name);
+		if (signUp)
+			Play.SignUp(name);
+		else
+			Play.Start();
+		Play.Do("wait 3");
+		Until(() => Play.Shows("Settings") && Play.Shows("Sync"));
+	}
+
+	// Waits for the screen to show it; the screen in the failure message.
+	static void Until(Func<bool> condition)
+	{
+		Assert.True(Play.Until(condition), string.Join(" | ", ScreenControls.Current().ConvertAll(c => c.Kind + " " + c.Text)));
+	}
+
+	static int Index(string text)
+	{
+		return ScreenControls.Current().FindIndex(c => c.Text == text);
+	}
+
+	static bool Has(string text)
+	{
+		return Index(text) >= 0;
+	}
+
+	// The rows and texture buttons have no text: the one that follows the given text.
+	static void ClickAfter(string text, int offset = 1)
+	{
+		Assert.True(Has(text), text);
+		Play.Do("click " + (Index(text) + offset));
+	}
+
+	// Profile -> a row (they follow "Badges": 1 Friends, 2 Groups, 3 Levels, 4 Badges).
+	static void MyList(int row)
+	{
+		Play.Do("click Profile");
+		Until(() => Has("Badges"));
+		ClickAfter("Badges", row);
+	}
+
+	// Community -> search for the name -> Add.
+	void RequestFriend(string name)
+	{
+		Play.Do("click Community");
+		Play.Do("type " + ScreenControls.Current().FindIndex(c => c.Kind == "textfield") + " " + name);
+		ClickAfter(name);
+		Until(() => Has("Add"));
+		Play.Do("click Add");
+		Until(() => Has("Pending"));
+	}
+
+	// As the asked one: Profile -> Friends -> the pending row -> Answer Request -> Accept or Reject.
+	void Answer(string from, string choice, string after)
+	{
+		MyList(1);
+		Until(() => Has("Pending (1)") && Has(from));
+		ClickAfter(from);
+		Until(() => Has("Answer Request"));
+		Play.Do("click Answer Request");
+		Play.Do("click " + choice);
+		Until(() => Has(after));
+	}
+
+	void Befriend()
+	{
+		As(ann, true);
+		As(bob, true);
+		As(ann);
+		RequestFriend(bob);
+		As(bob);
+		Answer(ann, "Accept", "Remove Friend");
+		As(ann);
+	}
+
+	// J46 (an empty search is invalid), J41 (request; the toggle while pending; accept), J40, J45 on both sides and its search.
+	[Fact]
+	public void SearchRequestAcceptAndFriendLists()
+	{
+		As(ann, true);
+		As(bob, true);
+		As(ann);
+		Play.Do("click Community");
+		int search = ScreenControls.Current().FindIndex(c => c.Kind == "textfield");
+		Play.Do("type " + search);
+		Play.Do("click " + (search + 1));
+		Until(() => Has("Invalid Search"));
+		Play.Do("click OK");
+		Play.Do("click Back");
+		RequestFriend(bob);
+		Play.Do("click ScrollViewItem");
+		Until(() => Has("Request Pending"));
+		Play.Do("click Request Pending");
+		Until(() => Has("Waiting For User To Respond"));
+
+		As(bob);
+		Answer(ann, "Accept", "Remove Friend");
+		Play.Do("click Back");
+		Play.Do("click Back");
+		ClickAfter("Badges", 1);
+		Until(() => Has("Friends (1)") && Has(ann) && Has("Pending (0)"));
+
+		As(ann);
+		MyList(1);
+		Until(() => Has("Friends (1)") && Has(bob));
+		Play.Do("type " + ScreenControls.Current().FindIndex(c => c.Kind == "textfield") + " zz");
+		Assert.False(Has(bob));
+	}
+
+	// J41 reject, then a request from the profile's friend toggle the other way.
+	[Fact]
+	public void RejectRequest()
+	{
+		As(ann, true);
+		As(bob, true);
+		As(ann);
+		RequestFriend(bob);
+		As(bob);
+		Answer(ann, "Reject", "Friend Request");
+		Play.Do("click Friend Request");
+		Until(() => Has("Request Pending"));
+		Play.Do("click Back");
+		Play.Do("click Back");
+		ClickAfter("Badges", 1);
+		Until(() => Has("Pending (1)") && Has("Friends (0)"));
+	}
+
+	// J43, J44 (block asks to remove the friend, then to unfollow; unblock; flag and unflag), then J42.
+	[Fact]
+	public void FollowBlockFlagAndRemoveFriend()
+	{
+		Befriend();
+		MyList(1);
+		Until(() => Has(bob));
+		ClickAfter(bob);
+		Until(() => Has("Follow"));
+		Play.Do("click Follow");
+		Until(() => Has("Unfollow"));
+		Play.Do("click More");
+		Play.Do("click Block");
+		Until(() => Has("Remove Friend") && Has("Yes"));
+		Play.Do("click No");
+		Until(() => Has("Unfollow User") && Has("Yes"));
+		Play.Do("click No");
+		Play.Do("click More");
+		Assert.True(Has("Unblock"));
+		Play.Do("click Unblock");
+		Until(() => Has("Unblock User done."));
+		Play.Do("click Unfollow");
+		Until(() => Has("Follow"));
+		Play.Do("click More");
+		Play.Do("click Flag User");
+		Until(() => Has("Flag User done."));
+		Play.Do("click More");
+		Play.Do("click Remove Flag");
+		Until(() => Has("Remove Flag done."));
+		Play.Do("click More");
+		Assert.True(Has("Block") && Has("Flag User"));
+		Play.Do("click CancelXButton");
+		Play.Do("click Remove Friend");
+		Until(() => Has("Friend Request"));
+	}
+
+	// J48 (an empty name is refused), J47 (the group and its member), J39 (counts and the public level).
+	[Fact]
+	public void CreateGroupAndMyProfile()
+	{
+		Befriend();
+		Publish("Cup" + run);
+		MyList(2);
+		Until(() => Has("Add"));
+		Play.Do("click Add");
+		Until(() => Has("Create Group"));
+		Play.Do("click Save");
+		Until(() => Has("Error"));
+		Assert.Equal(2, ScreenControls.Current().FindAll(c => c.Text == "Group Name").Count);
+		Play.Do("click OK");
+		Play.Do("type " + ScreenControls.Current().FindIndex(c => c.Kind == "textfield") + " Pals");
+		Play.Do("click " + (ScreenControls.Current().FindIndex(c => c.Kind == "textfield") + 1));
+		Until(() => Has("Friend Selector") && Has(bob));
+		ClickAfter(bob);
+		Play.Do("click Select");
+		Until(() => Has("Create Group") && Has(bob));
+		Play.Do("click Save");
+		Until(() => Has("Pals") && Has("1 members"));
+		ClickAfter("1 members");
+		Until(() => Has("Pals") && Has(bob) && !Has("Add"));
+		Play.Do("click Back");
+		Play.Do("click Back");
+		Until(() => Has("Friends (1)") && Has("Groups (1)") && Play.Shows("Cup" + run));
+	}
+
+	// A public level of the logged-in account, sent the way the publish path sends it (app/post).
+	static void Publish(string name)
+	{
+		string data = "{\"levels\":[{\"missionId\":0,\"gameId\":0,\"packId\":-2,\"action\":\"SAVE\",\"level\":{\"gameLevelId\":0,\"name\":\"" + name
+			+ "\",\"userPermissionsList\":{\"publicPermissions\":{\"read\":true}}}}]}";
+		using (HttpClient http = new HttpClient())
+		{
+			FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { ["accountId"] = MenuManager.Instance.LoginAccountId.ToString(), ["data"] = data });
+			Assert.Contains("\"valid\":true", http.PostAsync(TestSetup.Host + "/api/" + ApplicationSettings.Instance.apiVersion + "/app/post", form).Result.Content.ReadAsStringAsync().Result);
+		}
+	}
+}
