@@ -31,7 +31,7 @@ public static partial class Scenes
 	/// <summary>
 	/// The layouts of the mission list (MissionMenu: title bar with Back, search bar, the list in a
 	/// scroll window), of the mission preview (tabs Description/Tasks/Comments, the owner, and
-	/// Back/Start/More) and the touch list of the share menu. Positions are in the 800x480
+	/// Back/Start/More) and the share menu's pictures. Positions are in the 800x480
 	/// reference of their parent.
 	/// </summary>
 	static partial void AddMissionMenus()
@@ -65,7 +65,7 @@ public static partial class Scenes
 		search.searchBar = Item(new TextFieldLayoutItem(), string.Empty, Area(20, 60, 600, 40, null));
 		search.searchResetButton = Item(new ButtonLayoutItem(), "Clear", Area(640, 60, 140, 40, null));
 		TitleBar(go, "Missions", 13, "Back", "GoBack");
-		go.AddComponent<LayoutMenu>().menu = missions;
+		Hide(go);
 
 		MissionPreviewMenu preview = (MissionPreviewMenu)Object.FindObjectOfType(typeof(MissionPreviewMenu));
 		go = preview.gameObject;
@@ -102,10 +102,9 @@ public static partial class Scenes
 		ActionBarWindowLayout bar = TitleBar(go, "Mission", 16, "Back", "GoBack");
 		bar.buttons.Add(Command(go, "Start", "StartMission", Area(540, 5, 120, 40, null)));
 		bar.buttons.Add(Command(go, "More", "HandleMoreButton", Area(670, 5, 120, 40, null)));
-		go.AddComponent<LayoutMenu>().menu = preview;
+		Hide(go);
 
 		ShareMissionMenu share = (ShareMissionMenu)Object.FindObjectOfType(typeof(ShareMissionMenu));
-		share.gameObject.AddComponent<ScrollableView>();
 		share.selectedTexture = Art("Selected");
 		share.unselectedTexture = Art("Not selected");
 		share.upArrow = Art("Collapse");
@@ -155,6 +154,13 @@ public static partial class Scenes
 		return button;
 	}
 
+	// The menu's layouts are off until navigation shows the menu.
+	static void Hide(GameObject menu)
+	{
+		foreach (BaseLayout layout in menu.GetComponents<BaseLayout>())
+			layout.enabled = false;
+	}
+
 	// The title bar with its first button at the left.
 	static ActionBarWindowLayout TitleBar(GameObject menu, string title, int id, string button, string method)
 	{
@@ -162,20 +168,5 @@ public static partial class Scenes
 		bar.actionBarWindow = Window(id, title);
 		bar.buttons.Add(Command(menu, button, method, Area(10, 5, 120, 40, null)));
 		return bar;
-	}
-}
-
-/// <summary>
-/// The menu prefab's layouts show and hide with its menu component (MenuNavigation switches only
-/// that one).
-/// </summary>
-public class LayoutMenu : MonoBehaviour
-{
-	public MonoBehaviour menu;
-
-	void Update()
-	{
-		foreach (BaseLayout layout in GetComponents<BaseLayout>())
-			layout.enabled = menu.enabled;
 	}
 }

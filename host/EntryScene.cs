@@ -45,7 +45,21 @@ public static partial class Scenes
 			if (type != null)
 				Add(Inactive(menu.menuName), type, false);
 		}
+		// The parts the menus look up on their own object: the touch-scrolled lists and the profiles' level rows.
+		foreach (Type menu in new[] { typeof(FriendsListMenu), typeof(GroupsListMenu), typeof(GroupDetailMenu), typeof(CreateGroupMenu), typeof(FriendSelectorMenu), typeof(LeaderboardMenu), typeof(ShopMenu), typeof(ShareMissionMenu) })
+			Part(menu, typeof(ScrollableView));
+		Part(typeof(ProfileMenu), typeof(LevelInfoDisplay));
+		Part(typeof(UserProfileMenu), typeof(LevelInfoDisplay));
 		AddTeamIdentity();
+	}
+
+	// Adds a component the menu's object holds, its fields set before it wakes.
+	static void Part(Type menu, Type part)
+	{
+		GameObject go = GameObject.Find(menu.Name);
+		go.SetActive(false);
+		Fill((MonoBehaviour)go.AddComponent(part));
+		go.SetActive(true);
 	}
 
 	/// <summary>

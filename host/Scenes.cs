@@ -25,7 +25,6 @@ public static partial class Scenes
 	static partial void AddMultiplayerMenus();
 	static partial void AddMissionMenus();
 	static partial void AddLevelMenus();
-	static partial void AddSocialMenus();
 	static partial void AddSettingsMenus();
 
 	// The menu scene (the settings' MainMenuScene): the dialogs and every menu; the managers come from the entry scene.
@@ -37,7 +36,6 @@ public static partial class Scenes
 		AddMultiplayerMenus();
 		AddMissionMenus();
 		AddLevelMenus();
-		AddSocialMenus();
 		AddSettingsMenus();
 	}
 }

@@ -8,13 +8,8 @@ public static partial class Scenes
 {
 	static partial void AddSettingsMenus()
 	{
-		// The lists that scroll by touch.
-		GameObject leaderboard = GameObject.Find("LeaderboardMenu");
-		leaderboard.AddComponent<ScrollableView>();
-		leaderboard.GetComponent<LeaderboardMenu>().tutorialToShow = "Leaderboard";
-		GameObject shop = GameObject.Find("ShopMenu");
-		shop.AddComponent<ScrollableView>();
-		ShopMenu shopMenu = shop.GetComponent<ShopMenu>();
+		GameObject.Find("LeaderboardMenu").GetComponent<LeaderboardMenu>().tutorialToShow = "Leaderboard";
+		ShopMenu shopMenu = GameObject.Find("ShopMenu").GetComponent<ShopMenu>();
 		shopMenu.ticketsToggled = true;
 		shopMenu.packsToggled = true;
 

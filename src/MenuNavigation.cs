@@ -27,7 +27,8 @@ public static class AllenexMainMenuItemIdentifers
 
 /// <summary>
 /// The menus of the game and the moves between them. Showing a menu enables its component (found
-/// by class name among the scene's components) and disables the one shown before; a menu in
+/// by class name among the scene's components) and the layouts on its object, and disables the
+/// one shown before; a menu in
 /// another scene has that scene loaded first ("LoadMenuScene"/"LoadGameScene" to DialogManager)
 /// and is shown once it is loaded. Back entries keep the parameters set with SetBackParameter;
 /// the menu shown finds them in MenuManager.tempBackStackObject (after going back) or
@@ -239,6 +240,8 @@ public class MenuNavigation
 			visibility.OnHide();
 		if (visibility != null)
 			component.gameObject.SetActive(visible);
+		foreach (BaseLayout layout in component.GetComponents<BaseLayout>())
+			layout.enabled = visible;
 		component.enabled = visible;
 		if (visibility != null && visible && tell)
 			visibility.OnShow();

@@ -159,16 +159,17 @@ namespace Server
 		{
 			Account me = Me(r);
 			string groups = r.S("responseGroups").ToUpperInvariant(), q = Uri.UnescapeDataString(r.S("q")).Trim();
+			bool ownOnly = r.S("filter").ToUpperInvariant().Contains("OWNER");
 			List<long> owners = r.Ids("ownerId"), levelIds = r.Ids("gameLevelIds"), packIds = r.Ids("packIds"), gameIds = r.Ids("gameIds"), missionIds = r.Ids("missionIds").Concat(r.Ids("challengeIds")).ToList();
 			IEnumerable<JsonObject> levels = db.Levels.Values.Where(l =>
 				(owners.Count == 0 || owners.Contains(N(l["ownerId"])))
 				&& (levelIds.Count == 0 || levelIds.Contains(N(l["gameLevelId"])))
 				&& (packIds.Count == 0 || packIds.Contains(N(l["packId"])) || (packIds.Contains(-2) && N(l["missionId"]) == 0 && IsPublic(l)))
-				&& (!r.S("filter").ToUpperInvariant().Contains("OWNER") || (me != null && N(l["ownerId"]) == me.Id))
+				&& (!ownOnly || (me != null && N(l["ownerId"]) == me.Id))
 				&& (gameIds.Count == 0 || gameIds.Contains(N(l["gameId"])))
 				&& (missionIds.Count == 0 || missionIds.Contains(N(l["missionId"])))
 				&& (groups.Contains("LEVELS_COMMUNITY") || owners.Count > 0 || N(l["missionId"]) != 0 || (me != null && N(l["ownerId"]) == me.Id))
-				&& (!groups.Contains("LEVELS_COMMUNITY") || me == null || N(l["ownerId"]) != me.Id || owners.Contains(me.Id) || r.S("filter").ToUpperInvariant().Contains("OWNER"))
+				&& (!groups.Contains("LEVELS_COMMUNITY") || me == null || N(l["ownerId"]) != me.Id || owners.Contains(me.Id) || ownOnly)
 				&& N(l["dateCreated"]) > r.L("dateCreated")
 				&& (q == "" || Str(l["name"]).Contains(q, StringComparison.OrdinalIgnoreCase) || Str(l["description"]).Contains(q, StringComparison.OrdinalIgnoreCase)));
 			string sort = r.S("sortField").ToUpperInvariant();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
@@ -67,7 +65,7 @@ public class LevelTests
 		Play.Do("click 0 Comments");
 		Assert.True(Play.Until(() => Play.Shows("Nothing here yet.")));
 		Play.Do("click Back");
-		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Top Corner\" by Lev", Printed("click Share"));
+		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Top Corner\" by Lev", Play.Printed(() => Play.Do("click Share")));
 		Play.Do("click Play");
 		Assert.True(Play.Until(() => Play.Shows("Level: Top Corner")));
 		Assert.False(Play.Shows("Publish"));
@@ -99,7 +97,7 @@ public class LevelTests
 		Assert.True(Play.Until(() => Play.Shows("Level: Practice 1")));
 		Play.Do("click Finish");
 		Assert.True(Play.Shows("Winner") && !Play.Shows("Next") && !Play.Shows("Rewards"));
-		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Practice 1\"", Printed("click Share"));
+		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Practice 1\"", Play.Printed(() => Play.Do("click Share")));
 		Play.Do("click Favorite");
 		Assert.True(Play.Until(() => Play.Shows("Favorited")));
 		Play.Do("click Play Again");
@@ -138,23 +136,6 @@ public class LevelTests
 		// The saved-levels button is the second one labelled "Digital Locker".
 		Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Text == "Digital Locker"));
 		Assert.True(Play.Until(() => Play.Shows("Practice 1") && Play.Shows("Practice 2")));
-	}
-
-	// What the console command prints (the Facebook stand-in prints its posts).
-	static string Printed(string command)
-	{
-		TextWriter console = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			Play.Do(command);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return printed.ToString();
 	}
 
 	// The text of the control after the label.
@@ -204,8 +185,6 @@ public class LevelTests
 	// A request to the backend stand-in as the logged-in account.
 	static string Post(string path, params (string, string)[] fields)
 	{
-		using HttpClient http = new HttpClient();
-		FormUrlEncodedContent form = new FormUrlEncodedContent(fields.Append(("accountId", MenuManager.Instance.LoginAccountId.ToString())).Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
-		return http.PostAsync(TestSetup.Host + "/api/1-0-0/" + path, form).Result.Content.ReadAsStringAsync().Result;
+		return Play.Post(path, fields.Append(("accountId", MenuManager.Instance.LoginAccountId.ToString())).ToArray());
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -62,7 +60,7 @@ public class MatchTests
 	[Fact]
 	public void UnblockableShotSpendsCoinsThenOffersPurchase()
 	{
-		StartMatch(SignUp());
+		StartMatch(Play.NewAccount("player" + Guid.NewGuid().ToString("N") + "@example.com", "Alice"));
 		Assert.True(Play.Until(() => Game().UIButtonCheat.isEnabled, 30));
 		for (int spent = 5; spent <= 20; spent += 5)
 		{
@@ -143,15 +141,6 @@ public class MatchTests
 	static Team Team(string name)
 	{
 		return GameObject.Find(name).GetComponent<Team>();
-	}
-
-	static long SignUp()
-	{
-		using HttpClient http = new HttpClient();
-		string email = "player" + Guid.NewGuid().ToString("N") + "@example.com";
-		FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = email, ["name"] = "Alice", ["password"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("pw")) });
-		string reply = http.PostAsync(TestSetup.Host + "/api/1-0-0/consumer/signup", form).Result.Content.ReadAsStringAsync().Result;
-		return long.Parse(Regex.Match(reply, "\"accountId\":(\\d+)").Groups[1].Value);
 	}
 
 	static int Analytics(string tag)

@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Valtelor;
 using Xunit;
@@ -29,7 +26,7 @@ public class MissionTests
 		Play.Do("click OK");
 		Play.Do("drag 512 120 393 408");
 		Assert.True(Play.Until(() => Play.Shows("You scored 1 goals!"), 400));
-		Assert.Contains("\"points\":1", Post("score/get", ("accountId", account.ToString())));
+		Assert.Contains("\"points\":1", Play.Post("score/get", ("accountId", account.ToString())));
 		Play.Do("click Try Again");
 		Assert.True(Play.Until(() => Play.Shows("Complete 1 shot in 8 seconds!")));
 		Assert.Equal(0, GameObject.Find("LeftSide_Team").GetComponent<Team>().goals);
@@ -79,10 +76,10 @@ public class MissionTests
 
 		// A friend (made on the backend: both ask), whom the own profile brings when it is opened.
 		string friend = "friend-" + Guid.NewGuid().ToString("N");
-		long bo = SignUp(friend + "@example.com", "Bo");
-		Post("consumer/login", ("username", friend + "@example.com"), ("password", "pw"), ("deviceId", friend));
-		Post("consumer/connection/friend/request", ("deviceId", friend), ("connectionAccountId", MenuManager.Instance.LoginAccountId.ToString()));
-		Post("consumer/connection/friend/request", ("deviceId", SystemInfo.deviceUniqueIdentifier), ("connectionAccountId", bo.ToString()));
+		long bo = Play.NewAccount(friend + "@example.com", "Bo");
+		Play.Post("consumer/login", ("username", friend + "@example.com"), ("password", "pw"), ("deviceId", friend));
+		Play.Post("consumer/connection/friend/request", ("deviceId", friend), ("connectionAccountId", MenuManager.Instance.LoginAccountId.ToString()));
+		Play.Post("consumer/connection/friend/request", ("deviceId", SystemInfo.deviceUniqueIdentifier), ("connectionAccountId", bo.ToString()));
 		Play.Do("click Back");
 		Play.Do("click Back");
 		Play.Do("click Back");
@@ -98,7 +95,7 @@ public class MissionTests
 		Play.Do("click Share");
 		Play.Do("click Share");
 		Assert.True(Play.Until(() => ScreenControls.Current().Any(c => c.Kind == "label" && c.Text == "Friends")));
-		Assert.Matches("\"title\":\"Warm-Up\"[^{}]*\"inviteStatus\":\"PENDING\"", Post("challenge/get", ("deviceId", friend)));
+		Assert.Matches("\"title\":\"Warm-Up\"[^{}]*\"inviteStatus\":\"PENDING\"", Play.Post("challenge/get", ("deviceId", friend)));
 	}
 
 	static FriendInfoData Friends()
@@ -113,18 +110,5 @@ public class MissionTests
 		Play.Do("click Missions");
 		Assert.True(Play.Until(() => Play.Shows("Warm-Up")));
 		return MenuManager.Instance.LoginAccountId;
-	}
-
-	static long SignUp(string email, string name)
-	{
-		string reply = Post("consumer/signup", ("email", email), ("name", name), ("password", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("pw"))));
-		return long.Parse(Regex.Match(reply, "\"accountId\":(\\d+)").Groups[1].Value);
-	}
-
-	static string Post(string path, params (string, string)[] fields)
-	{
-		using HttpClient http = new HttpClient();
-		FormUrlEncodedContent form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
-		return http.PostAsync(TestSetup.Host + "/api/1-0-0/" + path, form).Result.Content.ReadAsStringAsync().Result;
 	}
 }

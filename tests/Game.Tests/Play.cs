@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading;
 using UnityEngine;
 
@@ -75,5 +77,31 @@ static class Play
 		int index = ScreenControls.Current().FindIndex(c => c.Kind == "label" && c.Text == label);
 		Xunit.Assert.True(index >= 0, label);
 		Do("click " + (index + offset));
+	}
+
+	// What the program prints while the action runs (the device and social stand-ins print what they would do).
+	public static string Printed(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return printed.ToString();
+	}
+
+	// A form posted to the backend stand-in's web API; its answer.
+	public static string Post(string path, params (string, string)[] fields)
+	{
+		using HttpClient http = new HttpClient();
+		FormUrlEncodedContent form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+		return http.PostAsync(TestSetup.Host + "/api/1-0-0/" + path, form).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	// An account made on the backend directly, not through the program; its id.
+	public static long NewAccount(string email, string name)
+	{
+		string reply = Post("consumer/signup", ("email", email), ("name", name), ("password", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("pw"))));
+		return long.Parse(System.Text.RegularExpressions.Regex.Match(reply, "\"accountId\":(\\d+)").Groups[1].Value);
 	}
 }

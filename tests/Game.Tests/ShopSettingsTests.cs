@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Valtelor;
@@ -41,17 +40,6 @@ public class ShopSettingsTests
 				return;
 			}
 		Assert.Fail("no " + kind + " after " + label);
-	}
-
-	// What the device's movie player or browser stand-ins print while the action runs.
-	static string Printed(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return printed.ToString();
 	}
 
 	// J51 (by points, Global/Local) and J58 (the tutorial shows on first visit, and again once re-enabled).
@@ -134,7 +122,7 @@ public class ShopSettingsTests
 		Assert.True(Play.Until(() => Has("choice", "Videos")));
 		Play.Do("click Videos");
 		Assert.True(Play.Until(() => Has("window", "Video") && Has("label", "Cup final")));
-		string played = Printed(() => Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Kind == "button")));
+		string played = Play.Printed(() => Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Kind == "button")));
 		Assert.Contains("PlayMovie: ", played);
 		Assert.Contains(".mp4", played);
 		Play.Do("click Back");
@@ -231,8 +219,8 @@ public class ShopSettingsTests
 		howTo.names = new[] { "overview.mp4" };
 		howTo.videoPlayer = new GameObject("Video").AddComponent<PlayVideo>();
 		help.SetActive(true);
-		Assert.Contains("PlayMovie: overview.mp4", Printed(() => howTo.OnClickVideo("0")));
-		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/game/fingerfootball/rules.html", Printed(() => howTo.OnClickDocument("rules.html")));
+		Assert.Contains("PlayMovie: overview.mp4", Play.Printed(() => howTo.OnClickVideo("0")));
+		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/game/fingerfootball/rules.html", Play.Printed(() => howTo.OnClickDocument("rules.html")));
 
 		// No ad anywhere: the tutorial's banner and an NGUI slot stay empty, and the manager has no service to offer.
 		GameObject slot = new GameObject("AdSlot");
