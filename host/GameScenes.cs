@@ -13,7 +13,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The game-mode menu (CustomMenus[0]), the single-player set-up (CustomMenus[10]: Start is
-	/// SceneLoader.StartGame) and the play-again menu that GameController.ExitGame names.
+	/// SceneLoader.StartGame), the play-again menu that GameController.ExitGame names, the how-to
+	/// (CustomMenus[2]) and the NGUI leaderboard (CustomMenus[3]).
 	/// </summary>
 	static partial void AddPlayMenus()
 	{
@@ -24,7 +25,20 @@ public static partial class Scenes
 		GameField.Button(modes, "Quick Play", new EventDelegate(actions, "OnClickQuickPlay"));
 		GameField.Button(modes, "Tournament", new EventDelegate(actions, "OnClickTournament"));
 		GameField.Button(modes, "Challenge", new EventDelegate(actions, "OnClickChallenge"));
+		GameField.Button(modes, "How To", new EventDelegate(() => MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[2])));
+		GameField.Button(modes, "Leaderboard", new EventDelegate(() => MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[3])));
 		GameField.Button(modes, "Back", new EventDelegate(actions, "OnClickBack"));
+
+		GameObject help = GameField.Menu<HowToMenu>(2);
+		help.SetActive(false);
+		HowToActions howTo = help.AddComponent<HowToActions>();
+		howTo.names = new[] { "overview.mp4" };
+		howTo.videoPlayer = GameField.Part(help, "Video").AddComponent<PlayVideo>();
+		help.SetActive(true);
+		GameField.Button(help, "Overview", new EventDelegate(() => howTo.OnClickVideo("0")));
+		GameField.Button(help, "Rules", new EventDelegate(() => howTo.OnClickDocument("rules.html")));
+		GameField.Button(help, "Back", new EventDelegate(howTo, "OnClickBack"));
+		NguiLeaderboard(3);
 
 		GameObject setup = GameField.Menu<SinglePlayerMenu>(10);
 		GameField.Text(setup, "Single Player: you against the computer");
@@ -35,6 +49,38 @@ public static partial class Scenes
 		GameField.Text(again, "Game over");
 		GameField.Button(again, "Play Again", new EventDelegate(again.AddComponent<SceneLoader>(), "StartGame"));
 		GameField.Button(again, "Main Menu", new EventDelegate(() => MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu)));
+	}
+
+	// The NGUI leaderboard (CustomMenus[index]): tabs, points, rank, message, the list of rank item rows.
+	static void NguiLeaderboard(int index)
+	{
+		GameObject board = new GameObject("LeaderboardActions");
+		board.SetActive(false);
+		LeaderboardActions leaderboard = board.AddComponent<LeaderboardActions>();
+		MenuManager.Navigation.CustomMenus[index].menuName = "LeaderboardActions";
+		leaderboard.pointTab = Tab(leaderboard, "Points", "OnChangePointTab");
+		leaderboard.challengeTab = Tab(leaderboard, "Challenge", "OnChangeChallengeTab");
+		leaderboard.tournamentTab = Tab(leaderboard, "Tournament", "OnChangeTournamentTab");
+		leaderboard.points = GameField.Text(board, string.Empty);
+		leaderboard.rank = GameField.Text(board, string.Empty);
+		leaderboard.message = GameField.Text(board, string.Empty);
+		leaderboard.grid = GameField.Part(board, "Grid").AddComponent<UIGrid>();
+		leaderboard.listItemPrefab = EngineLoop.NewPrefab("RankItem");
+		SetupRankItem row = leaderboard.listItemPrefab.AddComponent<SetupRankItem>();
+		row.rankLabel = GameField.Text(leaderboard.listItemPrefab, string.Empty);
+		row.nameLabel = GameField.Text(leaderboard.listItemPrefab, string.Empty);
+		row.pointsLabel = GameField.Text(leaderboard.listItemPrefab, string.Empty);
+		GameField.Button(board, "Back", new EventDelegate(leaderboard, "OnClickBack"));
+		board.SetActive(true);
+	}
+
+	static UIWidget Tab(LeaderboardActions leaderboard, string text, string method)
+	{
+		UIToggle tab = GameField.Part(leaderboard.gameObject, text).AddComponent<UIToggle>();
+		tab.group = 3;
+		tab.gameObject.AddComponent<UILabel>().text = text;
+		tab.onChange.Add(new EventDelegate(leaderboard, method));
+		return tab.gameObject.AddComponent<UIWidget>();
 	}
 
 	/// <summary>
@@ -297,7 +343,7 @@ public static class GameField
 		return new AudioClip { name = name, length = 2 };
 	}
 
-	static GameObject Part(GameObject parent, string name)
+	public static GameObject Part(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
@@ -369,6 +415,10 @@ public class GameModeMenu : ScenePanel
 }
 
 public class PlayAgainMenu : ScenePanel
+{
+}
+
+public class HowToMenu : ScenePanel
 {
 }
 

@@ -11,7 +11,7 @@ public static partial class Scenes
 	/// <summary>
 	/// The audience menu (no navigation member names it; Back returns to the play scene it was
 	/// opened from), the pack menu's purchase part, the saved levels' row icons, the winner
-	/// dialog's button art.
+	/// dialog's button art, the publish dialog's audience texts.
 	/// </summary>
 	static partial void AddLevelMenus()
 	{
@@ -25,6 +25,10 @@ public static partial class Scenes
 		saved.editTexture.name = "Edit";
 		saved.deleteTexture.name = "Delete";
 		WinnerArt();
+		// The publish alert's text for each audience (index bits: 1 everyone, 2 friends, 4 groups).
+		PublishDialog publish = (PublishDialog)Object.FindObjectOfType(typeof(PublishDialog));
+		foreach (string audienceText in new[] { "Private", "Everyone", "Friends", "EveryoneFriends", "Groups", "EveryoneGroups", "FriendsGroups", "All" })
+			publish.audienceResponses.Add("Dialog.Publish.Response." + audienceText);
 	}
 
 	/// <summary>
@@ -35,6 +39,11 @@ public static partial class Scenes
 	{
 		AddDialogs();
 		WinnerArt();
+		// The interstitial's ad slot, filled as the scene starts.
+		GameObject interstitial = GameObject.Find("InterstitialAdDialog");
+		interstitial.GetComponent<InterstitialAdDialog>().adCycler = interstitial.AddComponent<Valtelor.AdCycler>();
+		interstitial.GetComponent<Valtelor.AdCycler>().cycleAtStartup = true;
+		interstitial.AddComponent<AdSpot>();
 		GameObject go = Inactive("LevelPlay");
 		go.AddComponent<InterstitialNotifier>();
 		go.AddComponent<LevelPlay>();

@@ -39,7 +39,7 @@ public static class Program
 				if (words[0] == "quit")
 					break;
 				double seconds = 0;
-				frames = 5;
+				frames = 8;
 				try
 				{
 					seconds = Run(words[0], words.Length > 1 ? words[1] : string.Empty);

@@ -14,7 +14,7 @@ public static partial class Scenes
 		shopMenu.packsToggled = true;
 
 		// The image caches these screens draw from; the themes' icons come with the app.
-		foreach (string name in new[] { "Photos", "Videos", "Badges", "PurchaseItems", "TutorialImages" })
+		foreach (string name in new[] { "Photos", "Videos", "Badges", "PurchaseItems", "TutorialImages", "MissionImages", "MissionLargeImages", "ProfileImages", "PackImages" })
 			NamedCache(name);
 		ImageCache themeIcons = NamedCache(ThemeManager.Instance.ImageResourceLocation);
 		foreach (string theme in new[] { "Default", "Night", "Snow" })
@@ -47,15 +47,16 @@ public static partial class Scenes
 		// The theme dialog's "GetItem" is answered beside it: the confirm and the balance check call back SendTicketRequest.
 		themes.AddComponent<TicketExtension>();
 
-		// The tutorial dialog's pages, and its ad banner.
+		// The tutorial dialog's pages, and its ad banner (the game's own ads come as click_full).
 		GameObject tutorials = GameObject.Find("TutorialDialog");
 		TutorialDialog tutorial = tutorials.GetComponent<TutorialDialog>();
 		tutorial.buttonText = "Got it";
 		tutorial.prevText = "Previous";
 		tutorial.nextText = "Next";
 		tutorial.adCycler = tutorials.AddComponent<AdCycler>();
-		tutorial.adCycler.adType = AdLayoutType.click_banner;
+		tutorial.adCycler.adType = AdLayoutType.click_full;
 		tutorial.adCycler.cycleAtStartup = true;
+		tutorials.AddComponent<AdSpot>();
 		if (MenuManager.Instance.tutorials.tutorials.Count == 0)
 		{
 			MenuManager.Instance.tutorials.tutorials.Add(TutorialPages(1, "Leaderboard", "Leaderboards", "See how your points rank against every player.", "Local shows you and your friends."));
@@ -92,5 +93,22 @@ public static partial class Scenes
 			tutorial.pages.Add(page);
 		}
 		return tutorial;
+	}
+}
+
+/// <summary>
+/// The ad spot beside an ad cycler (part of the slot's prefab): draws the game's own ad that the cycler renders, labelled
+/// "Ad" on the console; a click is the ad's click and opens the ad.
+/// </summary>
+public class AdSpot : MonoBehaviour
+{
+	void RenderWrapper(MessageParams message)
+	{
+		AdWrapper ad = message.GetParameter<AdWrapper>("ObjectToRender");
+		if (ad.adImage != null && GUI.Button(message.GetParameter<Rect>("Rect"), new GUIContent("Ad", ad.adImage.actualImage)))
+		{
+			ad.adClicked();
+			Application.OpenURL(ad.imageURL);
+		}
 	}
 }

@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The app's settings, read once from Resources/Settings (JSON whose keys are the member names).
-/// The environment variable GAME_HOST overrides HostMachine. MenuManager.AppSettings and
-/// APIHandler.AppSettings both return Instance.
+/// The environment variable GAME_HOST overrides HostMachine, PlayerPrefs "SOUND_VALUE" VolumeSFX.
+/// MenuManager.AppSettings and APIHandler.AppSettings both return Instance.
 /// </summary>
 public class ApplicationSettings
 {
@@ -22,7 +22,7 @@ public class ApplicationSettings
 	public string apiVersion = "1-0-0";
 	public string ValtelorKey = "";
 	public string AppKey = "game-app-key";
-	public long AppID = 1;
+	public long AppID = 2;
 	public string AppName = "Game";
 	public string AppVersion = "1.0.0";
 	public string revision = "0";
@@ -58,6 +58,7 @@ public class ApplicationSettings
 		string host = Environment.GetEnvironmentVariable("GAME_HOST");
 		if (!string.IsNullOrEmpty(host))
 			settings.HostMachine = host;
+		settings.VolumeSFX = PlayerPrefs.GetFloat(FFConstants.SOUND_VALUE, settings.VolumeSFX);
 		return settings;
 	}
 }

@@ -264,9 +264,9 @@ public class CheckStartupType : MonoBehaviour {
 				
 				// This only saves lastEmail when the request is a LoginRequest, which lets the
 				// handler be shared with other login types.
-				LoginRequestEncoded lr = request as LoginRequestEncoded;
+				LoginRequest lr = request as LoginRequest;
 				if (lr != null) 
-					PlayerPrefs.SetString("lastEmail", lr.GetUsernameUnencoded());
+					PlayerPrefs.SetString("lastEmail", lr.Username);
 				
 				LoginFBStatus = AssetStatus.COMPLETE;
 			} else if (!profile.valid) {
@@ -299,8 +299,8 @@ public class CheckStartupType : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Clears the login flag and the back stack so the player cannot go back from the profile
-	/// screen into the startup screen.
+	/// Clears the login flag and the back stack so the player cannot go back from the team-identity
+	/// screen (CustomMenus[1]) into the startup screen.
 	/// </summary>
 	public void GotoProfileMenu()
 	{
@@ -494,7 +494,7 @@ public class CheckStartupType : MonoBehaviour {
 			if(profile == null)
 			{
 				yield return new WaitForEndOfFrame();
-				Debug.Log("Profile not loaded from disk, send to profile screen");
+				Debug.Log("Profile not loaded from disk, send to team-identity screen");
 				DialogManager.Instance.HideDialog<LoadingDialog>();	
 				GotoProfileMenu();
 			}

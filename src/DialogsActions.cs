@@ -85,7 +85,8 @@ public class DialogsActions : MonoBehaviour
 
 	/// <summary>
 	/// With a Dialog Instance parameter only that object is destroyed, and only if it is the active
-	/// one; otherwise the active dialog is closed.
+	/// one; otherwise the active dialog is closed, with a Dialog Prefab parameter (HideLoading names
+	/// the loading one) only if it was made from that prefab.
 	/// </summary>
 	private void onDestroyDialog(MessageParams mp)
 	{
@@ -95,7 +96,6 @@ public class DialogsActions : MonoBehaviour
 		}
 		else 
 		{
-			// A message naming a prefab (HideLoading names the loading one) closes only a dialog made from it.
 			if( activeDialog != null && (mp == null || mp[DIALOG_PREFAB] == null || mp[DIALOG_PREFAB] == (object)activePrefab) )
 			{
 				Destroy(activeDialog);

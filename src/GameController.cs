@@ -848,15 +848,17 @@ public class GameController : Parent, IGameStatusUpdater
 
 	protected virtual void HandleStandardScoring()
 	{
-		if (leftSide_Team.goals == rightSide_Team.goals)
+		Team localTeam = IsLocalDeviceLeftSide() ? leftSide_Team : rightSide_Team;
+		Team otherTeam = IsLocalDeviceLeftSide() ? rightSide_Team : leftSide_Team;
+		if (localTeam.goals == otherTeam.goals)
 		{
 			scoreHandler.OnTie(gameType);
 		}
-		else if (leftSide_Team.goals > rightSide_Team.goals)
+		else if (localTeam.goals > otherTeam.goals)
 		{
 			scoreHandler.OnWin(gameType);
 		}
-		else if (leftSide_Team.goals < rightSide_Team.goals)
+		else if (localTeam.goals < otherTeam.goals)
 		{
 			scoreHandler.OnLoss(gameType);
 		}
@@ -880,9 +882,11 @@ public class GameController : Parent, IGameStatusUpdater
 			bool isComputerOpponent = settings.OpponentType == Valtelor.AccountType.AI.ToString();
 			long oppAccountId = settings.OpponentId;
 
-			// Goals are compared from the left side's point of view, the same as in
+			// Goals are compared from the local device's team's point of view, the same as in
 			// HandleStandardScoring.
-			if (leftSide_Team.goals == rightSide_Team.goals)
+			Team localTeam = IsLocalDeviceLeftSide() ? leftSide_Team : rightSide_Team;
+			Team otherTeam = IsLocalDeviceLeftSide() ? rightSide_Team : leftSide_Team;
+			if (localTeam.goals == otherTeam.goals)
 			{
 				// Tie, win and loss each call two tournament methods with the same id. Both are
 				// kept together in every branch.
@@ -895,7 +899,7 @@ public class GameController : Parent, IGameStatusUpdater
 					SingletonScript<TournamentSingleton>.Instance.TournamentMatchTie(SingletonScript<TournamentSingleton>.Instance.CurrentSettings.TournamentId, oppAccountId);
 				}
 			}
-			else if (leftSide_Team.goals > rightSide_Team.goals)
+			else if (localTeam.goals > otherTeam.goals)
 			{
 				SingletonScript<TournamentSingleton>.Instance.wonTournamentMatch(SingletonScript<TournamentSingleton>.Instance.CurrentSettings.TournamentId);
 				SingletonScript<TournamentSingleton>.Instance.TournamentMatchWon(SingletonScript<TournamentSingleton>.Instance.CurrentSettings.TournamentId);
@@ -906,7 +910,7 @@ public class GameController : Parent, IGameStatusUpdater
 					SingletonScript<TournamentSingleton>.Instance.TournamentMatchWon(SingletonScript<TournamentSingleton>.Instance.CurrentSettings.TournamentId, oppAccountId);
 				}
 			}
-			else if (leftSide_Team.goals < rightSide_Team.goals)
+			else if (localTeam.goals < otherTeam.goals)
 			{
 				SingletonScript<TournamentSingleton>.Instance.lostTournamentMatch(SingletonScript<TournamentSingleton>.Instance.CurrentSettings.TournamentId);
 				SingletonScript<TournamentSingleton>.Instance.TournamentMatchLost(SingletonScript<TournamentSingleton>.Instance.CurrentSettings.TournamentId);

@@ -154,7 +154,6 @@ public class DefaultGamePack
 {
 	public int packId;
 	public string title = string.Empty;
-	public string description = string.Empty;
 	public string iconLocation = string.Empty;
 	public string backgroundLocation = string.Empty;
 	public int costToReedeem;

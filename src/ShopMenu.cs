@@ -415,9 +415,9 @@ public class ShopMenu : MonoBehaviour, IShowsTutorialAtStartup
 	
 	void RedeemTickets(PurchaseItemData product) {
 		TicketUpdateRequest request = new TicketUpdateRequest();
-		// Shows a loading message and allows the no-connection and generic error dialogs while the
+		// Shows the loading indicator, overlay and title bar with a loading message while the
 		// ticket update runs.
-		request.ExternalData = new APILoadingData(true, true, false, LocalizationManager.Instance["API.Load.ProfileUpdate"]);
+		request.ExternalData = new APILoadingData(true, true, true, LocalizationManager.Instance["API.Load.ProfileUpdate"]);
 		request.ActionType = TicketActionType.REDEEMED;
 		request.ObjectId = product.Id;
 		request.ObjectType = TicketObjectType.APPLICATION;

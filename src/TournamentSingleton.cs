@@ -21,7 +21,6 @@ public class TournamentSingleton : SingletonScript<TournamentSingleton>
 		public long missionId;
 		public string title;
 		public long startDate;
-		public long endDate;
 		public List<long> matchIds = new List<long>();
 	}
 
@@ -36,13 +35,12 @@ public class TournamentSingleton : SingletonScript<TournamentSingleton>
 	}
 
 	/// <summary>
-	/// Raised when a list, tournament or match arrives, or with the reason a request failed.
+	/// Raised when a list or match arrives, or with the reason a request failed.
 	/// </summary>
 	public event Action<string> Updated;
 
 	public List<MissionResponse> Tournaments { get; private set; }
 	public List<TournamentRound> Rounds { get; private set; }
-	public MissionResponse CurrentTournament { get; private set; }
 	public BaseTournamentSettings CurrentSettings { get; set; }
 
 	private APIRequest tournamentsRequest;
@@ -57,7 +55,6 @@ public class TournamentSingleton : SingletonScript<TournamentSingleton>
 		ValtelorAPI.onFindTournamentsSuccess += r => Raise(null);
 		ValtelorAPI.onFindRoundsSuccess += r => Rounds = JsonConvert.DeserializeObject<RoundList>(roundsRequest.Response).rounds;
 		ValtelorAPI.onFindRoundsSuccess += r => Raise(null);
-		ValtelorAPI.onGetTournamentSuccess += r => { CurrentTournament = r; Raise(null); };
 		ValtelorAPI.onGetSubstitutePlayerSuccess += OnOpponentFound;
 		ValtelorAPI.onFindTournamentsInvalid += r => Raise(r.getMessage());
 		ValtelorAPI.onFindRoundsInvalid += r => Raise(r.getMessage());
@@ -96,11 +93,6 @@ public class TournamentSingleton : SingletonScript<TournamentSingleton>
 	{
 		roundsRequest = new FindRoundsRequest(APIHandler.Instance.AppSettings.AppKey);
 		APIHandler.Instance.MakeAPIRequest(roundsRequest);
-	}
-
-	public void GetTournament(long tournamentId)
-	{
-		APIHandler.Instance.MakeAPIRequest(new GetTournamentRequest(tournamentId, "true"));
 	}
 
 	/// <summary>

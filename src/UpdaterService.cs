@@ -66,13 +66,13 @@ public class UpdaterService : SingletonScript<UpdaterService>
 					new AppDataHelper().ParseAppResponse(profiles.currentProfile, response);
 			};
 			yield return StartCoroutine(Send(request));
-			// The own profile brings the coin balance (appInfo) up to date.
+			// The own profile brings the coin balance (appInfo), the friends and the groups up to date.
 			ProfileRequest profile = new ProfileRequest();
 			profile.OnRequestCompletion += (APIRequest obj) =>
 			{
 				ProfileResponse response = obj.GetResponse<ProfileResponse>();
-				if (response != null && response.valid && response.appInfo != null)
-					profiles.currentProfile.appInfo.ticketsAvailable = response.appInfo.ticketsAvailable;
+				if (response != null && response.valid)
+					profiles.UpdateProfile(new UserProfile(profiles.currentProfile.accountId, response.profileInfo, response.appInfo, response.friendInfo), true);
 			};
 			yield return StartCoroutine(Send(profile));
 			yield return StartCoroutine(StartIAPFetch());

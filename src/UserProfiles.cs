@@ -15,7 +15,7 @@ using Valtelor;
 /// </summary>
 public class UserProfiles
 {
-	public UserProfile currentProfile;
+	public UserProfile currentProfile = new UserProfile();
 	public List<MessageData> messageList = new List<MessageData>();
 	private Dictionary<int, UserProfile> profiles = new Dictionary<int, UserProfile>();
 

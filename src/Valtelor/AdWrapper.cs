@@ -18,7 +18,7 @@ namespace Valtelor
 	/// <summary>
 	/// What an ads search asks for (sent by name).
 	/// </summary>
-	public enum CreativeType { MISSION, COMPETITION }
+	public enum CreativeType { MISSION }
 
 	/// <summary>
 	/// One ad of one service: what identifies it to its service (Chartboost location, InMobi slot,

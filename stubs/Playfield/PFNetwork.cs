@@ -54,7 +54,6 @@ namespace Playfield
 
 	public class PFPeer
 	{
-		public string PeerId { get; internal set; }
 		public string DisplayName { get; internal set; }
 		public PFPeerState State { get; internal set; }
 	}
@@ -496,7 +495,7 @@ namespace Playfield
 		{
 			PFPeer peer;
 			if (!peers.TryGetValue(id, out peer))
-				peers[id] = peer = new PFPeer { PeerId = id, DisplayName = id };
+				peers[id] = peer = new PFPeer { DisplayName = id };
 			if (!string.IsNullOrEmpty(name))
 				peer.DisplayName = name;
 			return peer;

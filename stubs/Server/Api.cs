@@ -32,8 +32,8 @@ namespace Server
 				{ "block/account", Block },
 				{ "consumer/connection/group", GroupAdd },
 				{ "consumer/connection/group/get", GroupGet },
-				{ "consumer/notification/register", r => Push(r, r.S("pushType", "GCM"), true) },
-				{ "consumer/apns/register", r => Push(r, "APNS", r.B("isActive", true)) },
+				{ "consumer/notification/register", r => Push(r, true) },
+				{ "consumer/apns/register", r => Push(r, r.B("isActive", true)) },
 				{ "consumer/achievement/get", Achievements },
 				{ "flag", r => FlagSet(r, true) },
 				{ "flag/delete", r => FlagSet(r, false) },
@@ -48,7 +48,7 @@ namespace Server
 				{ "mission/invite/create", InviteCreate },
 				{ "mission/invite/get", r => MissionAnswer(r, "invite") },
 				{ "mission/find", r => Ok(new { item = new object[0] }) },
-				{ "ads/find", r => Ok(new { item = new object[0] }) },
+				{ "ads/find", AdsFind },
 				{ "tournament/search", TournamentSearch },
 				{ "tournament/round/search", RoundSearch },
 				{ "tournament/get", r => MissionAnswer(r, "TOURNAMENT") },
@@ -63,7 +63,7 @@ namespace Server
 				{ "config/get", r => Ok(new { item = new { globalConfigId = r.L("globalConfigId"), ticketsOnSignup = Store.StartTickets, packs = db.PackCatalogue.Count } }) },
 				{ "analytics/usage", Analytic },
 				{ "analytics/usage/batch", AnalyticBatch },
-				{ "analytics/count", r => Ok(new { count = db.Analytics.Values.Sum(), tags = db.Analytics }) },
+				{ "analytics/count", r => Ok(new { tags = db.Analytics }) },
 			};
 		}
 
@@ -494,18 +494,18 @@ namespace Server
 			Account a = Target(r, "connectionAccountId", "connectionAccountEmail");
 			if (a == null)
 				return Fail("Account not found");
-			return Ok(new { groups = db.Groups.Values.Where(g => g.OwnerId == a.Id).Select(g => GroupJson(g, r)).ToList(), friendCount = db.Friends(a.Id).Count() });
+			List<object> groups = db.Groups.Values.Where(g => g.OwnerId == a.Id).Select(g => GroupJson(g, r)).ToList();
+			// The game shows and sizes the groups list by friendCount: the number of groups listed.
+			return Ok(new { groups, friendCount = groups.Count });
 		}
 
-		object Push(Req r, string type, bool active)
+		object Push(Req r, bool active)
 		{
 			Account me = Me(r);
 			if (me == null)
 				return Fail("No account or device id");
 			if (r.S("token") == "")
 				return Fail("No push token");
-			me.PushToken = active ? r.S("token") : "";
-			me.PushType = type;
 			return Ok(null, active ? "Push token registered" : "Push token removed");
 		}
 

@@ -173,10 +173,7 @@ namespace Server
 				&& N(l["dateCreated"]) > r.L("dateCreated")
 				&& (q == "" || Str(l["name"]).Contains(q, StringComparison.OrdinalIgnoreCase) || Str(l["description"]).Contains(q, StringComparison.OrdinalIgnoreCase)));
 			string sort = r.S("sortField").ToUpperInvariant();
-			Func<JsonObject, IComparable> key = sort == "LEVEL_NAME" ? l => Str(l["name"]) : sort == "LEVEL_DESCRIPTION" ? l => Str(l["description"])
-				: sort == "LEVEL_LIKES" ? l => LikeCount("GAME_LEVEL", N(l["gameLevelId"]), true) : sort == "LEVEL_DISLIKES" ? l => LikeCount("GAME_LEVEL", N(l["gameLevelId"]), false)
-				: sort == "LEVEL_PLAYS" ? l => db.Scores.Count(s => s.LevelId == N(l["gameLevelId"])) : sort == "LEVEL_UPDATED" ? l => N(l["updatedDate"])
-				: (Func<JsonObject, IComparable>)(l => N(l["dateCreated"]));
+			Func<JsonObject, IComparable> key = sort == "LEVEL_UPDATED" ? l => N(l["updatedDate"]) : (Func<JsonObject, IComparable>)(l => N(l["dateCreated"]));
 			List<JsonObject> all = (r.B("_descending") ? levels.OrderByDescending(key) : levels.OrderBy(key)).ToList();
 			int start = (int)Math.Max(0, r.L("_i")), limit = (int)r.L("_l");
 			List<JsonObject> page = all.Skip(start).Take(limit > 0 ? limit : int.MaxValue).ToList();
@@ -190,7 +187,7 @@ namespace Server
 			{
 				hasMoreResults = start + page.Count < all.Count,
 				packs,
-				missions = me == null ? new List<object>() : db.Missions.Values.Where(m => m.Type == "CHALLENGE" && (m.OwnerId == me.Id || m.Invites.ContainsKey(me.Id))
+				missions = me == null ? new List<object>() : db.Missions.Values.Where(m => m.Type == "CHALLENGE" && m.Invites.ContainsKey(me.Id)
 					&& (missionIds.Count == 0 || missionIds.Contains(m.Id))).Select(m => MissionJson(m, me, r, false)).ToList(),
 				messages = messages ?? new List<object>(),
 			});
@@ -246,7 +243,7 @@ namespace Server
 				stored["ownerId"] = me.Id;
 				stored["updatedDate"] = Store.Now;
 				if (sent["assignMission"] is JsonValue am && am.TryGetValue(out bool assign) && assign)
-					stored["missionId"] = Challenge(me, stored, sent["userPermissionsList"]?["userPermissions"] as JsonArray).Id;
+					Challenge(me, stored, sent["userPermissionsList"]?["userPermissions"] as JsonArray);
 				stored["assignMission"] = false;
 				messages.Add(new { code = 6003, updateValue = id.ToString(), missionId = N(stored["missionId"]), gameId = N(stored["gameId"]), packId = N(stored["packId"]) });
 			}
@@ -260,7 +257,7 @@ namespace Server
 			foreach (JsonObject p in (permissions ?? new JsonArray()).OfType<JsonObject>())
 			{
 				IEnumerable<long> ids = p["friendGroup"] is JsonValue fg && fg.TryGetValue(out bool friends) && friends ? db.Friends(me.Id)
-					: p["connectionGroup"] is JsonObject g ? db.Groups.GetValueOrDefault(N(g["connectionGroupId"]))?.Members ?? new List<long>()
+					: p["connectionGroup"] is JsonObject g && N(g["connectionGroupId"]) != 0 ? db.Groups.GetValueOrDefault(N(g["connectionGroupId"]))?.Members ?? new List<long>()
 					: p["connection"] is JsonObject c ? new[] { N(c["connectionAccountId"]) != 0 ? N(c["connectionAccountId"]) : N(c["accountId"]) } : new long[0];
 				foreach (long id in ids.Where(db.Accounts.ContainsKey))
 					m.Invites[id] = "PENDING";
@@ -420,7 +417,7 @@ namespace Server
 		}
 
 		// ticket/update: REDEEMED spends (catalogue item price for APPLICATION, pack cost for PACK, else count);
-		// PURCHASED adds the store bundle's tickets; COMPLETED/USERS_PLAYED add count.
+		// COMPLETED/USERS_PLAYED add count.
 		object TicketUpdate(Req r)
 		{
 			Account me = Me(r);
@@ -458,13 +455,6 @@ namespace Server
 				else if (item != null)
 					me.Owned[item.Id] = me.Owned.GetValueOrDefault(item.Id) + count;
 				message = cost + " tickets redeemed";
-			}
-			else if (action == "PURCHASED")
-			{
-				if (item == null || item.PurchaseType == "VALTELOR")
-					return Fail("Item not found");
-				me.Tickets += item.Tickets * count;
-				message = item.Tickets * count + " tickets added";
 			}
 			else if (action == "COMPLETED" || action == "USERS_PLAYED")
 			{

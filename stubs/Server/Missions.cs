@@ -1,4 +1,4 @@
-// Stands in for the game's backend web API: the challenge missions of the game itself, their invites, shares and completion.
+// Stands in for the game's backend web API: the challenge missions of the game itself, their invites, shares and completion, and the ads.
 using System.Text.Json.Nodes;
 
 namespace Server
@@ -35,6 +35,18 @@ namespace Server
 			m.Name = from.Name;
 			m.Description = from.Description;
 			return true;
+		}
+
+		// ads/find: a page (start, limit) of the ads of the asked creative type, each a mission to advertise with its image;
+		// the seeded ones are default ads, so none when only targeted ads are asked.
+		object AdsFind(Req r)
+		{
+			int start = (int)Math.Max(0, r.L("start")), limit = r.Has("limit") ? (int)r.L("limit") : 5;
+			return Ok(new
+			{
+				item = db.Ads.Where(a => a.Type == r.S("type").ToUpperInvariant() && !r.B("targetedAdsOnly")).Skip(start).Take(limit > 0 ? limit : int.MaxValue)
+					.Select(a => new { missionId = a.Id, title = a.Title, image = new { fullURL = Url(r, a.AssetId) } }).ToList(),
+			});
 		}
 
 		// A challenge is completed once the account has a score for each of its levels.

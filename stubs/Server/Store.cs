@@ -13,7 +13,6 @@ namespace Server
 		public int Tickets = Store.StartTickets;
 		public Dictionary<long, int> Owned = new Dictionary<long, int>();
 		public HashSet<long> Packs = new HashSet<long>();
-		public string PushToken = "", PushType = "";
 	}
 
 	// The relation of Owner to Other, seen from Owner's side.
@@ -78,6 +77,13 @@ namespace Server
 		public int Tickets, PurchaseLimit;
 	}
 
+	// A plain ad of the game's own kind: a mission to advertise (creative type MISSION) with its image.
+	public class Ad
+	{
+		public long Id, AssetId;
+		public string Type = "MISSION", Title = "";
+	}
+
 	public class Store
 	{
 		public const int StartTickets = 20;
@@ -98,6 +104,7 @@ namespace Server
 		public Dictionary<(string, long, long), string> Flags = new Dictionary<(string, long, long), string>();
 		public Dictionary<string, int> Analytics = new Dictionary<string, int>();
 		public Dictionary<string, string> FbTokens = new Dictionary<string, string>();
+		public List<Ad> Ads = new List<Ad>();
 
 		// Packs the game offers and their ticket cost.
 		public Dictionary<long, (string Title, int Cost)> PackCatalogue = new Dictionary<long, (string, int)>
@@ -136,6 +143,12 @@ namespace Server
 				Missions[m.Id] = m;
 			}
 			SeedChallenges();
+
+			// One default (not targeted) ad for each ad slot the game fills, full screen and banner, with a blank image.
+			Media blank = new Media { Id = NextId(), Data = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="), Caption = "Blank" };
+			Media[blank.Id] = blank;
+			foreach (string slot in new[] { "Full-screen", "Banner" })
+				Ads.Add(new Ad { Id = NextId(), AssetId = blank.Id, Title = slot + " ad" });
 		}
 
 		// The game's own challenge missions, one level each (gameData "timer,canMiss,shots,tokens,bonus").

@@ -9,13 +9,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string loadedLevelName { get; internal set; }
-		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-
-		public static string persistentDataPath
-		{
-			get { return Directory.CreateDirectory(Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "data")).FullName; }
-		}
 
 		public static void LoadLevel(string name) { EngineLoop.LoadScene(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.LoadSceneAsync(name); }

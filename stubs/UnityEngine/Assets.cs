@@ -97,7 +97,6 @@ namespace UnityEngine
 		int fired;
 
 		public AnimationClip clip = new AnimationClip();
-		public bool isPlaying { get { return playing != null; } }
 
 		public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
 
@@ -145,11 +144,9 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
 		float endTime;
 		public bool isPlaying { get { return Time.time < endTime; } }
 		public void Play() { endTime = Time.time + (clip != null ? clip.length : 0); }
-		public void Stop() { endTime = 0; }
 	}
 
 	public class AudioListener : Behaviour

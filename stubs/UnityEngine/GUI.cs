@@ -1,4 +1,4 @@
-// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, Event): records what each frame draws; clicks and typing take effect next frame.
+// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, Event): records what each frame draws; a click takes effect when its tap is released, typing next frame.
 using System;
 using System.Collections.Generic;
 
@@ -27,11 +27,11 @@ namespace UnityEngine
 		}
 	}
 
-	public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7, repaint = 7, Layout = 8, Used = 12 }
+	public enum EventType { KeyDown = 4, Repaint = 7, repaint = 7, Used = 12 }
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextClipping { Overflow, Clip }
-	public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
+	public enum TextClipping { Overflow }
+	public enum ImagePosition { ImageLeft = 0, TextOnly = 3 }
 
 	public class Event
 	{
@@ -72,8 +72,13 @@ namespace UnityEngine
 			seen.Clear();
 			offsets.Clear();
 			offset = Vector2.zero;
-			clicks = pendingClicks;
-			pendingClicks = new HashSet<string>();
+			// A button fires on the release of the tap that pressed it, as the engine's does.
+			clicks = new HashSet<string>();
+			if (Input.GetMouseButtonUp(0))
+			{
+				clicks = pendingClicks;
+				pendingClicks = new HashSet<string>();
+			}
 			texts = pendingTexts;
 			pendingTexts = new Dictionary<string, string>();
 			tooltip = string.Empty;
@@ -166,7 +171,6 @@ namespace UnityEngine
 		}
 		public static void EndScrollView() { Pop(); }
 
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return Window(id, clientRect, func, text, GUIStyle.none); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return Window(id, clientRect, func, new GUIContent(text), style); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style)
 		{
@@ -180,7 +184,6 @@ namespace UnityEngine
 		public static void BringWindowToFront(int windowID) { }
 
 		public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text), GUIStyle.none); }
-		public static bool Button(Rect position, Texture image) { return Button(position, new GUIContent(image), GUIStyle.none); }
 		public static bool Button(Rect position, GUIContent content) { return Button(position, content, GUIStyle.none); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text), style); }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, new GUIContent(image), style); }
@@ -194,8 +197,6 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text) { Label(position, new GUIContent(text), GUIStyle.none); }
-		public static void Label(Rect position, Texture image) { Label(position, new GUIContent(image), GUIStyle.none); }
-		public static void Label(Rect position, GUIContent content) { Label(position, content, GUIStyle.none); }
 		public static void Label(Rect position, string text, GUIStyle style) { Label(position, new GUIContent(text), style); }
 		public static void Label(Rect position, Texture image, GUIStyle style) { Label(position, new GUIContent(image), style); }
 		public static void Label(Rect position, GUIContent content, GUIStyle style)
@@ -293,10 +294,8 @@ namespace UnityEngine
 		public static void BeginArea(Rect screenRect) { GUI.BeginGroup(screenRect); }
 		public static void EndArea() { GUI.EndGroup(); }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { GUI.lastRect = Place(options); }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUI.lastRect = Place(options); }
 		public static void EndHorizontal() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { GUI.lastRect = Place(options); }
-		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { GUI.lastRect = Place(options); }
 		public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Show("label", text, Place(options)); }
 		public static void BeginVertical(Texture image, GUIStyle style, params GUILayoutOption[] options) { GUI.Show("texture", image != null ? image.name : null, Place(options)); }
 		public static void EndVertical() { }
@@ -311,15 +310,12 @@ namespace UnityEngine
 		public static void Label(string text, params GUILayoutOption[] options) { GUI.Label(Place(options), text); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(Place(options), text, style); }
 		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(Place(options), image, style); }
-		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(Place(options), content, style); }
 		public static void Box(string text, params GUILayoutOption[] options) { GUI.Box(Place(options), text, GUIStyle.none); }
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Box(Place(options), text, style); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(Place(options), text); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Button(Place(options), text, style); }
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return GUI.Button(Place(options), image, style); }
-		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Button(Place(options), content, style); }
 		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.TextField(Place(options), text); }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.TextField(Place(options), text, style); }
 		public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) { return GUI.PasswordField(Place(options), password, maskChar); }
 
 		public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, GUIStyle style, params GUILayoutOption[] options)

@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Texture image;
 		public string tooltip = string.Empty;
 
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text ?? string.Empty; }
 		public GUIContent(Texture image) { this.image = image; }
 		public GUIContent(string text, Texture image) : this(text) { this.image = image; }
@@ -94,11 +93,6 @@ namespace UnityEngine
 			if (!styles.TryGetValue(styleName, out style))
 				styles[styleName] = style = new GUIStyle { name = styleName };
 			return style;
-		}
-
-		public GUIStyle GetStyle(string styleName)
-		{
-			return FindStyle(styleName);
 		}
 	}
 }

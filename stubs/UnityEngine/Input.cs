@@ -8,8 +8,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		KeypadEnter = 271, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+		None = 0, Return = 13, Escape = 27, KeypadEnter = 271
 	}
 
 	public struct Touch
@@ -51,7 +50,7 @@ namespace UnityEngine
 		public static int touchCount { get { return touches.Length; } }
 
 		static readonly Queue<Action> steps = new Queue<Action>();
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>();
 		static bool button, buttonDown, buttonUp;
 
 		public static bool GetMouseButton(int button) { return button == 0 && Input.button; }
@@ -59,9 +58,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button == 0 && buttonUp; }
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return released.Contains(key); }
 
-		// A tap: pressed on the next frame, held in place (a move that stays put) on the one after, then released.
+		// A tap: pressed on the next frame, held in place (stationary) on the one after, then released.
 		public static void SimulateTouch(float x, float y)
 		{
 			SimulateDrag(x, y, x, y, 1);
@@ -84,11 +82,13 @@ namespace UnityEngine
 		public static void SimulateKey(KeyCode key)
 		{
 			steps.Enqueue(() => { held.Add(key); pressed.Add(key); });
-			steps.Enqueue(() => { held.Remove(key); released.Add(key); });
+			steps.Enqueue(() => held.Remove(key));
 		}
 
 		static void Pointer(Vector2 p, TouchPhase phase)
 		{
+			if (phase == TouchPhase.Moved && p.x == mousePosition.x && p.y == mousePosition.y)
+				phase = TouchPhase.Stationary;
 			Vector2 delta = phase == TouchPhase.Began ? Vector2.zero : new Vector2(p.x - mousePosition.x, p.y - mousePosition.y);
 			mousePosition = new Vector3(p.x, p.y, 0);
 			touches = new Touch[] { new Touch { fingerId = 0, position = p, deltaPosition = delta, deltaTime = Time.deltaTime, phase = phase } };
@@ -109,7 +109,6 @@ namespace UnityEngine
 			touches = new Touch[0];
 			buttonDown = buttonUp = false;
 			pressed.Clear();
-			released.Clear();
 			if (steps.Count > 0)
 				steps.Dequeue()();
 		}

@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal readonly List<(string field, byte[] data, string fileName, string mimeType)> files = new List<(string, byte[], string, string)>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
 		{
@@ -53,16 +52,6 @@ namespace UnityEngine
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public override bool keepWaiting { get { return !done; } }
 
-		public Texture2D texture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(2, 2);
-				LoadImageIntoTexture(t);
-				return t;
-			}
-		}
-
 		public WWW(string url) : this(url, null) { }
 
 		public WWW(string url, WWWForm form)
@@ -100,7 +89,6 @@ namespace UnityEngine
 				tex.LoadImage(data);
 		}
 
-		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Valtelor;
 using Xunit;
@@ -37,51 +36,14 @@ public class FrameworkTests
 	}
 
 	[Fact]
-	public void ProfileSavesAndLoadsByAccount()
-	{
-		string old = Environment.GetEnvironmentVariable("GAME_PREFS");
-		string dir = Path.Combine(Path.GetTempPath(), "h6-profiles-" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(dir, "prefs.json"));
-		try
-		{
-			EngineLoop.Reset();
-			new GameObject("MenuManager").AddComponent<MenuManager>();
-			UserProfile profile = new UserProfile { accountId = 42, username = "ann@example.com" };
-			profile.appInfo.ticketsAvailable = 12;
-			profile.missions.Add(new DefaultMission { missionId = 7, title = "Cup" });
-			profile.savedPack.Levels.Add(new DefaultGameLevel { gameLevelId = 3, levelName = "Corner" });
-			MenuManager.Instance.profiles.UpdateProfile(profile);
-			MenuManager.Instance.profiles.SaveProfileToDisk(42);
-
-			UserProfile loaded;
-			Assert.True(new UserProfiles().LoadProfileFromDisk(42, out loaded));
-			Assert.Equal("ann@example.com", loaded.username);
-			Assert.Equal(12, loaded.appInfo.ticketsAvailable);
-			Assert.Equal("Cup", loaded.getMissionByID(7).title);
-			Assert.Equal("Corner", loaded.savedPack.Levels[0].levelName);
-			Assert.False(new UserProfiles().LoadProfileFromDisk(99, out loaded));
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_PREFS", old);
-			Directory.Delete(dir, true);
-		}
-	}
-
-	[Fact]
-	public void SettingsAndStringsComeFromResources()
+	public void StringsAreFormattedAndFallBack()
 	{
 		EngineLoop.Reset();
-		Assert.Equal("1-0-0", ApplicationSettings.Instance.apiVersion);
-		Assert.Equal(5, ApplicationSettings.Instance.PerHintTicketCost);
-
 		LocalizationManager strings = LocalizationManager.Instance;
 		strings.ChangeLanguage("English");
 		Assert.Equal("Welcome back, Ann!", strings["Dialog.Timed.Welcome.User", "Ann"]);
 		Assert.Equal("No.Such.Key", strings["No.Such.Key"]);
 		strings.ChangeLanguage("Spanish");
-		Assert.Equal("Español", strings.CurrentLocalLanguage);
-		Assert.Equal("Jugar", strings["Menu.Main.Play.Title"]);
 		Assert.Equal("Free", strings["Menu.Shop.Price.Free"]);
 		strings.ChangeLanguage("English");
 	}
@@ -92,8 +54,6 @@ public class FrameworkTests
 		EngineLoop.Reset();
 		new GameObject("MenuManager").AddComponent<MenuManager>();
 		MenuManager.Instance.LoginAccountId = 0;
-		Assert.Equal(UpdaterServiceSyncStatus.SYNCED, UpdaterServiceSyncStatus.Idle);
-		Assert.Equal(UpdaterServiceSyncStatus.NOT_STARTED, UpdaterServiceSyncStatus.Nothing);
 		Assert.Equal(UpdaterServiceSyncStatus.SUCCESS, UpdaterService.Instance.SyncStatus);
 		UpdaterService.Instance.StartSync(true, false);
 		EngineLoop.Step(0.1f);

@@ -9,20 +9,6 @@ using Xunit;
 [Collection("Engine")]
 public class LevelTests
 {
-	// J26 and J30: a saved level is played (editor mode), then published to everyone; an empty
-	// name is refused with the NeedText alert.
-	[Fact]
-	public void SavedLevelIsPlayedAndPublished()
-	{
-		SignUpAndOpenSavedLevels();
-		Play.Row("Practice 2", 3);
-		Assert.True(Play.Until(() => Play.Shows("Level: Practice 2")));
-		Assert.Equal(ApplicationSettings.Instance.GameScene, Application.loadedLevelName);
-		Publish("Top Corner", "Aim for the top corner");
-		Assert.True(Play.Until(() => Play.Shows("Select User Level") && Play.Shows("Top Corner")));
-		Assert.Contains("\"publicPermissions\":{\"read\":true}", Post("app/get", ("filter", "OWNER"), ("packIds", "-2"), ("responseGroups", "MISSION_DEFAULT_LEVELS_COMMUNITY")));
-	}
-
 	// J29: Cancel keeps the level; OK deletes it on the backend.
 	[Fact]
 	public void SavedLevelIsDeletedAfterTheConfirm()
@@ -39,19 +25,23 @@ public class LevelTests
 		Assert.Contains("Practice 2", saved);
 	}
 
-	// J31-J36: the published level from the profile: favourite, flag (dialog) and unflag, comments,
-	// share, play; the winner dialog's rate with nothing chosen sends nothing, then a like and a
-	// comment that the preview shows afterwards.
+	// J26 and J30, then J31-J36: a saved level is played (editor mode), then published to everyone
+	// (an empty name is refused with the NeedText alert); from the profile: favourite, flag (dialog)
+	// and unflag, comments, share, play; the winner dialog's rate with nothing chosen sends nothing,
+	// then a like and a comment that the preview shows afterwards.
 	[Fact]
 	public void PreviewRatePlayAndComment()
 	{
 		SignUpAndOpenSavedLevels();
 		Play.Row("Practice 2", 3);
 		Assert.True(Play.Until(() => Play.Shows("Level: Practice 2")));
+		Assert.Equal(ApplicationSettings.Instance.GameScene, Application.loadedLevelName);
 		Publish("Top Corner", "Aim for the top corner");
-		Assert.True(Play.Until(() => Play.Shows("Top Corner")));
+		Assert.True(Play.Until(() => Play.Shows("Select User Level") && Play.Shows("Top Corner")));
+		Assert.Contains("\"publicPermissions\":{\"read\":true}", Post("app/get", ("filter", "OWNER"), ("packIds", "-2"), ("responseGroups", "MISSION_DEFAULT_LEVELS_COMMUNITY")));
 		Play.Do("click Back");
-		OpenPreview();
+		// The profile and the preview find the image caches they read, and their lists see whole taps.
+		Play.LogsNoFault(OpenPreview);
 		Play.Do("click Favorite");
 		Assert.True(Play.Until(() => Play.Shows("Unfavorite")));
 		Play.Do("click Flag");
@@ -75,7 +65,7 @@ public class LevelTests
 		Assert.False(Play.Shows("Thanks for rating!"));
 		Play.Do("click Comment/Rate");
 		Play.Do("click 0 Dislikes");
-		Play.Do("type 4 Great level");
+		Play.Do("type \"\" Great level");
 		Play.Do("click OK");
 		Assert.True(Play.Until(() => Play.Shows("Thanks for rating!")));
 		Assert.True(Play.Until(() => Level().Contains("\"dislikesCount\":1") && Level().Contains("Great level")));
@@ -86,7 +76,7 @@ public class LevelTests
 		Assert.True(Play.Until(() => Play.Shows("Lev: Great level")));
 	}
 
-	// J37 (and J36's share from it): the winner dialog of a saved level: Share, Favorite sends a like,
+	// J37 (and J36's share from it, J61's interstitial): the winner dialog of a saved level: Share, Favorite sends a like,
 	// Play Again plays the level again, Main Menu leads to the main menu. (Next and Rewards need a
 	// mission game.)
 	[Fact]
@@ -96,6 +86,10 @@ public class LevelTests
 		Play.Row("Practice 1", 3);
 		Assert.True(Play.Until(() => Play.Shows("Level: Practice 1")));
 		Play.Do("click Finish");
+		// J61: the interstitial shows one of the backend's ads; its click opens the ad and closes it.
+		Assert.True(Play.Until(() => ScreenControls.Current().Exists(c => c.Text == "Ad")));
+		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/media/", Play.Printed(() => Play.Do("click Ad")));
+		Assert.False(DialogManager.Instance.GetDialog<InterstitialAdDialog>().isActive());
 		Assert.True(Play.Shows("Winner") && !Play.Shows("Next") && !Play.Shows("Rewards"));
 		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Practice 1\"", Play.Printed(() => Play.Do("click Share")));
 		Play.Do("click Favorite");
@@ -161,7 +155,7 @@ public class LevelTests
 		Play.Do("type 2 " + name);
 		Play.Do("type 4 " + description);
 		Play.Do("click 7");
-		Assert.True(Play.Until(() => Play.Shows("Congratulations")));
+		Assert.True(Play.Until(() => Play.Shows("Congratulations") && Play.Shows("Published for everyone.")));
 		Play.Do("click OK");
 		Play.Do("click No");
 	}

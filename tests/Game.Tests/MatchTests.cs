@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Valtelor;
 using Xunit;
@@ -15,13 +13,13 @@ public class MatchTests
 	[Fact]
 	public void WholeMatchFromMenuToPlayAgain()
 	{
-		int submitted = Analytics("Submit_Score");
+		int submitted = Play.Sent("Submit_Score");
 		StartMatch();
 		PlayPair(Goal);
 		Assert.True(Play.Until(() => Play.Shows("End of Game")));
 		Assert.Equal(1, Team("LeftSide_Team").goals);
 		Assert.Equal(0, Team("RightSide_Team").goals);
-		Assert.True(Play.Until(() => Analytics("Submit_Score") == submitted + 1, 10));
+		Assert.True(Play.Until(() => Play.Sent("Submit_Score") == submitted + 1, 10));
 		Play.Do("click DONE");
 		Assert.True(Play.Until(() => Play.Shows("Play Again")));
 		Play.Do("click Play Again");
@@ -141,12 +139,5 @@ public class MatchTests
 	static Team Team(string name)
 	{
 		return GameObject.Find(name).GetComponent<Team>();
-	}
-
-	static int Analytics(string tag)
-	{
-		using HttpClient http = new HttpClient();
-		Match m = Regex.Match(http.GetStringAsync(TestSetup.Host + "/api/1-0-0/analytics/count").Result, "\"" + tag + "\":(\\d+)");
-		return m.Success ? int.Parse(m.Groups[1].Value) : 0;
 	}
 }

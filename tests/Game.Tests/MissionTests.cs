@@ -16,7 +16,7 @@ public class MissionTests
 	{
 		long account = SignUpAndOpenMissions();
 		Assert.True(Play.Shows("Active (2)") && Play.Shows("Pending (2)") && Play.Shows("Completed (0)"));
-		Play.Row("Warm-Up", -1);
+		Play.Row("Warm-Up", -2);
 		Assert.True(Play.Until(() => Play.Shows("Coach: Warm-Up") && Play.Shows("Score a goal in 8 seconds.")));
 		Play.Do("click Tasks");
 		Assert.True(Play.Shows("To do"));
@@ -55,18 +55,18 @@ public class MissionTests
 	}
 
 	// J24 with the share checks: a mission with a reward is not shared; with no friend or group there is
-	// no audience; with a friend the backend stores the share as an invite for that friend.
+	// no audience; shared with the friend alone, the backend stores it as that friend's invite and not as one of the sharer's.
 	[Fact]
 	public void ShareAMission()
 	{
 		SignUpAndOpenMissions();
-		Play.Row("Cup Qualifier", -1);
+		Play.Row("Cup Qualifier", -2);
 		Play.Do("click More");
 		Play.Do("click Share");
 		Assert.True(Play.Until(() => Play.Shows("Share Mission Error")));
 		Play.Do("click OK");
 		Play.Do("click Back");
-		Play.Row("Warm-Up", -1);
+		Play.Row("Warm-Up", -2);
 		Play.Do("click More");
 		Play.Do("click Share");
 		Assert.True(Play.Until(() => Play.Shows("My Friends")));
@@ -74,28 +74,32 @@ public class MissionTests
 		Assert.True(Play.Until(() => Play.Shows("Need Audience")));
 		Play.Do("click OK");
 
-		// A friend (made on the backend: both ask), whom the own profile brings when it is opened.
+		// A friend (made on the backend: both ask), whom the sync of the next start brings.
 		string friend = "friend-" + Guid.NewGuid().ToString("N");
 		long bo = Play.NewAccount(friend + "@example.com", "Bo");
 		Play.Post("consumer/login", ("username", friend + "@example.com"), ("password", "pw"), ("deviceId", friend));
 		Play.Post("consumer/connection/friend/request", ("deviceId", friend), ("connectionAccountId", MenuManager.Instance.LoginAccountId.ToString()));
 		Play.Post("consumer/connection/friend/request", ("deviceId", SystemInfo.deviceUniqueIdentifier), ("connectionAccountId", bo.ToString()));
-		Play.Do("click Back");
-		Play.Do("click Back");
-		Play.Do("click Back");
-		Assert.True(Play.Until(() => Play.Shows("Profile") && Play.Shows("Sync")));
-		Play.Do("click Profile");
-		Assert.True(Play.Until(() => Friends() != null && Friends().groups.Any(g => g.groupType == "FRIENDS" && g.connections.Count == 1)));
-		Play.Do("click Back");
+		Play.Start();
 		Assert.True(Play.Until(() => Play.Shows("Missions") && Play.Shows("Sync")));
+		Assert.True(Play.Until(() => Friends() != null && Friends().groups.Any(g => g.groupType == "FRIENDS" && g.connections.Count == 1)));
 		Play.Do("click Missions");
 		Assert.True(Play.Until(() => Play.Shows("Warm-Up")));
-		Play.Row("Warm-Up", -1);
+		Play.Row("Warm-Up", -2);
 		Play.Do("click More");
 		Play.Do("click Share");
+		// The friend alone: My Friends expanded, its header cleared, the friend's row chosen.
+		Play.Do("click Expand");
+		Play.Row("Bo", -1);
+		Play.Row("Bo", 1);
 		Play.Do("click Share");
 		Assert.True(Play.Until(() => ScreenControls.Current().Any(c => c.Kind == "label" && c.Text == "Friends")));
 		Assert.Matches("\"title\":\"Warm-Up\"[^{}]*\"inviteStatus\":\"PENDING\"", Play.Post("challenge/get", ("deviceId", friend)));
+		// The sharer's own list keeps its missions: the share is not an invite of hers.
+		Play.Do("click OK");
+		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MissionMenu);
+		Assert.True(Play.Until(() => Play.Shows("Pending (2)")));
+		Assert.Single(ScreenControls.Current(), c => c.Text == "Warm-Up");
 	}
 
 	static FriendInfoData Friends()
@@ -107,8 +111,12 @@ public class MissionTests
 	static long SignUpAndOpenMissions()
 	{
 		Play.SignUp("Ann");
-		Play.Do("click Missions");
-		Assert.True(Play.Until(() => Play.Shows("Warm-Up")));
+		// The list opens on the click's release and finds the mission pictures' cache.
+		Play.LogsNoFault(() =>
+		{
+			Play.Do("click Missions");
+			Assert.True(Play.Until(() => Play.Shows("Warm-Up")));
+		});
 		return MenuManager.Instance.LoginAccountId;
 	}
 }

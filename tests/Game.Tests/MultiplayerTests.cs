@@ -16,14 +16,17 @@ public class MultiplayerTests
 {
 	const string Goal = "drag 512 120 400 350", Saved = "drag 512 120 512 372";
 
-	// J14: both find each other through Quick Play, play the toss and the match, see the same score; quitting one shows the other the disconnect.
+	// J14: both find each other through Quick Play, play the toss and the match, see the same score; the scorer's copy sends
+	// the win and the other the loss; quitting one shows the other the disconnect.
 	[Fact]
 	public void QuickPlayMatchBetweenTwoCopies()
 	{
 		using Copy other = StartBoth();
 		Play.Do("click Quick Play");
 		other.Do("click Quick Play");
+		int won = Play.Sent("Win_Game_User"), lost = Play.Sent("Lose_Game_User");
 		PlayMatch(other);
+		Assert.True(Both(() => Play.Sent("Win_Game_User") == won + 1 && Play.Sent("Lose_Game_User") == lost + 1, 20));
 		other.Do("quit");
 		Assert.True(Both(() => Play.Shows("You have been disconnected from the other player"), 20));
 		Play.Do("click OK");
@@ -174,7 +177,6 @@ public class MultiplayerTests
 			ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = dir };
 			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
 			info.Environment["GAME_PREFS"] = Path.Combine(dir, "prefs.json");
-			info.Environment["GAME_DATA"] = Path.Combine(dir, "data");
 			info.Environment["GAME_DEVICE_ID"] = "device-bob";
 			info.Environment["GAME_PF_DIR"] = peers;
 			info.Environment.Remove("GAME_LOG");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 
@@ -10,9 +11,12 @@ using UnityEngine;
 static class Play
 {
 	// cleanDevice: no PlayerPrefs, as on a new device (read again after the reset, whose OnDestroy calls may still write some).
+	// The settings and the ad service (plain static singletons) are made again, as on a new start.
 	public static void Start(bool cleanDevice = false)
 	{
 		EngineLoop.Reset();
+		foreach (Type single in new[] { typeof(ApplicationSettings), typeof(Valtelor.ValtelorAdService) })
+			single.GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		if (cleanDevice && File.Exists(Environment.GetEnvironmentVariable("GAME_PREFS")))
 		{
 			File.Delete(Environment.GetEnvironmentVariable("GAME_PREFS"));
@@ -49,7 +53,7 @@ static class Play
 	{
 		string[] words = line.Split(' ', 2);
 		double seconds = Program.Run(words[0], words.Length > 1 ? words[1] : string.Empty);
-		Frames(5 + (int)(seconds * 30));
+		Frames(8 + (int)(seconds * 30));
 	}
 
 	public static bool Shows(string text)
@@ -90,12 +94,32 @@ static class Play
 		return printed.ToString();
 	}
 
+	// Runs the action with the engine log (GAME_LOG) on: it logs no exception and no missing image cache.
+	public static void LogsNoFault(Action action)
+	{
+		TextWriter error = Console.Error;
+		StringWriter logged = new StringWriter();
+		Environment.SetEnvironmentVariable("GAME_LOG", "1");
+		Console.SetError(logged);
+		try { action(); }
+		finally { Console.SetError(error); Environment.SetEnvironmentVariable("GAME_LOG", null); }
+		Xunit.Assert.DoesNotContain("[Exception]", logged.ToString());
+		Xunit.Assert.DoesNotContain("does not exist!", logged.ToString());
+	}
+
 	// A form posted to the backend stand-in's web API; its answer.
 	public static string Post(string path, params (string, string)[] fields)
 	{
 		using HttpClient http = new HttpClient();
 		FormUrlEncodedContent form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
 		return http.PostAsync(TestSetup.Host + "/api/1-0-0/" + path, form).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	// How often the backend stand-in was sent that analytic.
+	public static int Sent(string tag)
+	{
+		Match count = Regex.Match(Post("analytics/count"), "\"" + tag + "\":(\\d+)");
+		return count.Success ? int.Parse(count.Groups[1].Value) : 0;
 	}
 
 	// An account made on the backend directly, not through the program; its id.

@@ -42,7 +42,7 @@ public class ShopSettingsTests
 		Assert.Fail("no " + kind + " after " + label);
 	}
 
-	// J51 (by points, Global/Local) and J58 (the tutorial shows on first visit, and again once re-enabled).
+	// J51 (by points, Global/Local), J58 (the tutorial shows on first visit, and again once re-enabled) and J61's banner.
 	[Fact]
 	public void LeaderboardAndTutorials()
 	{
@@ -51,6 +51,9 @@ public class ShopSettingsTests
 		Play.Frames(10);
 		Play.Do("click Leaderboard");
 		Assert.True(Play.Until(() => Play.Shows("See how your points rank against every player.")));
+		// J61: the tutorial's banner shows one of the backend's ads; its click opens the ad.
+		Assert.True(Play.Until(() => Has("button", "Ad")));
+		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/media/", Play.Printed(() => Play.Do("click Ad")));
 		Play.Do("click Got it");
 		Assert.True(Play.Until(() => Has("label", name) && Has("label", "40")));
 		long[] points = ScreenControls.Current().Where(c => c.Text.StartsWith("Points: ")).Select(c => long.Parse(c.Text.Substring(8))).ToArray();
@@ -132,9 +135,9 @@ public class ShopSettingsTests
 		MenuManager.Navigation.SetForwardParameter("ACCOUNT_ID", MenuManager.Instance.LoginAccountId);
 		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.BadgesMenu);
 		Assert.True(Play.Until(() => Has("window", "Your Badges") && Has("choice", "Collector") && Has("choice", "Locked")));
-		// The badge grid's alert is called as (title, message), which binds to (message, confirm message): it shows the title only.
+		// A locked badge tells why.
 		Play.Do("click Locked");
-		Assert.True(Play.Until(() => Has("label", LocalizationManager.Instance["Dialog.Alert.Default.Title"]) && Has("button", "OK")));
+		Assert.True(Play.Until(() => Has("label", LocalizationManager.Instance["Dialog.Alert.Default.Title"]) && Has("label", LocalizationManager.Instance["Dialog.Alert.ContentLocked.Message"]) && Has("button", "OK")));
 	}
 
 	// J60, J59, J57, J56 (download with enough coins, too few offers the coin shop, open), J55.
@@ -181,68 +184,30 @@ public class ShopSettingsTests
 		{
 			LocalizationManager.Instance.ChangeLanguage("English");
 		}
+
+		// The volume is kept over a restart.
+		Play.Start();
+		Assert.True(Play.Until(() => Play.Shows("Sync")));
+		Play.Do("click Settings");
+		Assert.True(Play.Until(() => Has("slider", "0.25")));
+		Assert.Equal(0.25f, MenuManager.Instance.AppSettings.VolumeSFX);
 	}
 
-	// J51 (the NGUI twin), J20 and J61: the custom menus that nothing in src navigates to, set up as a scene would hold them.
+	// J51 (the NGUI twin) and J20: the screens that only the NGUI game-mode menu's buttons open.
 	[Fact]
-	public void NguiLeaderboardHowToAndAds()
+	public void NguiLeaderboardAndHowTo()
 	{
 		string name = SignUp();
-		GameObject board = new GameObject("LeaderboardActions");
-		board.SetActive(false);
-		LeaderboardActions actions = board.AddComponent<LeaderboardActions>();
-		actions.grid = new GameObject("Grid").AddComponent<UIGrid>();
-		actions.points = new GameObject("Points").AddComponent<UILabel>();
-		actions.rank = new GameObject("Rank").AddComponent<UILabel>();
-		actions.message = new GameObject("Message").AddComponent<UILabel>();
-		actions.pointTab = Tab(actions, "Points", "OnChangePointTab");
-		actions.challengeTab = Tab(actions, "Challenge", "OnChangeChallengeTab");
-		actions.tournamentTab = Tab(actions, "Tournament", "OnChangeTournamentTab");
-		actions.listItemPrefab = EngineLoop.NewPrefab("RankItem");
-		SetupRankItem row = actions.listItemPrefab.AddComponent<SetupRankItem>();
-		row.rankLabel = actions.listItemPrefab.AddComponent<UILabel>();
-		row.nameLabel = new GameObject("Name").AddComponent<UILabel>();
-		row.nameLabel.transform.parent = actions.listItemPrefab.transform;
-		row.pointsLabel = new GameObject("Score").AddComponent<UILabel>();
-		row.pointsLabel.transform.parent = actions.listItemPrefab.transform;
-		board.SetActive(true);
-		actions.OnShow();
-		Assert.True(Play.Until(() => actions.grid.transform.childCount > 0 && !actions.message.gameObject.activeSelf));
-		Assert.Contains(name, Enumerable.Range(0, actions.grid.transform.childCount).Select(i => actions.grid.transform.GetChild(i).GetComponent<SetupRankItem>().nameLabel.text));
+		Play.Do("click Play");
+		Play.Do("click Leaderboard");
+		LeaderboardActions actions = (LeaderboardActions)UnityEngine.Object.FindObjectOfType(typeof(LeaderboardActions));
+		Assert.True(Play.Until(() => Play.Shows(name) && !actions.message.gameObject.activeSelf));
 		Play.Do("click Tournament");
 		Assert.Equal(5, actions.tournamentTab.depth);
 		Assert.True(Play.Until(() => !actions.message.gameObject.activeSelf && actions.grid.transform.childCount > 0));
-
-		GameObject help = new GameObject("HowToActions");
-		help.SetActive(false);
-		HowToActions howTo = help.AddComponent<HowToActions>();
-		howTo.names = new[] { "overview.mp4" };
-		howTo.videoPlayer = new GameObject("Video").AddComponent<PlayVideo>();
-		help.SetActive(true);
-		Assert.Contains("PlayMovie: overview.mp4", Play.Printed(() => howTo.OnClickVideo("0")));
-		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/game/fingerfootball/rules.html", Play.Printed(() => howTo.OnClickDocument("rules.html")));
-
-		// No ad anywhere: the tutorial's banner and an NGUI slot stay empty, and the manager has no service to offer.
-		GameObject slot = new GameObject("AdSlot");
-		NGUIAdCycler nguiAds = slot.AddComponent<NGUIAdCycler>();
-		nguiAds.NGUIAdPlacement = slot.AddComponent<UITexture>();
-		nguiAds.EnableCycling = true;
-		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.LeaderboardMenu);
-		Assert.True(Play.Until(() => Play.Shows("See how your points rank against every player.")));
-		Play.Frames(30);
-		TutorialDialog tutorial = DialogManager.Instance.GetDialog<TutorialDialog>();
-		Assert.True(tutorial.adCycler.isEnabled);
-		Assert.Null(tutorial.adCycler.CurrentAd);
-		Assert.Null(nguiAds.NGUIAdPlacement.mainTexture);
-		Assert.Equal(AdServices.ANY, ValtelorAdManager.Instance.NextAdService(AdLayoutType.click_banner));
-	}
-
-	static UIWidget Tab(LeaderboardActions actions, string text, string method)
-	{
-		UIToggle tab = new GameObject(text).AddComponent<UIToggle>();
-		tab.group = 3;
-		tab.gameObject.AddComponent<UILabel>().text = text;
-		tab.onChange.Add(new EventDelegate(actions, method));
-		return tab.gameObject.AddComponent<UIWidget>();
+		Play.Do("click Back");
+		Play.Do("click How To");
+		Assert.Contains("PlayMovie: overview.mp4", Play.Printed(() => Play.Do("click Overview")));
+		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/game/fingerfootball/rules.html", Play.Printed(() => Play.Do("click Rules")));
 	}
 }

@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class SocialTests : IDisposable
 {
-	static readonly string[] Settings = { "GAME_PREFS", "GAME_DATA", "GAME_DEVICE_ID" };
+	static readonly string[] Settings = { "GAME_PREFS", "GAME_DEVICE_ID" };
 	readonly Dictionary<string, string> saved = new Dictionary<string, string>();
 	readonly string run = Guid.NewGuid().ToString("N").Substring(0, 6);
 	readonly string ann, bob;
@@ -33,7 +33,6 @@ public class SocialTests : IDisposable
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId, name);
 		Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(dir, "prefs.json"));
-		Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(dir, "data"));
 		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", "device-" + name);
 		if (signUp)
 			Play.SignUp(name);
@@ -196,7 +195,8 @@ public class SocialTests : IDisposable
 		Until(() => Has("Friend Request"));
 	}
 
-	// J48 (an empty name is refused), J47 (the group and its member), J39 (counts and the public level).
+	// J48 (an empty name is refused), J47 (the group and its member), J39 (counts and the public level), J30 (a level published
+	// to the friend alone), then the groups list of a player with groups and no friends.
 	[Fact]
 	public void CreateGroupAndMyProfile()
 	{
@@ -223,6 +223,38 @@ public class SocialTests : IDisposable
 		Play.Do("click Back");
 		Play.Do("click Back");
 		Until(() => Has("Friends (1)") && Has("Groups (1)") && Play.Shows("Cup" + run));
+
+		// J30: a saved level published to the friend alone (My Friends expanded, the friend's row) reaches the friend's Missions.
+		As(ann);
+		Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Text == "Digital Locker"));
+		Until(() => Play.Shows("Practice 1"));
+		Play.Row("Practice 1", 3);
+		Until(() => Play.Shows("Level: Practice 1"));
+		Play.Do("click Publish");
+		Until(() => Play.Shows("User Audience"));
+		Play.Do("click " + (Index("My Friends") + 1));
+		ClickAfter(bob);
+		Play.Do("click Publish");
+		Until(() => Play.Shows("Description"));
+		Play.Do("type 4 For my friend");
+		Play.Do("click 7");
+		Until(() => Play.Shows("Published to your friends."));
+		As(bob);
+		Play.Do("click Missions");
+		Until(() => Play.Shows("Practice 1") && Play.Shows("Pending (3)"));
+
+		// Groups and no friends: the groups list still shows the group.
+		As(ann);
+		MyList(1);
+		Until(() => Has(bob));
+		ClickAfter(bob);
+		Until(() => Has("Remove Friend"));
+		Play.Do("click Remove Friend");
+		Until(() => Has("Friend Request"));
+		Play.Do("click Back");
+		Play.Do("click Back");
+		ClickAfter("Badges", 2);
+		Until(() => Has("Pals") && Has("1 members"));
 	}
 
 	// A public level of the logged-in account, sent the way the publish path sends it (app/post).

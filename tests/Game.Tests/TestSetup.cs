@@ -17,7 +17,6 @@ static class TestSetup
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 		Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(dir, "prefs.json"));
-		Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(dir, "data"));
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;

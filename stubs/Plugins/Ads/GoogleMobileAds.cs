@@ -3,7 +3,5 @@ namespace GoogleMobileAds.Api
 {
 	public enum AdPosition
 	{
-		Top,
-		Bottom
 	}
 }
