@@ -41,8 +41,8 @@ public static partial class Scenes
 		WinnerArt();
 		// The interstitial's ad slot, filled as the scene starts.
 		GameObject interstitial = GameObject.Find("InterstitialAdDialog");
-		interstitial.GetComponent<InterstitialAdDialog>().adCycler = interstitial.AddComponent<Valtelor.AdCycler>();
-		interstitial.GetComponent<Valtelor.AdCycler>().cycleAtStartup = true;
+		Valtelor.AdCycler ads = interstitial.GetComponent<InterstitialAdDialog>().adCycler = interstitial.AddComponent<Valtelor.AdCycler>();
+		ads.cycleAtStartup = true;
 		interstitial.AddComponent<AdSpot>();
 		GameObject go = Inactive("LevelPlay");
 		go.AddComponent<InterstitialNotifier>();

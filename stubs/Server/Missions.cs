@@ -41,10 +41,11 @@ namespace Server
 		// the seeded ones are default ads, so none when only targeted ads are asked.
 		object AdsFind(Req r)
 		{
+			string type = r.S("type").ToUpperInvariant();
 			int start = (int)Math.Max(0, r.L("start")), limit = r.Has("limit") ? (int)r.L("limit") : 5;
 			return Ok(new
 			{
-				item = db.Ads.Where(a => a.Type == r.S("type").ToUpperInvariant() && !r.B("targetedAdsOnly")).Skip(start).Take(limit > 0 ? limit : int.MaxValue)
+				item = db.Ads.Where(a => a.Type == type && !r.B("targetedAdsOnly")).Skip(start).Take(limit > 0 ? limit : int.MaxValue)
 					.Select(a => new { missionId = a.Id, title = a.Title, image = new { fullURL = Url(r, a.AssetId) } }).ToList(),
 			});
 		}
