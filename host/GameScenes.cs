@@ -32,10 +32,11 @@ public static partial class Scenes
 		GameObject help = GameField.Menu<HowToMenu>(2);
 		help.SetActive(false);
 		HowToActions howTo = help.AddComponent<HowToActions>();
-		howTo.names = new[] { "overview.mp4" };
+		howTo.names = new[] { "overview.mp4", "shooting.mp4" };
 		howTo.videoPlayer = GameField.Part(help, "Video").AddComponent<PlayVideo>();
 		help.SetActive(true);
 		GameField.Button(help, "Overview", new EventDelegate(() => howTo.OnClickVideo("0")));
+		GameField.Button(help, "Shooting", new EventDelegate(() => howTo.OnClickVideo("1")));
 		GameField.Button(help, "Rules", new EventDelegate(() => howTo.OnClickDocument("rules.html")));
 		GameField.Button(help, "Back", new EventDelegate(howTo, "OnClickBack"));
 		NguiLeaderboard(3);

@@ -98,7 +98,7 @@ public static partial class Scenes
 
 /// <summary>
 /// The ad spot beside an ad cycler (part of the slot's prefab): draws the game's own ad that the cycler renders, labelled
-/// "Ad" on the console; a click is the ad's click and opens the ad.
+/// "Ad" on the console; a click is the ad's click.
 /// </summary>
 public class AdSpot : MonoBehaviour
 {
@@ -106,9 +106,6 @@ public class AdSpot : MonoBehaviour
 	{
 		AdWrapper ad = message.GetParameter<AdWrapper>("ObjectToRender");
 		if (ad.adImage != null && GUI.Button(message.GetParameter<Rect>("Rect"), new GUIContent("Ad", ad.adImage.actualImage)))
-		{
 			ad.adClicked();
-			Application.OpenURL(ad.imageURL);
-		}
 	}
 }

@@ -299,8 +299,8 @@ public class CheckStartupType : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Clears the login flag and the back stack so the player cannot go back from the team-identity
-	/// screen (CustomMenus[1]) into the startup screen.
+	/// Clears the login flag and the back stack so the player cannot go back from the profile
+	/// screen into the startup screen.
 	/// </summary>
 	public void GotoProfileMenu()
 	{
@@ -494,7 +494,7 @@ public class CheckStartupType : MonoBehaviour {
 			if(profile == null)
 			{
 				yield return new WaitForEndOfFrame();
-				Debug.Log("Profile not loaded from disk, send to team-identity screen");
+				Debug.Log("Profile not loaded from disk, send to profile screen");
 				DialogManager.Instance.HideDialog<LoadingDialog>();	
 				GotoProfileMenu();
 			}

@@ -9,7 +9,7 @@ using Valtelor.Services.Responses.Games;
 
 /// <summary>
 /// The tournaments of the web API: the list (tournament/search), the rounds with their matches
-/// (tournament/round/search), one tournament (tournament/get) and, to play a match, the opponent
+/// (tournament/round/search) and, to play a match, the opponent
 /// (tournament/substitute), which becomes CurrentSettings. It also keeps each account's won, lost
 /// and tied matches per tournament in PlayerPrefs and reports results as analytics.
 /// </summary>

@@ -103,11 +103,11 @@ public class ValtelorAdManager
 	}
 
 	/// <summary>
-	/// Starts loading a platform ad's image (other services load their own ads).
+	/// Starts loading a platform ad's image each time it is its turn (other services load their own ads).
 	/// </summary>
 	public void PrepareAd(AdWrapper ad)
 	{
-		if (ad.adService == AdServices.VALTELOR && ad.loadImage == null && ad.adImage == null)
+		if (ad.adService == AdServices.VALTELOR && ad.loadImage == null)
 		{
 			ad.loadImage = MenuManager.Instance.caches.GetAsset("MissionImages", ad.imageURL);
 		}

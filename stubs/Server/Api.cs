@@ -51,10 +51,9 @@ namespace Server
 				{ "ads/find", AdsFind },
 				{ "tournament/search", TournamentSearch },
 				{ "tournament/round/search", RoundSearch },
-				{ "tournament/get", r => MissionAnswer(r, "TOURNAMENT") },
 				{ "tournament/substitute", Substitute },
-				{ "score/create", r => ScoreSave(r, r.L("accountId")) },
-				{ "score/save", r => ScoreSave(r, Me(r) == null ? 0 : Me(r).Id) },
+				{ "score/create", r => ScoreSave(r, r.L("accountId"), true) },
+				{ "score/save", r => ScoreSave(r, Me(r) == null ? 0 : Me(r).Id, false) },
 				{ "score/get", ScoreGet },
 				{ "ranking", Ranking },
 				{ "ticket/update", TicketUpdate },
@@ -156,7 +155,7 @@ namespace Server
 
 		long Points(long id)
 		{
-			return db.Scores.Where(s => s.AccountId == id).Sum(s => (long)s.Points);
+			return db.Scores.Where(s => s.AccountId == id).Sum(s => (long)s.Points) + (db.Accounts.GetValueOrDefault(id)?.MatchPoints ?? 0);
 		}
 
 		Dictionary<string, object> Profile(Account a, Account viewer, Req r)

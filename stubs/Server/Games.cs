@@ -159,12 +159,13 @@ namespace Server
 		{
 			Account me = Me(r);
 			string groups = r.S("responseGroups").ToUpperInvariant(), q = Uri.UnescapeDataString(r.S("q")).Trim();
-			bool ownOnly = r.S("filter").ToUpperInvariant().Contains("OWNER");
+			string filter = r.S("filter").ToUpperInvariant();
+			bool ownOnly = filter.Contains("OWNER");
 			List<long> owners = r.Ids("ownerId"), levelIds = r.Ids("gameLevelIds"), packIds = r.Ids("packIds"), gameIds = r.Ids("gameIds"), missionIds = r.Ids("missionIds").Concat(r.Ids("challengeIds")).ToList();
 			IEnumerable<JsonObject> levels = db.Levels.Values.Where(l =>
 				(owners.Count == 0 || owners.Contains(N(l["ownerId"])))
 				&& (levelIds.Count == 0 || levelIds.Contains(N(l["gameLevelId"])))
-				&& (packIds.Count == 0 || packIds.Contains(N(l["packId"])) || (packIds.Contains(-2) && N(l["missionId"]) == 0 && IsPublic(l)))
+				&& (packIds.Count == 0 || packIds.Contains(N(l["packId"])) || (packIds.Contains(-2) && N(l["missionId"]) == 0 && (IsPublic(l) || (filter.Contains("FRIENDS") && CanRead(l, me)))))
 				&& (!ownOnly || (me != null && N(l["ownerId"]) == me.Id))
 				&& (gameIds.Count == 0 || gameIds.Contains(N(l["gameId"])))
 				&& (missionIds.Count == 0 || missionIds.Contains(N(l["missionId"])))
@@ -255,13 +256,8 @@ namespace Server
 			Mission m = new Mission { Id = db.NextId(), OwnerId = me.Id, Name = Str(level["name"]), Description = Str(level["description"]), Created = Store.Now, Start = Store.Now };
 			m.LevelIds.Add(N(level["gameLevelId"]));
 			foreach (JsonObject p in (permissions ?? new JsonArray()).OfType<JsonObject>())
-			{
-				IEnumerable<long> ids = p["friendGroup"] is JsonValue fg && fg.TryGetValue(out bool friends) && friends ? db.Friends(me.Id)
-					: p["connectionGroup"] is JsonObject g && N(g["connectionGroupId"]) != 0 ? db.Groups.GetValueOrDefault(N(g["connectionGroupId"]))?.Members ?? new List<long>()
-					: p["connection"] is JsonObject c ? new[] { N(c["connectionAccountId"]) != 0 ? N(c["connectionAccountId"]) : N(c["accountId"]) } : new long[0];
-				foreach (long id in ids.Where(db.Accounts.ContainsKey))
+				foreach (long id in Audience(me.Id, p).Where(db.Accounts.ContainsKey))
 					m.Invites[id] = "PENDING";
-			}
 			db.Missions[m.Id] = m;
 			return m;
 		}
@@ -306,7 +302,7 @@ namespace Server
 		{
 			Account me = Me(r);
 			Mission m = db.Missions.GetValueOrDefault(r.L("missionId"));
-			if (m == null || (kind == "TOURNAMENT" && m.Type != kind))
+			if (m == null)
 				return Fail("Mission not found");
 			if (kind == "invite" && (me == null || !m.Invites.ContainsKey(me.Id)))
 				return Fail("You have no invite to this mission");
@@ -370,10 +366,13 @@ namespace Server
 			return s;
 		}
 
-		object ScoreSave(Req r, long account)
+		// score/create (a tournament match: tournament = missionId, round = packId, match = gameLevelId) replaces the account's score for that match.
+		object ScoreSave(Req r, long account, bool replace)
 		{
 			if (!db.Accounts.ContainsKey(account))
 				return Fail("Account not found");
+			if (replace)
+				db.Scores.RemoveAll(s => s.AccountId == account && s.MissionId == r.L("missionId") && s.PackId == r.L("packId") && s.LevelId == r.L("gameLevelId"));
 			Score s = AddScore(account, r.L("missionId"), r.L("gameId"), r.L("packId"), r.L("gameLevelId"), (int)r.L("points"), (int)r.L("timeTaken"));
 			ChallengeScored(s);
 			return Ok(new { item = ScoreJson(s) }, "Score saved");
@@ -416,8 +415,7 @@ namespace Server
 			});
 		}
 
-		// ticket/update: REDEEMED spends (catalogue item price for APPLICATION, pack cost for PACK, else count);
-		// COMPLETED/USERS_PLAYED add count.
+		// ticket/update: REDEEMED spends (catalogue item price for APPLICATION, pack cost for PACK, else count).
 		object TicketUpdate(Req r)
 		{
 			Account me = Me(r);
@@ -455,11 +453,6 @@ namespace Server
 				else if (item != null)
 					me.Owned[item.Id] = me.Owned.GetValueOrDefault(item.Id) + count;
 				message = cost + " tickets redeemed";
-			}
-			else if (action == "COMPLETED" || action == "USERS_PLAYED")
-			{
-				me.Tickets += (int)Math.Max(0, r.L("count"));
-				message = r.L("count") + " tickets earned";
 			}
 			else
 				return Fail("Unknown ticket action");
@@ -518,8 +511,16 @@ namespace Server
 			string tag = r.S("tag");
 			if (tag == "")
 				return Fail("No tag");
-			db.Analytics[tag] = db.Analytics.GetValueOrDefault(tag) + 1;
+			Count(tag, Me(r), r.L("achievementIncrement"));
 			return Ok();
+		}
+
+		// Counts the tag; a Submit_Score's increment counts to the sending account's points.
+		void Count(string tag, Account sender, long increment)
+		{
+			db.Analytics[tag] = db.Analytics.GetValueOrDefault(tag) + 1;
+			if (tag == "Submit_Score" && sender != null)
+				sender.MatchPoints += increment;
 		}
 
 		object AnalyticBatch(Req r)
@@ -530,9 +531,10 @@ namespace Server
 			JsonArray items = data?["items"] as JsonArray ?? new JsonArray();
 			foreach (JsonNode item in items)
 			{
-				string tag = item is JsonObject o ? Str(o["tag"]) : "";
+				JsonObject o = item as JsonObject;
+				string tag = o == null ? "" : Str(o["tag"]);
 				if (tag != "")
-					db.Analytics[tag] = db.Analytics.GetValueOrDefault(tag) + 1;
+					Count(tag, db.Accounts.GetValueOrDefault(N(o["accountId"])), N(o["achievementIncrement"]));
 			}
 			return Ok(new { count = items.Count });
 		}

@@ -1,4 +1,4 @@
-// Stands in for the game's backend web API: the levels a new account starts with, and which levels everyone may see.
+// Stands in for the game's backend web API: the levels a new account starts with, and who may see a level.
 using System.Text.Json.Nodes;
 
 namespace Server
@@ -25,6 +25,21 @@ namespace Server
 		static bool IsPublic(JsonObject level)
 		{
 			return level["userPermissionsList"]?["publicPermissions"]?["read"] is JsonValue v && v.TryGetValue(out bool read) && read;
+		}
+
+		// The accounts one of the owner's permissions names: the owner's friends, a group's members or one connection.
+		IEnumerable<long> Audience(long owner, JsonObject p)
+		{
+			return p["friendGroup"] is JsonValue fg && fg.TryGetValue(out bool friends) && friends ? db.Friends(owner)
+				: p["connectionGroup"] is JsonObject g && N(g["connectionGroupId"]) != 0 ? db.Groups.GetValueOrDefault(N(g["connectionGroupId"]))?.Members ?? new List<long>()
+				: p["connection"] is JsonObject c ? new[] { N(c["connectionAccountId"]) != 0 ? N(c["connectionAccountId"]) : N(c["accountId"]) } : new long[0];
+		}
+
+		// Published to the account: one of the level's permissions that allow reading names it.
+		bool CanRead(JsonObject level, Account a)
+		{
+			return a != null && (level["userPermissionsList"]?["userPermissions"] as JsonArray ?? new JsonArray()).OfType<JsonObject>()
+				.Any(p => p["permissions"]?["read"] is JsonValue v && v.TryGetValue(out bool read) && read && Audience(N(level["ownerId"]), p).Contains(a.Id));
 		}
 	}
 }

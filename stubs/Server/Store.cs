@@ -11,6 +11,8 @@ namespace Server
 		public long AssetId;
 		public double Latitude, Longitude;
 		public int Tickets = Store.StartTickets;
+		// The achievementIncrement of its Submit_Score analytics (the scores of its matches).
+		public long MatchPoints;
 		public Dictionary<long, int> Owned = new Dictionary<long, int>();
 		public HashSet<long> Packs = new HashSet<long>();
 	}
@@ -144,11 +146,11 @@ namespace Server
 			}
 			SeedChallenges();
 
-			// One default (not targeted) ad for each ad slot the game fills, full screen and banner, with a blank image.
+			// Two default (not targeted) ads with a blank image.
 			Media blank = new Media { Id = NextId(), Data = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="), Caption = "Blank" };
 			Media[blank.Id] = blank;
-			foreach (string slot in new[] { "Full-screen", "Banner" })
-				Ads.Add(new Ad { Id = NextId(), AssetId = blank.Id, Title = slot + " ad" });
+			for (int i = 1; i <= 2; i++)
+				Ads.Add(new Ad { Id = NextId(), AssetId = blank.Id, Title = "Ad " + i });
 		}
 
 		// The game's own challenge missions, one level each (gameData "timer,canMiss,shots,tokens,bonus").

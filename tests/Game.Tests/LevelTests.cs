@@ -86,10 +86,7 @@ public class LevelTests
 		Play.Row("Practice 1", 3);
 		Assert.True(Play.Until(() => Play.Shows("Level: Practice 1")));
 		Play.Do("click Finish");
-		// J61: the interstitial shows one of the backend's ads; its click opens the ad and closes it.
-		Assert.True(Play.Until(() => ScreenControls.Current().Exists(c => c.Text == "Ad")));
-		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/media/", Play.Printed(() => Play.Do("click Ad")));
-		Assert.False(DialogManager.Instance.GetDialog<InterstitialAdDialog>().isActive());
+		AdShowsAndClosesOnClick();
 		Assert.True(Play.Shows("Winner") && !Play.Shows("Next") && !Play.Shows("Rewards"));
 		Assert.Contains("FacebookShare: level " + MenuManager.Instance.LevelId + " \"Practice 1\"", Play.Printed(() => Play.Do("click Share")));
 		Play.Do("click Favorite");
@@ -98,8 +95,17 @@ public class LevelTests
 		Assert.True(Play.Until(() => Play.Shows("Level: Practice 1") && !Play.Shows("Winner")));
 		Assert.True(Play.Until(() => Post("app/get", ("filter", "OWNER"), ("packIds", "-1"), ("responseGroups", "MISSION_DEFAULT_LEVELS_SAVED")).Contains("\"likesCount\":1")));
 		Play.Do("click Finish");
+		AdShowsAndClosesOnClick();
 		Play.Do("click Main Menu");
 		Assert.True(Play.Until(() => Play.Shows("Profile") && Play.Shows("Sync")));
+	}
+
+	// J61: the interstitial shows one of the backend's ads each time; its click closes it.
+	static void AdShowsAndClosesOnClick()
+	{
+		Assert.True(Play.Until(() => ScreenControls.Current().Exists(c => c.Text == "Ad")));
+		Play.Do("click Ad");
+		Assert.False(DialogManager.Instance.GetDialog<InterstitialAdDialog>().isActive());
 	}
 
 	// J25: the pack menu (as the winner dialog opens it): a free pack is open, Pro is bought with
@@ -150,7 +156,7 @@ public class LevelTests
 		Assert.True(Play.Shows("Description"));
 		Play.Do("type 2");
 		Play.Do("click 7");
-		Assert.True(Play.Shows("Need Text"));
+		Assert.True(Play.Shows("Please enter a name and a description."));
 		Play.Do("click OK");
 		Play.Do("type 2 " + name);
 		Play.Do("type 4 " + description);

@@ -14,12 +14,15 @@ public class MatchTests
 	public void WholeMatchFromMenuToPlayAgain()
 	{
 		int submitted = Play.Sent("Submit_Score");
-		StartMatch();
+		long account = Play.NewAccount("player" + Guid.NewGuid().ToString("N") + "@example.com", "Winner");
+		StartMatch(account);
 		PlayPair(Goal);
 		Assert.True(Play.Until(() => Play.Shows("End of Game")));
 		Assert.Equal(1, Team("LeftSide_Team").goals);
 		Assert.Equal(0, Team("RightSide_Team").goals);
 		Assert.True(Play.Until(() => Play.Sent("Submit_Score") == submitted + 1, 10));
+		// The win's score counts to the player's points (the leaderboard's Points).
+		Assert.Matches("\"points\":[1-9]", Play.Post("consumer/profile/get", ("accountId", account.ToString())));
 		Play.Do("click DONE");
 		Assert.True(Play.Until(() => Play.Shows("Play Again")));
 		Play.Do("click Play Again");

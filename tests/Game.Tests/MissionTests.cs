@@ -63,7 +63,7 @@ public class MissionTests
 		Play.Row("Cup Qualifier", -2);
 		Play.Do("click More");
 		Play.Do("click Share");
-		Assert.True(Play.Until(() => Play.Shows("Share Mission Error")));
+		Assert.True(Play.Until(() => Play.Shows("A mission with rewards cannot be shared.")));
 		Play.Do("click OK");
 		Play.Do("click Back");
 		Play.Row("Warm-Up", -2);
@@ -71,7 +71,7 @@ public class MissionTests
 		Play.Do("click Share");
 		Assert.True(Play.Until(() => Play.Shows("My Friends")));
 		Play.Do("click Share");
-		Assert.True(Play.Until(() => Play.Shows("Need Audience")));
+		Assert.True(Play.Until(() => Play.Shows("Choose at least one friend or group to share with.")));
 		Play.Do("click OK");
 
 		// A friend (made on the backend: both ask), whom the sync of the next start brings.

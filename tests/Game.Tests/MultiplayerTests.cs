@@ -54,6 +54,8 @@ public class MultiplayerTests
 		using HttpClient http = new HttpClient();
 		string reply = http.PostAsync(TestSetup.Host + "/api/1-0-0/score/get", new FormUrlEncodedContent(new Dictionary<string, string> { ["accountId"] = me.ToString(), ["missionId"] = tournament.ToString() })).Result.Content.ReadAsStringAsync().Result;
 		Assert.Contains("\"points\":" + goals + ",", reply);
+		// Both copies send both scores; one stays per player and match.
+		Assert.Contains("\"scoreValue\":1,", Play.Post("ranking", ("rankType", "ACTIONS"), ("withinAccountIds", me.ToString())));
 	}
 
 	// Both copies signed up (Ann here, Bob there), at the game-mode menu, with one kick each per period.

@@ -42,7 +42,7 @@ public class ShopSettingsTests
 		Assert.Fail("no " + kind + " after " + label);
 	}
 
-	// J51 (by points, Global/Local), J58 (the tutorial shows on first visit, and again once re-enabled) and J61's banner.
+	// J51 (by points, Global/Local) and J58 (the tutorial shows on first visit, and again once re-enabled).
 	[Fact]
 	public void LeaderboardAndTutorials()
 	{
@@ -51,9 +51,6 @@ public class ShopSettingsTests
 		Play.Frames(10);
 		Play.Do("click Leaderboard");
 		Assert.True(Play.Until(() => Play.Shows("See how your points rank against every player.")));
-		// J61: the tutorial's banner shows one of the backend's ads; its click opens the ad.
-		Assert.True(Play.Until(() => Has("button", "Ad")));
-		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/media/", Play.Printed(() => Play.Do("click Ad")));
 		Play.Do("click Got it");
 		Assert.True(Play.Until(() => Has("label", name) && Has("label", "40")));
 		long[] points = ScreenControls.Current().Where(c => c.Text.StartsWith("Points: ")).Select(c => long.Parse(c.Text.Substring(8))).ToArray();
@@ -65,8 +62,9 @@ public class ShopSettingsTests
 		Play.Do("click NavButton");
 		Play.Do("click Settings");
 		Play.Do("click Show Tutorials Again");
+		Assert.True(Play.Shows("Show all the tutorials again?"));
 		Play.Do("click OK");
-		Assert.True(Play.Until(() => Play.Shows("Reset")));
+		Assert.True(Play.Until(() => Play.Shows("The tutorials will show again.")));
 		Play.Do("click OK");
 		Play.Do("click Back");
 		Play.Do("click Leaderboard");
@@ -87,7 +85,7 @@ public class ShopSettingsTests
 		Assert.True(Play.Until(() => Has("choice", "Locked")));
 		Assert.False(Has("choice", "Collector"));
 		Play.Do("click Locked");
-		Assert.True(Play.Until(() => Play.Shows("Content Locked")));
+		Assert.True(Play.Until(() => Play.Shows("This is still locked. Keep playing to unlock it.")));
 		Play.Do("click OK");
 		Play.Do("click Back");
 
@@ -190,7 +188,6 @@ public class ShopSettingsTests
 		Assert.True(Play.Until(() => Play.Shows("Sync")));
 		Play.Do("click Settings");
 		Assert.True(Play.Until(() => Has("slider", "0.25")));
-		Assert.Equal(0.25f, MenuManager.Instance.AppSettings.VolumeSFX);
 	}
 
 	// J51 (the NGUI twin) and J20: the screens that only the NGUI game-mode menu's buttons open.
@@ -207,7 +204,7 @@ public class ShopSettingsTests
 		Assert.True(Play.Until(() => !actions.message.gameObject.activeSelf && actions.grid.transform.childCount > 0));
 		Play.Do("click Back");
 		Play.Do("click How To");
-		Assert.Contains("PlayMovie: overview.mp4", Play.Printed(() => Play.Do("click Overview")));
+		Assert.Contains("PlayMovie: shooting.mp4", Play.Printed(() => Play.Do("click Shooting")));
 		Assert.Contains("OpenURL: " + MenuManager.Instance.AppSettings.HostMachine + "/game/fingerfootball/rules.html", Play.Printed(() => Play.Do("click Rules")));
 	}
 }

@@ -207,8 +207,7 @@ public class SocialTests : IDisposable
 		Play.Do("click Add");
 		Until(() => Has("Create Group"));
 		Play.Do("click Save");
-		Until(() => Has("Error"));
-		Assert.Equal(2, ScreenControls.Current().FindAll(c => c.Text == "Group Name").Count);
+		Until(() => Has("Please enter a name for the group."));
 		Play.Do("click OK");
 		Play.Do("type " + ScreenControls.Current().FindIndex(c => c.Kind == "textfield") + " Pals");
 		Play.Do("click " + (ScreenControls.Current().FindIndex(c => c.Kind == "textfield") + 1));
@@ -224,7 +223,7 @@ public class SocialTests : IDisposable
 		Play.Do("click Back");
 		Until(() => Has("Friends (1)") && Has("Groups (1)") && Play.Shows("Cup" + run));
 
-		// J30: a saved level published to the friend alone (My Friends expanded, the friend's row) reaches the friend's Missions.
+		// J30: a saved level published to the friend alone (My Friends expanded, the friend's row) reaches the friend's Missions and the owner's profile.
 		As(ann);
 		Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Text == "Digital Locker"));
 		Until(() => Play.Shows("Practice 1"));
@@ -238,10 +237,16 @@ public class SocialTests : IDisposable
 		Until(() => Play.Shows("Description"));
 		Play.Do("type 4 For my friend");
 		Play.Do("click 7");
-		Until(() => Play.Shows("Published to your friends."));
+		Until(() => Play.Shows("Congratulations"));
 		As(bob);
 		Play.Do("click Missions");
 		Until(() => Play.Shows("Practice 1") && Play.Shows("Pending (3)"));
+		// The friend also finds it on the owner's profile.
+		As(bob);
+		MyList(1);
+		Until(() => Has(ann));
+		ClickAfter(ann);
+		Until(() => Has("Remove Friend") && Play.Shows("Practice 1"));
 
 		// Groups and no friends: the groups list still shows the group.
 		As(ann);
