@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -51,9 +50,7 @@ public class MultiplayerTests
 		PlayMatch(other);
 		long tournament = TournamentSingleton.Instance.CurrentSettings.TournamentId, me = MenuManager.Instance.profiles.currentProfile.accountId;
 		int goals = GameObject.Find(PlayerPrefs.GetInt("L_USER_HOST") == 1 ? "LeftSide_Team" : "RightSide_Team").GetComponent<Team>().goals;
-		using HttpClient http = new HttpClient();
-		string reply = http.PostAsync(TestSetup.Host + "/api/1-0-0/score/get", new FormUrlEncodedContent(new Dictionary<string, string> { ["accountId"] = me.ToString(), ["missionId"] = tournament.ToString() })).Result.Content.ReadAsStringAsync().Result;
-		Assert.Contains("\"points\":" + goals + ",", reply);
+		Assert.Contains("\"points\":" + goals + ",", Play.Post("score/get", ("accountId", me.ToString()), ("missionId", tournament.ToString())));
 		// Both copies send both scores; one stays per player and match.
 		Assert.Contains("\"scoreValue\":1,", Play.Post("ranking", ("rankType", "ACTIONS"), ("withinAccountIds", me.ToString())));
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
@@ -71,6 +70,14 @@ public class SocialTests : IDisposable
 		Play.Do("click Profile");
 		Until(() => Has("Badges"));
 		ClickAfter("Badges", row);
+	}
+
+	// Profile -> Friends -> that friend's profile.
+	static void FriendProfile(string name)
+	{
+		MyList(1);
+		Until(() => Has(name));
+		ClickAfter(name);
 	}
 
 	// Community -> search for the name -> Add.
@@ -164,9 +171,7 @@ public class SocialTests : IDisposable
 	public void FollowBlockFlagAndRemoveFriend()
 	{
 		Befriend();
-		MyList(1);
-		Until(() => Has(bob));
-		ClickAfter(bob);
+		FriendProfile(bob);
 		Until(() => Has("Follow"));
 		Play.Do("click Follow");
 		Until(() => Has("Unfollow"));
@@ -243,16 +248,12 @@ public class SocialTests : IDisposable
 		Until(() => Play.Shows("Practice 1") && Play.Shows("Pending (3)"));
 		// The friend also finds it on the owner's profile.
 		As(bob);
-		MyList(1);
-		Until(() => Has(ann));
-		ClickAfter(ann);
+		FriendProfile(ann);
 		Until(() => Has("Remove Friend") && Play.Shows("Practice 1"));
 
 		// Groups and no friends: the groups list still shows the group.
 		As(ann);
-		MyList(1);
-		Until(() => Has(bob));
-		ClickAfter(bob);
+		FriendProfile(bob);
 		Until(() => Has("Remove Friend"));
 		Play.Do("click Remove Friend");
 		Until(() => Has("Friend Request"));
@@ -267,10 +268,6 @@ public class SocialTests : IDisposable
 	{
 		string data = "{\"levels\":[{\"missionId\":0,\"gameId\":0,\"packId\":-2,\"action\":\"SAVE\",\"level\":{\"gameLevelId\":0,\"name\":\"" + name
 			+ "\",\"userPermissionsList\":{\"publicPermissions\":{\"read\":true}}}}]}";
-		using (HttpClient http = new HttpClient())
-		{
-			FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { ["accountId"] = MenuManager.Instance.LoginAccountId.ToString(), ["data"] = data });
-			Assert.Contains("\"valid\":true", http.PostAsync(TestSetup.Host + "/api/" + ApplicationSettings.Instance.apiVersion + "/app/post", form).Result.Content.ReadAsStringAsync().Result);
-		}
+		Assert.Contains("\"valid\":true", Play.Post("app/post", ("accountId", MenuManager.Instance.LoginAccountId.ToString()), ("data", data)));
 	}
 }
