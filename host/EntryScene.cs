@@ -45,11 +45,12 @@ public static partial class Scenes
 			if (type != null)
 				Add(Inactive(menu.menuName), type, false);
 		}
-		// The parts the menus look up on their own object: the touch-scrolled lists and the profiles' level rows.
+		// The parts the menus look up on their own object: the touch-scrolled lists and the level rows of the profiles and Community.
 		foreach (Type menu in new[] { typeof(FriendsListMenu), typeof(GroupsListMenu), typeof(GroupDetailMenu), typeof(CreateGroupMenu), typeof(FriendSelectorMenu), typeof(LeaderboardMenu), typeof(ShopMenu), typeof(ShareMissionMenu) })
 			Part(menu, typeof(ScrollableView));
 		Part(typeof(ProfileMenu), typeof(LevelInfoDisplay));
 		Part(typeof(UserProfileMenu), typeof(LevelInfoDisplay));
+		Part(typeof(CommunityMenu), typeof(LevelInfoDisplay));
 		AddTeamIdentity();
 	}
 

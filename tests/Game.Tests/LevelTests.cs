@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The level jobs from the main menu: a new account's saved levels (the backend stand-in gives it
-// "Practice 1" and "Practice 2"), the level play scene, publishing, the preview, rating and packs.
+// "Practice 1" and "Practice 2"), the level play scene, publishing, the preview, rating, packs and Community.
 [Collection("Engine")]
 public class LevelTests
 {
@@ -106,6 +106,32 @@ public class LevelTests
 		Assert.True(Play.Until(() => ScreenControls.Current().Exists(c => c.Text == "Ad")));
 		Play.Do("click Ad");
 		Assert.False(DialogManager.Instance.GetDialog<InterstitialAdDialog>().isActive());
+	}
+
+	// J38: Community lists other players' levels published for everyone, not their private ones; a
+	// search narrows the list, one that matches nothing shows the zero state; a row opens the preview.
+	[Fact]
+	public void CommunityListsAndSearchesPublicLevels()
+	{
+		string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+		long other = Play.NewAccount(tag + "@example.com", "Cleo");
+		foreach ((string name, string pack, string read) in new[] { ("Volley " + tag, "-2", "true"), ("Header " + tag, "-2", "true"), ("Secret " + tag, "-1", "false") })
+			Play.Post("app/post", ("accountId", other.ToString()), ("data", "{\"levels\":[{\"packId\":" + pack + ",\"action\":\"SAVE\",\"level\":{\"name\":\"" + name
+				+ "\",\"userPermissionsList\":{\"publicPermissions\":{\"read\":" + read + "}}}}]}"));
+		Play.SignUp("Lev");
+		Play.Do("click CommunityMenuButton");
+		Assert.True(Play.Until(() => Play.Shows("Volley " + tag + " by Cleo") && Play.Shows("Header " + tag)));
+		Assert.False(Play.Shows("Secret " + tag));
+		int search = ScreenControls.Current().FindIndex(c => c.Kind == "textfield");
+		Play.Do("type " + search + " zzz" + tag);
+		Play.Do("click " + (search + 1));
+		Assert.True(Play.Until(() => Play.Shows("No levels found.")));
+		Play.Do("type " + search + " Volley " + tag);
+		Play.Do("click " + (search + 1));
+		Assert.True(Play.Until(() => Play.Shows("Volley " + tag)));
+		Assert.False(Play.Shows("Header " + tag));
+		Play.Do("click ScrollViewItem");
+		Assert.True(Play.Until(() => Play.Shows("Level Preview") && Play.Shows("Volley " + tag + ": Cleo")));
 	}
 
 	// J25: the pack menu (as the winner dialog opens it): a free pack is open, Pro is bought with
