@@ -11,9 +11,6 @@ public class ARM {
 	}
 
 	public static Rect GetRectAR(ARAlignment alignment, PreserveAR preservation, Rect rect, Vector2 screenPosition) {
-		// Height must be non-zero; the ratio is only used when one axis is preserved.
-		float aspectRatio = rect.width / rect.height;
-		
 		Rect windowRect = new Rect();
 		float screenWidth = (float)Screen.width;
 		float screenHeight = (float)Screen.height;
@@ -26,12 +23,12 @@ public class ARM {
 		{
 			// WIDTH keeps the rect's own aspect by deriving the horizontal scale from the vertical
 			// one.
-			newWidth = newHeight * aspectRatio;
+			newWidth = newHeight;
 		}
 		else if(preservation == PreserveAR.HEIGHT)
 		{
 			// HEIGHT derives the vertical scale from the horizontal one instead.
-			newHeight = newWidth / aspectRatio;
+			newHeight = newWidth;
 		}
 		
 		Vector2 aspectMultiplier = new Vector2(newWidth, newHeight);
@@ -105,8 +102,6 @@ public class ARM {
 	
 	public static Rect GetRectAR(ARRect rect)
 	{
-		float aspectRatio = rect.rect.width / rect.rect.height;
-		
 		Rect windowRect = new Rect();
 		
 		Rect parentRect = new Rect(0,0,Screen.width, Screen.height);
@@ -131,11 +126,11 @@ public class ARM {
 		
 		if(rect.preservation == PreserveAR.WIDTH)
 		{
-			newWidth = newHeight * aspectRatio;
+			newWidth = newHeight;
 		}
 		else if(rect.preservation == PreserveAR.HEIGHT)
 		{
-			newHeight = newWidth / aspectRatio;
+			newHeight = newWidth;
 		}
 		
 		Vector2 aspectMultiplier = new Vector2(newWidth, newHeight);
