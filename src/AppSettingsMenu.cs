@@ -92,6 +92,7 @@ public class AppSettingsMenu : MonoBehaviour
 		// the same value so ShowAPNS sees no change on the first frame.
 		this.pushEnabled		= MenuManager.Instance.AppSettings.EnablePushNotifications;
 		this.pushComparison		= this.pushEnabled;
+		this.locationEnabled	= LocationEnabled;
 
 		// These are reset on every enable, overriding any inspector value, so the push and
 		// location rows stay hidden unless code re-enables them after this point.
