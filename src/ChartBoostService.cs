@@ -426,6 +426,23 @@ public class ChartBoostService : MonoBehaviour
         supportedAdMap[AdLayoutType.click_video] = rewardedAdContainer;
     }
 
+    // A failed cache is asked again after refetchDelay seconds, not on the next frame; the wrapper
+    // stays IN_PROGRESS meanwhile.
+    public float refetchDelay = 60f;
+
+    IEnumerator RefetchAfterFailure(AdContainer container, CBLocation location)
+    {
+        yield return new WaitForSeconds(refetchDelay);
+        foreach (AdWrapper ad in container.GetAllAds())
+        {
+            if (ad.chartBoostAdLocation.Equals(location) && ad.fetchStatus == AssetStatus.IN_PROGRESS)
+            {
+                ad.fetchStatus = AssetStatus.UNFETCHED;
+                container.FetchStatus = AssetStatus.UNFETCHED;
+            }
+        }
+    }
+
 	IEnumerator RequestAdCoroutine(AdLayoutType type, System.Action<AdWrapper,AdServices> callback)
     {
         AdWrapper ret = null;
@@ -458,6 +475,10 @@ public class ChartBoostService : MonoBehaviour
     {
         // Failure, dismiss and close clear currentAd; click and display leave it in place.
         Debug.Log( string.Format("didFailToLoadInterstitial: {0} at location {1}", error, location) );
+        if (supportedAdMap.ContainsKey(AdLayoutType.click_full))
+        {
+            StartCoroutine(RefetchAfterFailure(supportedAdMap[AdLayoutType.click_full], location));
+        }
         if (currentAd != null)
         {
             currentAd.adFailedToLoad();
@@ -558,6 +579,10 @@ public class ChartBoostService : MonoBehaviour
     void didFailToLoadRewardedVideo(CBLocation location, CBImpressionError error)
     {
         Debug.Log(string.Format("didFailToLoadRewardedVideo: {0} at location {1}", error, location));
+        if (supportedAdMap.ContainsKey(AdLayoutType.click_video))
+        {
+            StartCoroutine(RefetchAfterFailure(supportedAdMap[AdLayoutType.click_video], location));
+        }
         if (currentAd != null)
         {
             currentAd.adFailedToLoad();
