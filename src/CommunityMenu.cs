@@ -39,6 +39,8 @@ public class CommunityMenu : MonoBehaviour {
     /// </summary>
     private static UserProfile searchResults = new UserProfile();
     private static string searchString = string.Empty;
+    // The text of the last search pressed; later pages go on with it, whatever is typed since.
+    private static string lastSearchString = string.Empty;
     
     private LevelInfoDisplay levelInfoDisplay;
     
@@ -142,11 +144,12 @@ public class CommunityMenu : MonoBehaviour {
         if (page == 0) {
             showResultCount = 0;
             searchResults.communityPack.Levels.Clear();
+            lastSearchString = searchString;
         }
         lastPage = page;
         
         FindLevelRequest request = new FindLevelRequest();
-        request.SearchString = searchString;
+        request.SearchString = lastSearchString;
         request.SortField = SortFields.LEVEL_CREATED;
         request.ResultsInDescendingOrder = true;
         // A zero-based page turns into an item offset, as on the profiles.

@@ -191,11 +191,12 @@ public class CommunityUserMenu : MonoBehaviour {
     }
     
     void SearchUsers(int page, int type) {
-        if (IsNewSearch(page, searchString, type)) {
+        string search = (page == 0) ? searchString : lastSearchString;
+        if (IsNewSearch(page, search, type)) {
             ResetSearch();
         }
             
-        lastSearchString = searchString;
+        lastSearchString = search;
         lastPage = page;
         lastSearchType = type;
         
@@ -204,7 +205,7 @@ public class CommunityUserMenu : MonoBehaviour {
         SearchUsersRequest request = new SearchUsersRequest();
         
         request.ResultsPerPage = resultsPerPage;
-        request.SearchString = searchString;
+        request.SearchString = search;
         // A zero-based page turns into an item offset; with 100 per page, page 2 starts at index
         // 200.
         request.StartIndex = (page * resultsPerPage);
