@@ -79,6 +79,7 @@ public class ConnectionData
         this.locationDisplay = response.getLocationDisplay();
         this.isFriendRequested = response.isFriendRequested;
         this.isFriendRequestPending = response.isFriendRequestPending;
+        this.title = response.title;
     }
 
     /// <summary>
@@ -112,8 +113,8 @@ public class ConnectionData
             response.isTrusted = obj.isTrusted;
             response.locationDisplay = obj.locationDisplay;
             response.profileImage = obj.profileImage;
-            // The title field is only written in this direction; the constructor from a response
-            // never fills it, so a round trip from a response leaves title unset.
+            // The title field is written in this direction and also filled by the constructor
+            // from a response, so a round trip from a response keeps the title.
             response.title = obj.title;
         }
 
