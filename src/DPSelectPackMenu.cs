@@ -789,8 +789,8 @@ public class DPSelectPackMenu : MonoBehaviour
 		request.OnRequestCompletion += (APIRequest obj) => 
 		{
 			var ticketResponse = obj.GetResponse<Valtelor.Services.Responses.Common.ProfileResponse>();
-			// Here the response is read without a null check, unlike the pack request.
-			if(ticketResponse.valid)
+			// A missing profile body is treated as a failed redemption.
+			if(ticketResponse != null && ticketResponse.valid)
 			{
 				MenuManager.Instance.profiles.UpdateProfile(new UserProfile(MenuManager.Instance.profiles.currentProfile.accountId, ticketResponse.profileInfo, ticketResponse.appInfo, null), true);
 				MenuManager.Instance.profiles.currentProfile = MenuManager.Instance.profiles.getProfile(MenuManager.Instance.LoginAccountId.ToString());
@@ -798,7 +798,7 @@ public class DPSelectPackMenu : MonoBehaviour
 			}
 			else
 			{
-				string message = ticketResponse.message;
+				string message = ticketResponse != null ? ticketResponse.message : LocalizationManager.Instance["Dialog.Alert.ServerError.Message"];
 				if(message != null && message.Length > 0)
 				{
 					DialogManager.Instance.ShowAlert(message);

@@ -440,7 +440,7 @@ public class ShopMenu : MonoBehaviour, IShowsTutorialAtStartup
 		
 		request.OnRequestCompletion += delegate(APIRequest obj) {
 			Valtelor.Services.Responses.Common.ProfileResponse response = obj.GetResponse<Valtelor.Services.Responses.Common.ProfileResponse>();
-			if(response.valid) {
+			if(response != null && response.valid) {
 				// Rebuilds the stored profile from the returned info and app info, keeping the
 				// current account id. currentProfile is then looked up again, so the shown ticket
 				// balance reflects the redemption.
@@ -456,8 +456,9 @@ public class ShopMenu : MonoBehaviour, IShowsTutorialAtStartup
 			
 				// A server message is shown only when it is not empty. A failure analytic is sent
 				// either way.
-				if(response.message != null && response.message.Length > 0 ) {
-					DialogManager.Instance.ShowAlert(response.message);
+				string message = response != null ? response.message : LocalizationManager.Instance["Dialog.Alert.ServerError.Message"];
+				if(message != null && message.Length > 0 ) {
+					DialogManager.Instance.ShowAlert(message);
 				}
 			
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Purchase_Item_Failed,obj.GetInternalData<PurchaseItemData>().Id);
