@@ -412,6 +412,8 @@ public class DPWinnerDialog : MonoBehaviour, IDialogRenderer {
 	void FBShare()
 	{
 		DefaultGameLevel level = MenuManager.Instance.ActiveLevel;
+		if(level == null)
+			return;
 		
 		string thumbnailUrl = level.image.thumbnailURL;
 		int levelId = level.GameLevelId;
@@ -521,6 +523,7 @@ public class DPWinnerDialog : MonoBehaviour, IDialogRenderer {
 		else {
 			if(GUI.Button( buttonRect.GetRectAR(theButton), nextButtonTexture, buttonStyle)) {
 				Application.LoadLevel(mainMenuScene);
+				setActive(false);
 			}
 		}
 	}
