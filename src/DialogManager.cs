@@ -377,11 +377,15 @@ public class DialogManager : MonoBehaviour
     }
 
     /// <summary>
-    /// onBeginLoad is accepted but never invoked here, and levelname is passed to BeginLoad, which
-    /// ignores it.
+    /// onBeginLoad, when given, runs just before loading begins, and levelname is passed to
+    /// BeginLoad, which ignores it.
     /// </summary>
     public void ShowLoadLevel(string levelname, string scene, System.Action onBeginLoad)
     {
+        if (onBeginLoad != null)
+        {
+            onBeginLoad();
+        }
         BeginLoad(levelname, scene);
     }
 
