@@ -433,9 +433,9 @@ public class EditProfileActions : MonoBehaviour, IMenuVisibilty
 
     private void OnRepositionLeague()
     {
-        // foundIndex is -1 when league is not in the active list, and GetChild would then fail
-        // before the null check.
+        // foundIndex is -1 when league is not in the active list; the first league is taken then.
         int foundIndex = SingletonScript<MascotAtlasHelper>.Instance.activeLeagueIndicies.IndexOf(league);
+        if (foundIndex < 0) foundIndex = 0;
         Transform star = grid.GetChild(foundIndex);
         star.GetComponent<UIToggle>().value = true;
         if (star != null)
@@ -462,6 +462,7 @@ public class EditProfileActions : MonoBehaviour, IMenuVisibilty
     private void OnRepositionMascot()
     {
         int foundIndex = SingletonScript<MascotAtlasHelper>.Instance.GetMascotIndexByName(league, mascot);
+        if (foundIndex < 0) foundIndex = 0;
         Transform star = grid.GetChild(foundIndex);
         star.GetComponent<UIToggle>().value = true;
 
