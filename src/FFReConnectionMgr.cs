@@ -216,7 +216,7 @@ public class FFReConnectionMgr: SingletonScript<FFReConnectionMgr>, PeerStatusDe
 	//Start searching for the connected peer
 	public void startReconnection()
 	{
-    Log.t("FFReConnectionMgr", string.Format("Testing :: {0} :: startReconnection :: delegator :: {1}", this.GetType().Name, delegator.GetType().Name));
+    Log.t("FFReConnectionMgr", string.Format("Testing :: {0} :: startReconnection :: delegator :: {1}", this.GetType().Name, delegator.IsNotNull() ? delegator.GetType().Name : "null"));
 
     isPeerDisconnected = true;
     
