@@ -208,6 +208,11 @@ public class FriendSelectorMenu: MonoBehaviour {
 			}
 		}
 		
+		if(selectedFriends==null) {
+			selectedFriends = new ConnectionListResponse();
+			selectedFriends.connections = new List<ConnectionResponse>();
+		}
+		
 		// An empty account id is treated as the logged-in user's own list.
 		if(userAccountId.Equals(MenuManager.Instance.LoginAccountId.ToString()) ||
 		   userAccountId.Equals(string.Empty)) {
@@ -390,6 +395,11 @@ public class FriendSelectorMenu: MonoBehaviour {
 	}
 	
 	private void drawList(int id) {
+		// Cancel (BannerWindow) sets selectedFriends to null before this window is drawn in the
+		// same pass.
+		if(selectedFriends==null) {
+			return;
+		}
 		GUI.depth--;
 		rowRect = rect_ListView_Row.GetRectAR();
 		picRect = rect_ListView_Row_Pic.GetRectAR();
@@ -432,10 +442,10 @@ public class FriendSelectorMenu: MonoBehaviour {
 					myFriendsPicsLoading = new bool[respFriends.getConnectionsCount()];
 				}
 			}
-			// The header row counts even when the section is collapsed, since its toggle button is
-			// still drawn.
-			lineNumber++;
 		}
+		// The header row counts even when the section is collapsed or not loaded, since its toggle
+		// button is still drawn.
+		lineNumber++;
 		if(respPending!=null && isLoggedInUsersFriendList) {
 			if(expandedPending) {
 				lineNumber += getLineCountForSection(respPending);
@@ -444,8 +454,8 @@ public class FriendSelectorMenu: MonoBehaviour {
 					myPendingPicsLoading = new bool[respPending.getConnectionsCount()];
 				}
 			}
-			lineNumber++;
 		}
+		lineNumber++;
 		if(respFollowing!=null && isLoggedInUsersFriendList) {
 			if(expandedFollowing) {
 				lineNumber += getLineCountForSection(respFollowing);
@@ -454,8 +464,8 @@ public class FriendSelectorMenu: MonoBehaviour {
 					myFollowingPicsLoading = new bool[respFollowing.getConnectionsCount()];
 				}
 			}
-			lineNumber++;
 		}
+		lineNumber++;
 		if(respBlocked!=null && isLoggedInUsersFriendList) {
 			if(expandedBlocked) {
 				lineNumber += getLineCountForSection(respBlocked);
@@ -464,8 +474,8 @@ public class FriendSelectorMenu: MonoBehaviour {
 					myBlockedPicsLoading = new bool[respBlocked.getConnectionsCount()];
 				}
 			}
-			lineNumber++;
 		}
+		lineNumber++;
 		
 		// The content height must match the rows actually drawn below: one header row per shown
 		// section plus one row per name that passes the search. For example, 3 selected, 2

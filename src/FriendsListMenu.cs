@@ -439,8 +439,9 @@ public class FriendsListMenu : MonoBehaviour
 					myFriendsPicsLoading = new bool[respFriends.getConnectionsCount ()];
 				}
 			}
-			totalLineCount++;
 		}
+		// A section's header row is drawn before its response arrives, so it counts either way.
+		totalLineCount++;
 
 		if (respPending != null && isLoggedInUsersFriendList) {
 			if (expandedPending) {
@@ -450,6 +451,8 @@ public class FriendsListMenu : MonoBehaviour
 					myPendingPicsLoading = new bool[respPending.getConnectionsCount ()];
 				}
 			}
+		}
+		if (isLoggedInUsersFriendList) {
 			totalLineCount++;
 		}
 
@@ -461,6 +464,8 @@ public class FriendsListMenu : MonoBehaviour
 					myFollowingPicsLoading = new bool[respFollowing.getConnectionsCount ()];
 				}
 			}
+		}
+		if (isLoggedInUsersFriendList) {
 			totalLineCount++;
 		}
 
@@ -472,6 +477,8 @@ public class FriendsListMenu : MonoBehaviour
 					myBlockedPicsLoading = new bool[respBlocked.getConnectionsCount ()];
 				}
 			}
+		}
+		if (isLoggedInUsersFriendList) {
 			totalLineCount++;
 		}
 
