@@ -139,6 +139,11 @@ public class FriendSelectorMenu: MonoBehaviour {
 	
 	private void OnEnable() {
 		//reset
+		FriendsListMenu.destroyPics(selectedFriendsPics);
+		FriendsListMenu.destroyPics(myFriendsPics);
+		FriendsListMenu.destroyPics(myPendingPics);
+		FriendsListMenu.destroyPics(myFollowingPics);
+		FriendsListMenu.destroyPics(myBlockedPics);
 		selectedFriendsPics = null;
 		selectedFriendsPicsLoading = null;
 		

@@ -219,6 +219,10 @@ public class FriendsListMenu : MonoBehaviour
 	void OnDisable()
 	{
 		//	Clearing Textures
+		destroyPics (myFriendsPics);
+		destroyPics (myPendingPics);
+		destroyPics (myFollowingPics);
+		destroyPics (myBlockedPics);
 		myFriendsPics = null;
 		myFriendsPicsLoading = null;
 		myPendingPics = null;
@@ -227,6 +231,14 @@ public class FriendsListMenu : MonoBehaviour
 		myFollowingPicsLoading = null;
 		myBlockedPics = null;
 		myBlockedPicsLoading = null;
+	}
+
+	public static void destroyPics(Texture2D[] pics)
+	{
+		if (pics == null) return;
+		for (int i = 0; i < pics.Length; i++) {
+			if (pics[i] != null) Destroy (pics[i]);
+		}
 	}
 
 	/// <summary>

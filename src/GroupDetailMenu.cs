@@ -142,6 +142,10 @@ public class GroupDetailMenu : MonoBehaviour {
 	 void OnEnable() {
 		// Clearing the picture arrays makes drawList allocate them again at the current connection
 		// count.
+		FriendsListMenu.destroyPics(myFriendsPics);
+		FriendsListMenu.destroyPics(myPendingPics);
+		FriendsListMenu.destroyPics(myFollowingPics);
+		FriendsListMenu.destroyPics(myBlockedPics);
 		this.respFriends = null;
 		this.myFriendsPics = null;
 		myFriendsPicsLoading = null;
