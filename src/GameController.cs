@@ -127,6 +127,7 @@ public class GameController : Parent, IGameStatusUpdater
 	    
         AudioListener.volume = PlayerPrefs.GetFloat("SOUND_VALUE", 1);
         AudioListener.volume = PlayerPrefs.GetFloat("MUSIC_VALUE", 1);
+        gameType = (ScoreHandler.GameType)Enum.Parse(typeof(ScoreHandler.GameType), FFUtility.GetGamePlayVar("GameTypeMode", ScoreHandler.GameType.SINGLE_PLAYER.ToString()), true);
         switch (gameType)
         {
             case ScoreHandler.GameType.CHALLENGE:
@@ -1153,11 +1154,12 @@ public class GameController : Parent, IGameStatusUpdater
 
     private void OnRedeemError(string error)
     {
-        DialogManager.Instance.ShowAlert(error);
+        DialogManager.Instance.ShowAlert(error, EnableTouchInput);
     }
 
     private void OnRedeemException(Exception e)
     {
         UnityEngine.Debug.LogException(e);
+        DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.ServerError.Title"], LocalizationManager.Instance["Dialog.Alert.ServerError.Message"], EnableTouchInput);
     }
 }
