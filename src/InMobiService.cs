@@ -183,6 +183,7 @@ public class InMobiService : MonoBehaviour {
 			} else {
 				// The current ad is not the same, hide it before showing the other
 				Hide(currentAd);
+				currentAd = null;
 			}
 		}
 
@@ -314,6 +315,7 @@ public class InMobiService : MonoBehaviour {
 
 	public void HideAllAds() {
 		Hide(currentAd);
+		currentAd = null;
 	}
 
 	/// <summary>
