@@ -176,8 +176,8 @@ public class LevelPreviewMenu : MonoBehaviour {
 	public void onFacebookShare()
 	{
 		DefaultGameLevel level=MenuManager.Instance.levelToPreview;
-		// Assumes level.owner is non-null.
-		FacebookContainer.Instance.performShareLevelToWall(MenuManager.Instance.levelToPreview.gameLevelId, MenuManager.Instance.levelToPreview.image, level.levelName, level.owner.display, level.levelDescription);
+		// A level without an owner is shared with an empty author name.
+		FacebookContainer.Instance.performShareLevelToWall(MenuManager.Instance.levelToPreview.gameLevelId, MenuManager.Instance.levelToPreview.image, level.levelName, level.owner != null ? level.owner.display : string.Empty, level.levelDescription);
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Level_Shared_FB, MenuManager.Instance.levelToPreview.gameLevelId);
 	}
 
@@ -379,8 +379,8 @@ public class LevelPreviewMenu : MonoBehaviour {
 			APIRequest request = new APIRequest();
 			request.URL = MenuManager.Instance.levelToPreview.image.coverURL;
 			request.expectsImage = true;
-			// The request carries the level it was made for in InternalData, but the handlers
-			// write to whatever levelToPreview is current when they run.
+			// The request carries the level it was made for in InternalData, and the handlers
+			// write the image to that level.
 			request.InternalData = MenuManager.Instance.levelToPreview;
 			// The begin and end handlers switch the spinner on and off, so it clears on both
 			// success and error.
@@ -423,34 +423,46 @@ public class LevelPreviewMenu : MonoBehaviour {
 	{
 		// A completed request without a texture still falls back to the default image, so
 		// displayImage never stays null.
+		DefaultGameLevel level = (DefaultGameLevel)request.InternalData;
 		if (request.ResponseTexture != null) {
-			MenuManager.Instance.levelToPreview.displayImage = request.ResponseTexture;
+			level.displayImage = request.ResponseTexture;
 		} else {
-			MenuManager.Instance.levelToPreview.displayImage = defaultDisplayImage;
+			level.displayImage = defaultDisplayImage;
 		}
-		ShowLevelDetails();
+		if (level == MenuManager.Instance.levelToPreview) {
+			ShowLevelDetails();
+		}
 	}
 	
 	private void ImageFail(APIRequest request)
 	{
-		MenuManager.Instance.levelToPreview.displayImage = defaultDisplayImage;
-		ShowLevelDetails();
+		DefaultGameLevel level = (DefaultGameLevel)request.InternalData;
+		level.displayImage = defaultDisplayImage;
+		if (level == MenuManager.Instance.levelToPreview) {
+			ShowLevelDetails();
+		}
 	}
 	
 	private void GetProfileImage(APIRequest request)
 	{
+		DefaultGameLevel level = (DefaultGameLevel)request.InternalData;
 		if (request.ResponseTexture != null) {
-			MenuManager.Instance.levelToPreview.owner.displayImage = request.ResponseTexture;
+			level.owner.displayImage = request.ResponseTexture;
 		} else {
-			MenuManager.Instance.levelToPreview.owner.displayImage = defaultProfileTexture;
+			level.owner.displayImage = defaultProfileTexture;
 		}
-		ShowLevelDetails();
+		if (level == MenuManager.Instance.levelToPreview) {
+			ShowLevelDetails();
+		}
 	}
 	
 	private void ProfileImageFail(APIRequest request)
 	{
-		MenuManager.Instance.levelToPreview.owner.displayImage = defaultProfileTexture;
-		ShowLevelDetails();
+		DefaultGameLevel level = (DefaultGameLevel)request.InternalData;
+		level.owner.displayImage = defaultProfileTexture;
+		if (level == MenuManager.Instance.levelToPreview) {
+			ShowLevelDetails();
+		}
 	}
 	
 	private void ShowLevelDetails()
@@ -468,6 +480,9 @@ public class LevelPreviewMenu : MonoBehaviour {
 			showOfflineAlert();
 		} else {
 			DefaultGameLevel level = MenuManager.Instance.levelToPreview;
+			if (level.owner == null) {
+				return;
+			}
 			// Comparing against the login account id sends the player's own levels to their
 			// editable profile instead.
 			MenuManager.Instance.userProfileId = level.owner.accountId.ToString();
