@@ -590,8 +590,14 @@ public class CheckStartupType : MonoBehaviour {
 			SignupFullNameRequestEncoded req = obj as SignupFullNameRequestEncoded;
 			Debug.Log ("name: "+req.Name.ToString ());
 			Debug.Log ("email: "+req.Email.ToString ());
-			Debug.Log ("Guest account created, now logging in...");
-			StartCoroutine (logInGuestAccount());
+			ValtelorResponse signupResponse = obj.GetResponse<ValtelorResponse>();
+			if (signupResponse != null && signupResponse.valid) {
+				Debug.Log ("Guest account created, now logging in...");
+				StartCoroutine (logInGuestAccount());
+			} else {
+				ValtelorAPI.SendAnalytic("Sign_Up_Sign_Up_Failed");
+				DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.SignupUnsuccessful.Title"], LocalizationManager.Instance["Dialog.Alert.SignupUnsuccessful.Generic.Message"]);
+			}
 		};
 
 		request.ExternalData = new APILoadingData(true, true, false, LocalizationManager.Instance["API.Load.CreateAccount"]);

@@ -443,6 +443,7 @@ public class LogInMenu : MonoBehaviour {
 						FacebookContainer.Instance.performFacebookLogout( ()=> {
 							FacebookContainer.Instance.performFacebookLogIn(()=>{
 								performLogInWFacebook();
+								mobileFacebook = false;
 							}, null);
 						});
 						mobileFacebook = false;
@@ -568,7 +569,7 @@ public class LogInMenu : MonoBehaviour {
 		request.PushType = "GCM";
 		
 		request.OnRequestBegin += obj => DialogManager.Instance.ShowLoading(obj);
-		request.OnRequestEnd += obj => { };
+		request.OnRequestEnd += obj => DialogManager.Instance.HideLoading(obj);
 		request.OnRequestCompletion += registerGCMTokenSuccess;
 		request.OnRequestError += (APIRequest obj) => {
 			DialogManager.Instance.HideLoading(obj);
@@ -896,7 +897,13 @@ public class LogInMenu : MonoBehaviour {
 		};
 		
 		request.OnRequestCompletion += (APIRequest obj) => {
-			StartCoroutine(logInGuestAccount());
+			ValtelorResponse signupResponse = obj.GetResponse<ValtelorResponse>();
+			if (signupResponse != null && signupResponse.valid) {
+				StartCoroutine(logInGuestAccount());
+			} else {
+				ValtelorAPI.SendAnalytic("Sign_Up_Sign_Up_Failed");
+				DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.SignupUnsuccessful.Title"], LocalizationManager.Instance["Dialog.Alert.SignupUnsuccessful.Generic.Message"]);
+			}
 		};
 		
 		request.ExternalData = new APILoadingData(true, true, false, LocalizationManager.Instance["API.Load.CreateAccount"]);

@@ -87,6 +87,22 @@ public class AccountTests
 		{
 			Environment.SetEnvironmentVariable("GAME_SOCIAL_NAME", null);
 		}
+
+		// A device whose guest email another account holds: Skip ends at the sign-up alert, not in
+		// endless log-in and sign-up requests.
+		string device = "taken-" + Guid.NewGuid().ToString("N");
+		Play.NewAccount(device + "@valtelor.example", "Taken");
+		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", device);
+		try
+		{
+			FirstStart();
+			Play.Do("click Skip");
+			Assert.True(Play.Until(() => Play.Shows("Sign up was not successful.")));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_DEVICE_ID", null);
+		}
 	}
 
 	// J10 (name edit, shown after a restart) and J12 (Sync ends its loading dialog).
