@@ -74,7 +74,7 @@ public static partial class Scenes
 		MultiplayerDialogActions alerts = menus.AddComponent<MultiplayerDialogActions>();
 		alerts.waitAlert = Alert(FFMessageHandler.WAIT_FOR_OTHER_PLAYERS);
 		alerts.lostConnAlert = Alert(FFMessageHandler.LOST_CONNECTION_WITH_PLAYER);
-		alerts.retryConnAlert = (GameObject)Object.Instantiate(DialogPrefab("RetryConnectionDialog", "Continue", "Quit"));
+		alerts.retryConnAlert = (GameObject)Object.Instantiate(DialogPrefab("RetryConnectionDialog", "Quit", "Continue"));
 		alerts.retryConnAlert.SetActive(false);
 		menus.SetActive(true);
 		game.gameObject.SetActive(true);

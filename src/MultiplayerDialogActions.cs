@@ -34,8 +34,8 @@ public class MultiplayerDialogActions : MonoBehaviour {
         {
 		    MessageParams mp = new MessageParams("CreateDialog");
 		    mp["Message"] = "Reconnection failed with Player";
-		    mp["ConfirmLabel"] = "Continue";
-		    mp["CancelLabel"] = "Quit";
+		    mp["ConfirmLabel"] = "Quit";
+		    mp["CancelLabel"] = "Continue";
 		    mp["ConfirmMessage"] = "terminateGame";
 		    mp["CancelMessage"] = "Begin Reconnection";
 		
