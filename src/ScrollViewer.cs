@@ -239,6 +239,10 @@ public class ScrollViewer
             case TouchPhase.Canceled:
                 mouseTouch = touch;
                 break;
+            case TouchPhase.Stationary:
+                if (mouseTouch == null || mouseTouch.phase != TouchPhase.Began)
+                    mouseTouch = touch;
+                break;
             case TouchPhase.Moved:
                 MyTouch nextTouch = touch;
 
