@@ -140,11 +140,13 @@ public class SelectUserLevelMenu : MonoBehaviour {
 	private void FindLevels(int page, SortFields sortField) {
 		// Reset must run before the last* fields are overwritten below, because IsNewSearch
 		// compares against the previous request's values.
-		if (IsNewSearch(page, searchString, sortField)) {
+		string search = (page == 0) ? searchString : lastSearchString;
+		if (IsNewSearch(page, search, sortField)) {
 			ResetSearch();
+			page = 0;
 		}
 
-		lastSearchString = searchString;
+		lastSearchString = search;
 		lastPage = page;
 		lastSearchType = sortField;
 
@@ -158,7 +160,7 @@ public class SelectUserLevelMenu : MonoBehaviour {
 		// requests items starting at 20.
 		request.Page = page * searchPageSize;
 		request.PageSize = searchPageSize;
-		request.SearchString = searchString;
+		request.SearchString = search;
 		
 		request.ResultsInDescendingOrder = true;
 		request.ReturnScores = true;
