@@ -707,7 +707,7 @@ public class SignInDialog : MonoBehaviour, IDialogRenderer
                     if (mobileFacebook)
                     {
                         FacebookContainer.Instance.performFacebookLogout(() => {
-                            FacebookContainer.Instance.performFacebookLogIn(() => { performLogInWFacebook(); }, null);
+                            FacebookContainer.Instance.performFacebookLogIn(() => { performLogInWFacebook(); mobileFacebook = false; }, null);
                         });
                         mobileFacebook = false;
                     }
