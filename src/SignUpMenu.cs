@@ -408,6 +408,7 @@ public class SignUpMenu : MonoBehaviour {
       DialogManager.Instance.ShowLoading(obj);
     };
     request.OnRequestEnd += delegate(APIRequest obj) {
+      DialogManager.Instance.HideLoading(obj);
     };
     request.OnRequestCompletion += this.registerGCMTokenSuccess;
     request.OnRequestError += delegate(APIRequest obj) {
@@ -648,8 +649,14 @@ public class SignUpMenu : MonoBehaviour {
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.SignupError.Title"], LocalizationManager.Instance["Dialog.Alert.SignupError.Message"]);
     };
     request.OnRequestCompletion += delegate(APIRequest obj) {
-      // we were able to create the account, off to login we go
-      StartCoroutine(logInGuestAccount());
+      ProfileInfoResponse signupResponse = obj.GetResponse<ProfileInfoResponse>();
+      if (signupResponse != null && signupResponse.valid) {
+        // we were able to create the account, off to login we go
+        StartCoroutine(logInGuestAccount());
+      } else {
+        ValtelorAPI.SendAnalytic("Sign_Up_Sign_Up_Failed");
+        DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.SignupUnsuccessful.Title"], LocalizationManager.Instance["Dialog.Alert.SignupUnsuccessful.Generic.Message"]);
+      }
     };
   	request.ExternalData = new APILoadingData(true,true, false, LocalizationManager.Instance["API.Load.CreateAccount"] );
     ValtelorAPI.Signup(request);
