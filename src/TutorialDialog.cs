@@ -170,11 +170,16 @@ public class TutorialDialog : MonoBehaviour, IDialogRenderer
 			//set texture
 			HandleTextures( true );
 
-			// With zero pages no title or current page is set here.
+			// With zero pages there is no current page and no title.
 			if (PageCount > 0)
 			{
 				this.title = tutorial.pages[0].title;
 				this.CurrentPage = tutorial.pages[0];
+			}
+			else
+			{
+				this.title = string.Empty;
+				this.CurrentPage = null;
 			}
 		}
 		else
@@ -285,8 +290,11 @@ public class TutorialDialog : MonoBehaviour, IDialogRenderer
 			}
 
 			// pageNum must stay within the page list; it indexes pages directly every frame.
-			this.CurrentPage = tutorial.pages[pageNum];
-			this.title = CurrentPage.title;
+			if( pageNum < PageCount )
+			{
+				this.CurrentPage = tutorial.pages[pageNum];
+				this.title = CurrentPage.title;
+			}
 		}
 
 			viewer.Update();
@@ -294,6 +302,8 @@ public class TutorialDialog : MonoBehaviour, IDialogRenderer
 
 	private void RenderMessage()
 	{
+		if( CurrentPage == null )
+			return;
 		foreach( PageItem pi in CurrentPage.messages )
 		{
 			if( pi != null )
