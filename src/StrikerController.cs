@@ -56,6 +56,8 @@ public class StrikerController
 	{
         Log.t("StrikerController", "BASE :: StrikerController :: onStrikerFlick ");
 		OnActionStarted();
+		// A flick that no touch ended (the computer's, the other device's) clears its location too.
+		ResetActionLocation();
 	}
 
 	/// <summary>

@@ -90,8 +90,8 @@ public abstract class UserActionScript : Parent
             }
         }
         
-        // This resets to Vector3.zero, not null, so actionLocation.HasValue stays true until a
-        // TouchMoved miss clears it.
+        // This clears the location, so the next action needs a new TouchMoved hit before it
+        // can start.
         ResetActionLocation();
     }
 
@@ -137,7 +137,7 @@ public abstract class UserActionScript : Parent
     protected virtual void OnActionStarted() { }
     protected virtual void ResetActionLocation()
     {
-        actionLocation = Vector3.zero;
+        actionLocation = null;
     }
 
     protected virtual void ActivateIdentifier() { }

@@ -35,6 +35,8 @@ public class MatchTests
 		StartMatch();
 		PlayPair(Miss);
 		Assert.False(Play.Shows("End of Game"));
+		// A tap on the ball that does not move takes no shot.
+		Play.Do("touch 512 120");
 		PlayPair(Goal);
 		Assert.True(Play.Until(() => Play.Shows("End of Game")));
 		string[] screen = ScreenControls.Current().Select(c => c.Text).ToArray();
