@@ -46,7 +46,7 @@ public class UserProfileData {
 		if (in_userProfile.IsNull ()) {
 			return;
 		}
-		initUserProfileData (in_userProfile.pUserNameStr, in_userProfile.pTeamLogoStr);
+		initUserProfileData (in_userProfile.pUserNameStr, null, in_userProfile.pTeamLogoStr);
 	}
 	
 	public void profileUserName(string in_userName) {
@@ -58,7 +58,7 @@ public class UserProfileData {
 	
 	public static UserProfileData createProfileWithName(string name) {
         UserProfileData currentUser = UserData.sharedUser().GetActiveProfile();
-        string league = currentUser.pTeamLogo;
+        string league = currentUser == null ? string.Empty : currentUser.pTeamLogo;
         string randomLeague = SingletonScript<MascotAtlasHelper>.Instance.GetRandomLeagueIndex();
 
         string logo = string.Empty;
