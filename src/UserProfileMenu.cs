@@ -719,8 +719,8 @@ public class UserProfileMenu : MonoBehaviour {
 			}else if(thisProfile.communityPack.hasMoreResults){
 				if(GUILayout.Button(LocalizationManager.Instance["Menu.ScrollView.Button.LoadMeMore"], navButtonStyle,
 					GUILayout.MaxWidth(scrollARRect.GetRectAR().width), GUILayout.Height(buttonHeight))){
-						// Pre-increments so lastPage names the page being requested. Later pages
-						// sort by LEVEL_UPDATED, while the first page uses LEVEL_CREATED.
+						// Pre-increments so lastPage names the page being requested. All pages
+						// sort by LEVEL_UPDATED.
 						performGetLevels(++lastPage,  SortFields.LEVEL_UPDATED);
 				}
 			}
@@ -859,7 +859,7 @@ public class UserProfileMenu : MonoBehaviour {
 	public void performRequestFriend() {
 		
 		if (profileInfo == null) {
-			friendSelected = false;
+			setBothFriendValues(false);
 			return;
 		}
 		
@@ -883,7 +883,7 @@ public class UserProfileMenu : MonoBehaviour {
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.NoInternet.Title"], LocalizationManager.Instance["Dialog.Alert.NoInternet.Message"]);
 			// The optimistic toggle-on is undone on every failure path, so the button matches the
 			// server state again.
-			friendSelected = false;
+			setBothFriendValues(false);
 		};
 		
 		req.OnRequestCompletion += onRequestFriendSuccess;
@@ -892,7 +892,7 @@ public class UserProfileMenu : MonoBehaviour {
 		{
 			//No Account or Device id
 			DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.NoAccountOrDeviceID"], ()=>{});
-			friendSelected = false;
+			setBothFriendValues(false);
 		};
 		
 		req.OnRequestError += onRequestFriendFailure;
@@ -919,14 +919,14 @@ public class UserProfileMenu : MonoBehaviour {
 				if (resp.message.Length > 0) {
 					Debug.Log(resp.message.ToString());
 				}
-				friendSelected = false;
+				setBothFriendValues(false);
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Request_Friend_Failed);
 			}
 		}
 	}
 	
 	public void onRequestFriendFailure(APIRequest obj) {
-		friendSelected = false;
+		setBothFriendValues(false);
 		DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.Issue.RequestFriend"], ()=>{});
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Request_Friend_Failed);
 	}
@@ -936,7 +936,7 @@ public class UserProfileMenu : MonoBehaviour {
 		// Accept and reject are only offered for an incoming request, which needs a loaded
 		// response.
 		if (resp == null) {
-			friendSelected = false;
+			setBothFriendValues(false);
 			return;
 		}
 		
@@ -957,7 +957,7 @@ public class UserProfileMenu : MonoBehaviour {
 		{
 			//no internet
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.NoInternet.Title"], LocalizationManager.Instance["Dialog.Alert.NoInternet.Message"]);
-			friendSelected = false;
+			setBothFriendValues(false);
 		};
 		
 		req.OnRequestCompletion += onAcceptFriendSuccess;
@@ -965,7 +965,7 @@ public class UserProfileMenu : MonoBehaviour {
 		req.OnRequestInvalid += (obj) =>
 		{
 			DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.NoAccountOrDeviceID"], ()=>{});
-			friendSelected = false;
+			setBothFriendValues(false);
 		};
 		
 		req.OnRequestError += onAcceptFriendFailure;
@@ -989,14 +989,14 @@ public class UserProfileMenu : MonoBehaviour {
 				if (resp.message.Length > 0) {
 					Debug.Log(resp.message.ToString());
 				}
-				friendSelected = false;
+				setBothFriendValues(false);
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Accept_Friend_Failed);
 			}
 		}
 	}
 	
 	public void onAcceptFriendFailure(APIRequest obj) {
-		friendSelected = false;
+		setBothFriendValues(false);
 		DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.Issue.AcceptFriend"], ()=>{});
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Accept_Friend_Failed);
 	}
@@ -1004,7 +1004,7 @@ public class UserProfileMenu : MonoBehaviour {
 	public void performRejectUser() {
 		
 		if (resp == null) {
-			friendSelected = false;
+			setBothFriendValues(false);
 			return;
 		}
 		
@@ -1025,7 +1025,7 @@ public class UserProfileMenu : MonoBehaviour {
 		{
 			//no internet
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.NoInternet.Title"], LocalizationManager.Instance["Dialog.Alert.NoInternet.Message"]);
-			friendSelected = false;
+			setBothFriendValues(false);
 		};
 		
 		req.OnRequestCompletion += onRejectUserSuccess;
@@ -1033,7 +1033,7 @@ public class UserProfileMenu : MonoBehaviour {
 		req.OnRequestInvalid += (obj) =>
 		{
 			DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.NoAccountOrDeviceID"], ()=>{});
-			friendSelected = false;
+			setBothFriendValues(false);
 		};
 		
 		req.OnRequestError += onRejectUserFailure;
@@ -1062,14 +1062,14 @@ public class UserProfileMenu : MonoBehaviour {
 				if (resp.message.Length > 0) {
 					Debug.Log(resp.message.ToString());
 				}
-				friendSelected = false;
+				setBothFriendValues(false);
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Reject_Friend_Failed);
 			}
 		}
 	}
 	
 	public void onRejectUserFailure(APIRequest obj) {
-		friendSelected = false;
+		setBothFriendValues(false);
 		DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.Issue.RejectUser"], ()=>{});
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Reject_Friend_Failed);
 	}
@@ -1079,7 +1079,7 @@ public class UserProfileMenu : MonoBehaviour {
 		// The remove paths set friendSelected back to true because the toggle was on before the
 		// click.
 		if (resp == null) {
-			friendSelected = true;
+			setBothFriendValues(true);
 			return;
 		}
 		
@@ -1099,7 +1099,7 @@ public class UserProfileMenu : MonoBehaviour {
 		{
 			//no internet
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.NoInternet.Title"], LocalizationManager.Instance["Dialog.Alert.NoInternet.Message"]);
-			friendSelected = true;
+			setBothFriendValues(true);
 		};
 		
 		req.OnRequestCompletion += onRemoveFriendSuccess;
@@ -1107,7 +1107,7 @@ public class UserProfileMenu : MonoBehaviour {
 		req.OnRequestInvalid += (obj) =>
 		{
 			DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.NoAccountOrDeviceID"], ()=>{});
-			friendSelected = true;
+			setBothFriendValues(true);
 		};
 		
 		req.OnRequestError += onRemoveFriendFailure;
@@ -1140,14 +1140,14 @@ public class UserProfileMenu : MonoBehaviour {
 				if (resp.message.Length > 0) {
 					Debug.Log(resp.message.ToString());
 				}
-				friendSelected = true;
+				setBothFriendValues(true);
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Remove_Friend_Failed);
 			}
 		}
 	}
 	
 	public void onRemoveFriendFailure(APIRequest obj) {
-		friendSelected = true;
+		setBothFriendValues(true);
 		DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.Issue.RemoveFriend"], ()=>{});
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Remove_Friend_Failed);
 	}
@@ -1155,7 +1155,7 @@ public class UserProfileMenu : MonoBehaviour {
 	public void performFollowUser() {
 		
 		if (resp == null) {
-			followSelected = false;
+			setBothFollowValues(false);
 			return;
 		}
 		
@@ -1181,8 +1181,7 @@ public class UserProfileMenu : MonoBehaviour {
 			//no internet
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.NoInternet.Title"], LocalizationManager.Instance["Dialog.Alert.NoInternet.Message"]);
 			followSelected = false;
-			// Unlike the other failure paths, these also reset tempFollowValue, so restoring the
-			// toggle is not read as a new click.
+			// These also reset tempFollowValue, so restoring the toggle is not read as a new click.
 			tempFollowValue = false;
 		};
 		
@@ -1217,14 +1216,14 @@ public class UserProfileMenu : MonoBehaviour {
 				if (resp.message.Length > 0) {
 					Debug.Log(resp.message.ToString());
 				}
-				followSelected = false;
+				setBothFollowValues(false);
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Follow_User_Failed);
 			}
 		}
 	}
 	
 	public void onFollowUserFailure(APIRequest obj) {
-		followSelected = false;
+		setBothFollowValues(false);
 		DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.Issue.FollowUser"], ()=>{});
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Follow_User_Failed);
 	}
@@ -1232,7 +1231,7 @@ public class UserProfileMenu : MonoBehaviour {
 	public void performUnfollowUser() {
 		
 		if (resp == null) {
-			followSelected = true;
+			setBothFollowValues(true);
 			return;
 		}
 		
@@ -1255,7 +1254,7 @@ public class UserProfileMenu : MonoBehaviour {
 		{
 			//no internet
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.NoInternet.Title"], LocalizationManager.Instance["Dialog.Alert.NoInternet.Message"]);
-			followSelected = true;
+			setBothFollowValues(true);
 		};
 		
 		req.OnRequestCompletion += onUnfollowUserSuccess;
@@ -1263,7 +1262,7 @@ public class UserProfileMenu : MonoBehaviour {
 		req.OnRequestInvalid += (obj) =>
 		{
 			DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.NoAccountOrDeviceID"], ()=>{});
-			followSelected = true;
+			setBothFollowValues(true);
 		};
 		
 		req.OnRequestError += onUnfollowUserFailure;
@@ -1288,14 +1287,14 @@ public class UserProfileMenu : MonoBehaviour {
 				if (resp.message.Length > 0) {
 					Debug.Log(resp.message.ToString());
 				}
-				followSelected = true;
+				setBothFollowValues(true);
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Unfollow_User_Failed);
 			}
 		}
 	}
 	
 	public void onUnfollowUserFailure(APIRequest obj) {
-		followSelected = true;
+		setBothFollowValues(true);
 		DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.Issue.UnfollowUser"], ()=>{});
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Unfollow_User_Failed);
 	}
@@ -1697,7 +1696,7 @@ public class UserProfileMenu : MonoBehaviour {
 				// Clears before the first page so the list holds only pages fetched after this
 				// profile load.
 				thisProfile.communityPack.Levels.Clear();
-				performGetLevels(0, SortFields.LEVEL_CREATED);
+				performGetLevels(0, SortFields.LEVEL_UPDATED);
 				
 			}else {
 				ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Profile_Get_Failed);

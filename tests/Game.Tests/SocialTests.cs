@@ -198,6 +198,13 @@ public class SocialTests : IDisposable
 		Play.Do("click CancelXButton");
 		Play.Do("click Remove Friend");
 		Until(() => Has("Friend Request"));
+
+		// Bob blocks Ann: her request is refused once, and the toggle set back sends no second one.
+		Play.Post("block/account", ("accountId", MenuManager.Instance.userProfileId), ("accountIdBeingBlocked", MenuManager.Instance.LoginAccountId.ToString()));
+		int failed = Play.Sent("Request_Friend_Failed");
+		Play.Do("click Friend Request");
+		Play.Do("wait 3");
+		Assert.Equal(failed + 1, Play.Sent("Request_Friend_Failed"));
 	}
 
 	// J48 (an empty name is refused), J47 (the group and its member), J39 (counts and the public level), J30 (a level published
