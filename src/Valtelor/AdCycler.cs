@@ -195,7 +195,7 @@ public class AdCycler : MonoBehaviour
 
 
 	//----------------------------------------------------
-	void Destroy()
+	void OnDestroy()
 	{
 		// reset the ad image on destroy
 		ValtelorAdManager.Instance.HideAd(this);
@@ -342,11 +342,14 @@ public class AdCycler : MonoBehaviour
 				// last minute check for density
 				if(ValtelorAdManager.Instance.ShouldFetchAd(this))
 					ValtelorAdManager.Instance.RequestAd(adType, AdCycleCallback, currentService);
-				// No further CycleAdWithCallback is queued here. The next one comes only from
-				// AdCycleCallback, so a refused fetch or an unknown service queues nothing more.
+				else
+					Invoke("CycleAdWithCallback", adCycleRefresh);
+				// After a request, the next CycleAdWithCallback comes from AdCycleCallback; a
+				// refused fetch or an unknown service queues a retry here.
 				break;
 
 			default:
+				Invoke("CycleAdWithCallback", 1.0f);
 				break;
 		}
 	}
