@@ -195,8 +195,12 @@ namespace Valtelor
 			{
 				Device = "Android";
 			}
-			// A string with fewer than three words, such as "Android 5", throws
-			// IndexOutOfRangeException here.
+			// A string with fewer than three words, such as "Android 5", leaves DeviceVersion
+			// empty.
+			if (split.Length < 3)
+			{
+				return;
+			}
 			DeviceVersion = split[2]; // the third string segment is reserved for OS version number!!			
 		}
 

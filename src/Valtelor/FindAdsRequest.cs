@@ -43,7 +43,7 @@ namespace Valtelor
 			string[] chunks = version.Split(new string[]{" "}, System.StringSplitOptions.None);
 			if(chunks.IsNull())
 				Debug.Log("Operating system could not be split in AdsFindRequest::SetDeviceInfo");
-			string osVersionNumber = chunks[2];
+			string osVersionNumber = chunks.Length > 2 ? chunks[2] : string.Empty;
 
 			if(APIHandler.Instance.AppSettings.AmazonBuild)
 			{
