@@ -95,6 +95,10 @@ namespace Valtelor
             asset = cachedAssets[imageURL];
             if (fetchIfUnfetched && asset.assetStatus == AssetStatus.UNFETCHED)
             {
+                if (!cacheOrder.Contains(imageURL) && !DefinedAssets.Contains(asset))
+                {
+                    CacheURL(asset);
+                }
                 FetchAsset(asset);
             }
             asset.defaultImage = defaultImage;
