@@ -542,6 +542,10 @@ public class WinnerDialog : MonoBehaviour, IDialogRenderer
 	void FBShare ()
 	{
 		DefaultGameLevel level = MenuManager.Instance.ActiveLevel;
+		if (level == null)
+		{
+			return;
+		}
 		
 		// share a level to the users wall... requires a logged in FBFriend
 		string thumbnailURL = level.image.thumbnailURL;
@@ -733,6 +737,7 @@ public class WinnerDialog : MonoBehaviour, IDialogRenderer
 			if (IsCurrentLevelLastInPack() || nextLevelId == -1)
 			{
 				MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CommunityMenu, false, MenuManager.Navigation.MainMenu);
+				setActive(false);
 			}
 			else
 			{
