@@ -388,7 +388,6 @@ public class iAdService : MonoBehaviour
 									currentAd.adLoaded();
 								}
 								AdBinding.showInterstitial();
-								Hide();
 							}
 
 	#endregion
