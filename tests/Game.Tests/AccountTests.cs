@@ -29,7 +29,7 @@ public class AccountTests
 		return Play.Shows("Settings") && Play.Shows("Sync");
 	}
 
-	// J09 + J03 (create on the team screen), J08, J04 with its checks, then J02 after the log-in.
+	// Team identity and sign-up (create on the team screen), log out, log in with its checks, then the push question after the log-in.
 	[Fact]
 	public void SignUpLogOutAndLogInAgain()
 	{
@@ -59,7 +59,7 @@ public class AccountTests
 		Assert.True(Play.Until(MainMenu));
 	}
 
-	// J07 (Back on the sign-in screen), J05 and J06 with the sign-in stand-in's name set.
+	// Guest (Back on the sign-in screen), Facebook and Twitter log-in with the sign-in stand-in's name set.
 	[Fact]
 	public void GuestFacebookAndTwitter()
 	{
@@ -105,7 +105,7 @@ public class AccountTests
 		}
 	}
 
-	// J10 (name edit, shown after a restart) and J12 (Sync ends its loading dialog).
+	// Edit the display name (shown after a restart) and Sync (it ends its loading dialog).
 	[Fact]
 	public void EditNameThenRestartAndSync()
 	{

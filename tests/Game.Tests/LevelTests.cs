@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class LevelTests
 {
-	// J29: Cancel keeps the level; OK deletes it on the backend.
+	// Delete a saved level: Cancel keeps the level; OK deletes it on the backend.
 	[Fact]
 	public void SavedLevelIsDeletedAfterTheConfirm()
 	{
@@ -25,7 +25,7 @@ public class LevelTests
 		Assert.Contains("Practice 2", saved);
 	}
 
-	// J26 and J30, then J31-J36: a saved level is played (editor mode), then published to everyone
+	// Saved levels, publish, then preview, rate, comment, flag and share: a saved level is played (editor mode), then published to everyone
 	// (an empty name is refused with the NeedText alert); from the profile: favourite, flag (dialog)
 	// and unflag, comments, share, play; the winner dialog's rate with nothing chosen sends nothing,
 	// then a like and a comment that the preview shows afterwards.
@@ -76,7 +76,7 @@ public class LevelTests
 		Assert.True(Play.Until(() => Play.Shows("Lev: Great level")));
 	}
 
-	// J37 (and J36's share from it, J61's interstitial): the winner dialog of a saved level: Share, Favorite sends a like,
+	// The winner dialog (with its Facebook share and the interstitial ad): the winner dialog of a saved level: Share, Favorite sends a like,
 	// Play Again plays the level again, Main Menu leads to the main menu. (Next and Rewards need a
 	// mission game.)
 	[Fact]
@@ -100,7 +100,7 @@ public class LevelTests
 		Assert.True(Play.Until(() => Play.Shows("Profile") && Play.Shows("Sync")));
 	}
 
-	// J61: the interstitial shows one of the backend's ads each time; its click closes it.
+	// Ads: the interstitial shows one of the backend's ads each time; its click closes it.
 	static void AdShowsAndClosesOnClick()
 	{
 		Assert.True(Play.Until(() => ScreenControls.Current().Exists(c => c.Text == "Ad")));
@@ -108,7 +108,7 @@ public class LevelTests
 		Assert.False(DialogManager.Instance.GetDialog<InterstitialAdDialog>().isActive());
 	}
 
-	// J38: Community lists other players' levels published for everyone, not their private ones; a
+	// Community levels: Community lists other players' levels published for everyone, not their private ones; a
 	// search narrows the list, one that matches nothing shows the zero state; a row opens the preview.
 	[Fact]
 	public void CommunityListsAndSearchesPublicLevels()
@@ -134,7 +134,7 @@ public class LevelTests
 		Assert.True(Play.Until(() => Play.Shows("Level Preview") && Play.Shows("Volley " + tag + ": Cleo")));
 	}
 
-	// J25: the pack menu (as the winner dialog opens it): a free pack is open, Pro is bought with
+	// Level packs: the pack menu (as the winner dialog opens it): a free pack is open, Pro is bought with
 	// 5 of the 20 tickets, Champion (50) is refused and the tickets dialog is offered.
 	[Fact]
 	public void PackIsUnlockedWithCoinsOrRefused()

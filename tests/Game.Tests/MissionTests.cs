@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class MissionTests
 {
-	// J21 and J19: the list by section, the preview, Start into the timed challenge, its result (the
+	// Missions and a timed challenge: the list by section, the preview, Start into the timed challenge, its result (the
 	// score reaches the backend, the mission is then completed) and Try Again.
 	[Fact]
 	public void BrowsePreviewStartAndPlayTheChallenge()
@@ -40,7 +40,7 @@ public class MissionTests
 		Assert.True(Play.Until(() => Play.Shows("Completed (1)") && Play.Shows("Active (1)")));
 	}
 
-	// J22 and J23: the status icon of a pending row accepts it, the quit icon of another drops it (no confirmation).
+	// Accept and quit a mission: the status icon of a pending row accepts it, the quit icon of another drops it (no confirmation).
 	[Fact]
 	public void AcceptOneInviteAndQuitAnother()
 	{
@@ -54,7 +54,7 @@ public class MissionTests
 		Assert.True(Play.Until(() => Play.Shows("Active (3)") && Play.Shows("Pending (0)")));
 	}
 
-	// J24 with the share checks: a mission with a reward is not shared; with no friend or group there is
+	// Share a mission, with its checks: a mission with a reward is not shared; with no friend or group there is
 	// no audience; shared with the friend alone, the backend stores it as that friend's invite and not as one of the sharer's.
 	[Fact]
 	public void ShareAMission()

@@ -15,7 +15,7 @@ public class MultiplayerTests
 {
 	const string Goal = "drag 512 120 400 350", Saved = "drag 512 120 512 372";
 
-	// J14: both find each other through Quick Play, play the toss and the match, see the same score; the scorer's copy sends
+	// Quick play: both find each other through Quick Play, play the toss and the match, see the same score; the scorer's copy sends
 	// the win and the other the loss; quitting one shows the other the disconnect.
 	[Fact]
 	public void QuickPlayMatchBetweenTwoCopies()
@@ -32,7 +32,7 @@ public class MultiplayerTests
 		Assert.True(Both(() => Play.Shows("Sync"), 20));
 	}
 
-	// J15: two accounts join a tournament and play its first match; the score is recorded by the backend.
+	// A tournament match: two accounts join a tournament and play its first match; the score is recorded by the backend.
 	[Fact]
 	public void TournamentMatchScoreIsRecorded()
 	{

@@ -42,7 +42,7 @@ public class ShopSettingsTests
 		Assert.Fail("no " + kind + " after " + label);
 	}
 
-	// J51 (by points, Global/Local) and J58 (the tutorial shows on first visit, and again once re-enabled).
+	// Leaderboards (by points, Global/Local) and tutorials (the tutorial shows on first visit, and again once re-enabled).
 	[Fact]
 	public void LeaderboardAndTutorials()
 	{
@@ -75,7 +75,7 @@ public class ShopSettingsTests
 		Assert.False(TutorialContainer.IsTutorialEnabled(1));
 	}
 
-	// J50 and J49 (locked, then unlocked by what the account did), J52 (unpaid), J53 (enough and too few coins), J54 (only a completed purchase).
+	// Digital locker and badges (locked, then unlocked by what the account did), coins for money (unpaid), redeeming with coins (enough and too few coins), remove ads (only a completed purchase).
 	[Fact]
 	public void ShopLockerAndBadges()
 	{
@@ -138,14 +138,14 @@ public class ShopSettingsTests
 		Assert.True(Play.Until(() => Has("label", LocalizationManager.Instance["Dialog.Alert.Default.Title"]) && Has("label", LocalizationManager.Instance["Dialog.Alert.ContentLocked.Message"]) && Has("button", "OK")));
 	}
 
-	// J60, J59, J57, J56 (download with enough coins, too few offers the coin shop, open), J55.
+	// Settings: version, push and location rows, volume, theme (download with enough coins, too few offers the coin shop, open), language.
 	[Fact]
 	public void SettingsVersionVolumeThemeAndLanguage()
 	{
 		SignUp();
 		Play.Do("click Settings");
 		Assert.True(Play.Until(() => Has("label", "Version " + MenuManager.Instance.AppSettings.AppVersion + " (" + MenuManager.Instance.AppSettings.revision + ")")));
-		// J59: the push and location rows are hidden by the menu itself.
+		// The push and location rows are hidden by the menu itself.
 		Assert.False(Play.Shows(LocalizationManager.Instance["Menu.AppSettings.EnableAPNS.Text"]) || Play.Shows(LocalizationManager.Instance["Menu.AppSettings.EnableLocation.Text"]));
 		Play.Do("type " + ScreenControls.Current().FindIndex(c => c.Kind == "slider") + " 0.25");
 		Assert.Equal(0.25f, MenuManager.Instance.AppSettings.VolumeSFX);
@@ -190,7 +190,7 @@ public class ShopSettingsTests
 		Assert.True(Play.Until(() => Has("slider", "0.25")));
 	}
 
-	// J51 (the NGUI twin) and J20: the screens that only the NGUI game-mode menu's buttons open.
+	// Leaderboard (the NGUI twin) and how-to: the screens that only the NGUI game-mode menu's buttons open.
 	[Fact]
 	public void NguiLeaderboardAndHowTo()
 	{

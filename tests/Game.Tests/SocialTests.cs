@@ -114,7 +114,7 @@ public class SocialTests : IDisposable
 		As(ann);
 	}
 
-	// J46 (an empty search is invalid), J41 (request; the toggle while pending; accept), J40, J45 on both sides and its search.
+	// Player search (an empty search is invalid), a friend request (the toggle while pending; accept), another player's profile, the friend lists on both sides and their search.
 	[Fact]
 	public void SearchRequestAcceptAndFriendLists()
 	{
@@ -148,7 +148,7 @@ public class SocialTests : IDisposable
 		Assert.False(Has(bob));
 	}
 
-	// J41 reject, then a request from the profile's friend toggle the other way.
+	// A rejected friend request, then a request from the profile's friend toggle the other way.
 	[Fact]
 	public void RejectRequest()
 	{
@@ -166,7 +166,7 @@ public class SocialTests : IDisposable
 		Until(() => Has("Pending (1)") && Has("Friends (0)"));
 	}
 
-	// J43, J44 (block asks to remove the friend, then to unfollow; unblock; flag and unflag), then J42.
+	// Follow, block (it asks to remove the friend, then to unfollow; unblock), flag and unflag, then remove the friend.
 	[Fact]
 	public void FollowBlockFlagAndRemoveFriend()
 	{
@@ -207,8 +207,8 @@ public class SocialTests : IDisposable
 		Assert.Equal(failed + 1, Play.Sent("Request_Friend_Failed"));
 	}
 
-	// J48 (an empty name is refused), J47 (the group and its member), J39 (counts and the public level), J30 (a level published
-	// to the friend alone), then the groups list of a player with groups and no friends.
+	// Create a group (an empty name is refused), the group and its member, my profile (counts and the public level), a level published
+	// to the friend alone, then the groups list of a player with groups and no friends.
 	[Fact]
 	public void CreateGroupAndMyProfile()
 	{
@@ -235,7 +235,7 @@ public class SocialTests : IDisposable
 		Play.Do("click Back");
 		Until(() => Has("Friends (1)") && Has("Groups (1)") && Play.Shows("Cup" + run));
 
-		// J30: a saved level published to the friend alone (My Friends expanded, the friend's row) reaches the friend's Missions and the owner's profile.
+		// A saved level published to the friend alone (My Friends expanded, the friend's row) reaches the friend's Missions and the owner's profile.
 		As(ann);
 		Play.Do("click " + ScreenControls.Current().FindLastIndex(c => c.Text == "Digital Locker"));
 		Until(() => Play.Shows("Practice 1"));
