@@ -12,7 +12,7 @@ public class AICoinToss : CoinToss
 
     public override void CheckResult()
     {
-       if (this.choice.Equals(ran))
+       if (this.choice.Equals(upFace))
         {
             winner = leftSide_Team;
             message = winner.userName + " wins!";

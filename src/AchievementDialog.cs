@@ -140,8 +140,8 @@ public class AchievementDialog : MonoBehaviour, IDialogRenderer {
                 }
                 break;
             case TransitionState.HIDE:
-                float pointsLeft = Vector2.Distance(currentPosition, initialPosition);
-                if (pointsLeft < 0.01f) {
+                float distanceLeft = Vector2.Distance(currentPosition, initialPosition);
+                if (distanceLeft < 0.01f) {
                     currentPosition = initialPosition;
                     // Setting active to false does not call Init, so the next activation starts
                     // again from initialPosition.

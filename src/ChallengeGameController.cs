@@ -292,9 +292,9 @@ public class ChallengeGameController:GameController {
 			}
 			if(levelParams.Length >= 4) {
 				// Should accuracy tokens be allowed
-				int allowAccTkn = 0;
-				int.TryParse(levelParams[3], out allowAccTkn);
-				accuracyTokensAllowed = allowAccTkn > 0;
+				int allowTokens = 0;
+				int.TryParse(levelParams[3], out allowTokens);
+				accuracyTokensAllowed = allowTokens > 0;
 			}
 			if(levelParams.Length >= 5) {
 				// Bonus time

@@ -370,10 +370,10 @@ public class ChartBoostService : MonoBehaviour
 
     void CheckAdsDisabled()
     {
-        int adEnabled = PlayerPrefs.GetInt("AdsDisabled", 0);
+        int adsDisabledPref = PlayerPrefs.GetInt("AdsDisabled", 0);
         // Only a stored value of exactly 1 counts as disabled; 0, missing or any other value
         // leaves ads enabled.
-        bool adsShouldBeDisabled = (adEnabled == 1) ? true : false;
+        bool adsShouldBeDisabled = (adsDisabledPref == 1) ? true : false;
 
         if (adsShouldBeDisabled != AdsDisabled)
         {
@@ -387,21 +387,21 @@ public class ChartBoostService : MonoBehaviour
     void CreateAdMap()
     {
 		// Map over ad locations
-		List<CBLocation> vlocations = new List<CBLocation>();
+		List<CBLocation> interstitialLocations = new List<CBLocation>();
 		foreach (string aname in interstitialAdLocations)
 		{
-			vlocations.Add(CBLocation.locationFromName(aname));
+			interstitialLocations.Add(CBLocation.locationFromName(aname));
 		}
 	
 		// Map over ad locations
-		List<CBLocation> alocations = new List<CBLocation>();
+		List<CBLocation> videoLocations = new List<CBLocation>();
 		foreach (string aname in videoAdLocations)
 		{
-			alocations.Add(CBLocation.locationFromName(aname));
+			videoLocations.Add(CBLocation.locationFromName(aname));
 		}
 
         List<AdWrapper> chartboostInterstitialAds = new List<AdWrapper>();
-        foreach (CBLocation loc in vlocations)
+        foreach (CBLocation loc in interstitialLocations)
         {
             AdWrapper ad = new AdWrapper(loc, AdLayoutType.click_full);
 
@@ -409,7 +409,7 @@ public class ChartBoostService : MonoBehaviour
         }
 		
         List<AdWrapper> chartboostRewardedVideoAds = new List<AdWrapper>();
-        foreach (CBLocation loc in alocations)
+        foreach (CBLocation loc in videoLocations)
         {
             AdWrapper ad = new AdWrapper(loc, AdLayoutType.click_video);
             

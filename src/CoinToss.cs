@@ -19,7 +19,7 @@ public class CoinToss:Parent{
 	public Team winner;
 
 	protected int choice;
-	protected int ran;
+	protected int upFace;
 	protected int downFace;
 	protected string message;
 
@@ -47,15 +47,15 @@ public class CoinToss:Parent{
 	
 	protected virtual void createDiceFaces (int topFace)
 	{
-		ran = topFace;
-		if (ran == 0) {
+		upFace = topFace;
+		if (upFace == 0) {
 			downFace = 1;
 		} else {
 			downFace = 0;
 		}
 		
 		// Material slot 2 shows the top face and slot 0 the bottom face.
-		coinMesh.renderer.materials [2].mainTexture = texarray [ran];
+		coinMesh.renderer.materials [2].mainTexture = texarray [upFace];
 		coinMesh.renderer.materials [0].mainTexture = texarray [downFace];
 	}
 
@@ -80,7 +80,7 @@ public class CoinToss:Parent{
 	public virtual void CheckResult ()
 	{
 		// Heads is 0 and tails is 1; a correct call makes the left player the winner.
-		if (choice == ran) {
+		if (choice == upFace) {
 			winner = leftSide_Team;
 			
 		} else {
@@ -165,8 +165,8 @@ public class CoinToss:Parent{
 	public  virtual void ShowCoinTossOptionsSelection()
 	{
 
-		MessageParams mpencable=new MessageParams("EnableMenu");
-		MessengerService.Instance.PostMessage(mpencable,MessageMode.Immediate);
+		MessageParams enableParams=new MessageParams("EnableMenu");
+		MessengerService.Instance.PostMessage(enableParams,MessageMode.Immediate);
 
 		MessageParams mp = new MessageParams("CreateDialog");
         mp["Prefab"] = ChoiceDialogPrefab;

@@ -571,15 +571,15 @@ public class DPSelectPackMenu : MonoBehaviour
 			// stored profile, including the ticket balance. Otherwise an app response is parsed.
 			if(req.ReturnProfileResponse)
 			{				
-				Valtelor.Services.Responses.Common.ProfileResponse temp = obj.GetResponse<Valtelor.Services.Responses.Common.ProfileResponse>();
-				if(temp != null)
+				Valtelor.Services.Responses.Common.ProfileResponse profileResponse = obj.GetResponse<Valtelor.Services.Responses.Common.ProfileResponse>();
+				if(profileResponse != null)
 				{
 					// The profile is rebuilt from the server reply and re-read by the login
 					// account id, so the ticket count shown in OnGUI reflects the redemption.
-					MenuManager.Instance.profiles.UpdateProfile(new UserProfile(MenuManager.Instance.profiles.currentProfile.accountId, temp.profileInfo, temp.appInfo, null), true);
+					MenuManager.Instance.profiles.UpdateProfile(new UserProfile(MenuManager.Instance.profiles.currentProfile.accountId, profileResponse.profileInfo, profileResponse.appInfo, null), true);
 					MenuManager.Instance.profiles.currentProfile = MenuManager.Instance.profiles.getProfile(MenuManager.Instance.LoginAccountId.ToString());
 					
-					if(temp.valid)
+					if(profileResponse.valid)
 					{
 						// Marking the pack as downloaded turns its tile into OPEN on the next GUI
 						// pass.
@@ -589,7 +589,7 @@ public class DPSelectPackMenu : MonoBehaviour
 					}
 					else
 					{
-						string message = temp.message;
+						string message = profileResponse.message;
 						if(message != null && message.Length > 0) {
 							DialogManager.Instance.ShowAlert(message);
 						}
@@ -598,9 +598,9 @@ public class DPSelectPackMenu : MonoBehaviour
 				} else {
 					// When no profile body is present, the generic response is tried for a server
 					// message. If that is also missing, a generic server error is shown.
-					Valtelor.Services.Responses.ValtelorResponse temp2 = obj.GetResponse<Valtelor.Services.Responses.ValtelorResponse>();
-					if(temp2 != null) {
-						string message = temp2.message;
+					Valtelor.Services.Responses.ValtelorResponse errorResponse = obj.GetResponse<Valtelor.Services.Responses.ValtelorResponse>();
+					if(errorResponse != null) {
+						string message = errorResponse.message;
 						if(message != null && message.Length > 0) {
 							DialogManager.Instance.ShowAlert(message);
 						}
@@ -613,13 +613,13 @@ public class DPSelectPackMenu : MonoBehaviour
 			}
 			else
 			{				
-				Valtelor.Services.Responses.Games.AppResponse temp = obj.GetResponse<Valtelor.Services.Responses.Games.AppResponse>();
-				if(temp != null)
+				Valtelor.Services.Responses.Games.AppResponse appResponse = obj.GetResponse<Valtelor.Services.Responses.Games.AppResponse>();
+				if(appResponse != null)
 				{
-					if(temp.valid)
+					if(appResponse.valid)
 					{
 						AppDataHelper helper = new AppDataHelper();
-						helper.ParseAppResponse(temp, null);
+						helper.ParseAppResponse(appResponse, null);
 						
 						pk.downloaded = true;
 						packChanged = true;
@@ -627,16 +627,16 @@ public class DPSelectPackMenu : MonoBehaviour
 					}
 					else
 					{
-						string message = temp.message;
+						string message = appResponse.message;
 						if(message != null && message.Length > 0) {
 							DialogManager.Instance.ShowAlert(message);
 						}
 						ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Purchase_Tickets_Failed, pk.packId);
 					}
 				} else {
-					Valtelor.Services.Responses.ValtelorResponse temp2 = obj.GetResponse<Valtelor.Services.Responses.ValtelorResponse>();
-					if(temp2 != null) {
-						string message = temp2.message;
+					Valtelor.Services.Responses.ValtelorResponse errorResponse = obj.GetResponse<Valtelor.Services.Responses.ValtelorResponse>();
+					if(errorResponse != null) {
+						string message = errorResponse.message;
 						if(message != null && message.Length > 0) {
 							DialogManager.Instance.ShowAlert(message);
 						}
@@ -654,9 +654,9 @@ public class DPSelectPackMenu : MonoBehaviour
 			if(packChanged && pk.PackType == PackType.THEME)
 			{
 				List<PurchaseItemData> items = MenuManager.Instance.profiles.currentProfile.appInfo.GetPurchaseItemsByType(PurchaseType.VALTELOR);
-				PurchaseItemData theme = items.Find((thing) =>
+				PurchaseItemData theme = items.Find((item) =>
 				                                      {
-					return thing.name ==  string.Format("Theme - {0}", pk.title);
+					return item.name ==  string.Format("Theme - {0}", pk.title);
 				});
 				
 				if(theme != null && theme.quantity == 0)
@@ -719,8 +719,8 @@ public class DPSelectPackMenu : MonoBehaviour
 	
 	public void onLogOutSuccess(APIRequest obj)
 	{
-		Valtelor.Services.Responses.ValtelorResponse temp = obj.GetResponse<Valtelor.Services.Responses.ValtelorResponse>();
-		if(temp != null && temp.valid)
+		Valtelor.Services.Responses.ValtelorResponse response = obj.GetResponse<Valtelor.Services.Responses.ValtelorResponse>();
+		if(response != null && response.valid)
 		{
 			ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Logged_Out);
 			

@@ -748,9 +748,9 @@ public sealed class DefaultGameLevel : IDeletable, Valtelor.IGameLevel
         retLevel.userPermissionsList.userPermissions = permissions;
 
         var scores = new List<ScoreResponse>();
-        foreach (ScoreData user in level.scores)
+        foreach (ScoreData score in level.scores)
         {
-            ScoreResponse item = (ScoreResponse)user;
+            ScoreResponse item = (ScoreResponse)score;
             scores.Add(item);
         }
 

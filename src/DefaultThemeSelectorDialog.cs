@@ -374,12 +374,12 @@ public class DefaultThemeSelectorDialog : MonoBehaviour, IDialogRenderer
 		{
 			// The purchase is routed through a GetItem message, with the name of the callback to
 			// run for the item. The ticket is not sent directly here.
-			MessageParams paramsg = new MessageParams("GetItem");
-			paramsg["item"] = theme;
-			paramsg["itemType"] = "theme";
-			paramsg["callback"] = "SendTicketRequest";
+			MessageParams getItemParams = new MessageParams("GetItem");
+			getItemParams["item"] = theme;
+			getItemParams["itemType"] = "theme";
+			getItemParams["callback"] = "SendTicketRequest";
 			
-			MessengerService.Instance.PostMessage(paramsg, MessageMode.Immediate);
+			MessengerService.Instance.PostMessage(getItemParams, MessageMode.Immediate);
 		}
 	}
 	

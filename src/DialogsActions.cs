@@ -33,14 +33,14 @@ public class DialogsActions : MonoBehaviour
 	/// </summary>
 	private void onCreateDialog(MessageParams mp)
 	{
-		GameObject pp = mp.GetParameter<GameObject>(DIALOG_PREFAB);
+		GameObject dialogPrefab = mp.GetParameter<GameObject>(DIALOG_PREFAB);
 
 		// A null MessageParams takes the fallback branch, destroying whatever dialog is currently
 		// active.
 		onDestroyDialog((MessageParams)null);
 
-		activeDialog = Instantiate(pp) as GameObject;
-		activePrefab = pp;
+		activeDialog = Instantiate(dialogPrefab) as GameObject;
+		activePrefab = dialogPrefab;
 
 		try 
 		{
@@ -65,9 +65,9 @@ public class DialogsActions : MonoBehaviour
 	/// </summary>
 	private void onCreateDialogModal (MessageParams mp)
 	{
-		GameObject pp = mp.GetParameter<GameObject>(DIALOG_PREFAB);
+		GameObject dialogPrefab = mp.GetParameter<GameObject>(DIALOG_PREFAB);
 		
-		GameObject activeDialogCache = Instantiate(pp) as GameObject;
+		GameObject activeDialogCache = Instantiate(dialogPrefab) as GameObject;
 		
 		try 
 		{

@@ -98,19 +98,19 @@ public class EditProfileActions : MonoBehaviour, IMenuVisibilty
 
             // Unknown league or mascot falls back to the first grid entry instead of a negative
             // child index.
-            int re = SingletonScript<MascotAtlasHelper>.Instance.activeLeagueIndicies.IndexOf(league);
-	if (re<0) re = 0;
-            int rf = SingletonScript<MascotAtlasHelper>.Instance.GetMascotIndexByName(league, mascot);
-	if (rf<0) rf = 0;
+            int leagueChildIndex = SingletonScript<MascotAtlasHelper>.Instance.activeLeagueIndicies.IndexOf(league);
+	if (leagueChildIndex<0) leagueChildIndex = 0;
+            int mascotChildIndex = SingletonScript<MascotAtlasHelper>.Instance.GetMascotIndexByName(league, mascot);
+	if (mascotChildIndex<0) mascotChildIndex = 0;
             // The grid holds whichever list the active tab built, so the index must match that
             // tab.
             if (leagueTab.GetComponent<UIToggle>().value)
             {
-                star = grid.GetChild(re);
+                star = grid.GetChild(leagueChildIndex);
             }
             else
             {
-                star = grid.GetChild(rf);
+                star = grid.GetChild(mascotChildIndex);
             }
             star.GetComponent<UIToggle>().value = true;
 

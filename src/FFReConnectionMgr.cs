@@ -244,8 +244,8 @@ public class FFReConnectionMgr: SingletonScript<FFReConnectionMgr>, PeerStatusDe
 		string[] peerNamePart = peerID.Split(peerSeparator, StringSplitOptions.None);
 		FFMPlayerType gameStatus = FFMPlayerType.kFFNoGameMode;
 		if (peerNamePart.Length >= 2) {
-			var idx = peerNamePart[1];
-			gameStatus = (FFMPlayerType)Enum.Parse(typeof(FFMPlayerType), idx, true);
+			var modeName = peerNamePart[1];
+			gameStatus = (FFMPlayerType)Enum.Parse(typeof(FFMPlayerType), modeName, true);
 		}
 
 		return gameStatus;

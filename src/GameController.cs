@@ -940,21 +940,19 @@ public class GameController : Parent, IGameStatusUpdater
 
 	public virtual bool GameTypeIsSinglePlayer(bool checkTournamentAlso)
 	{
-		bool isMultiplayer =  gameType == ScoreHandler.GameType.SINGLE_PLAYER;
+		bool isSinglePlayer =  gameType == ScoreHandler.GameType.SINGLE_PLAYER;
 		
 		if (checkTournamentAlso)
 		{
-			isMultiplayer |= gameType == ScoreHandler.GameType.TOURNAMENT;
+			isSinglePlayer |= gameType == ScoreHandler.GameType.TOURNAMENT;
 		}
 
-		return isMultiplayer;
+		return isSinglePlayer;
 	}
 
 	public virtual bool GameTypeIsTournament()
 	{
-		bool isMultiplayer =  gameType == ScoreHandler.GameType.TOURNAMENT;
-
-		return isMultiplayer;
+		return gameType == ScoreHandler.GameType.TOURNAMENT;
 	}
 	#endregion GameStateManagement
 

@@ -37,91 +37,91 @@ public class GroundController : MonoBehaviour {
 		
 	}
 	
-	public void deActivateOutOfBoundColliders(bool yesno)
+	public void deActivateOutOfBoundColliders(bool active)
 	{
 		// Unlike the others this goes straight to GameController rather than through
 		// ActivateCollider, and DeActivateAllColliders leaves it alone.
-		GameController.SetActiveRecursively(outOfBoundColliders,yesno);
+		GameController.SetActiveRecursively(outOfBoundColliders,active);
 	}
 	
 	
 	//private collider activator
-	private void ActivateCollider(GameObject colliderObject, bool yesno)
+	private void ActivateCollider(GameObject colliderObject, bool active)
 	{
 		// Activation is recursive, so child colliders follow their parent's state.
-		GameController.SetActiveRecursively(colliderObject,yesno);
+		GameController.SetActiveRecursively(colliderObject,active);
 	}
 	//end
 	
 	
 	//accessors
-	public void ActivateZeroYardColliders(bool yesno)
+	public void ActivateZeroYardColliders(bool active)
 	{
-		ActivateCollider(zeroYardColliderLeft,yesno);
-		ActivateCollider(zeroYardColliderRight,yesno);
+		ActivateCollider(zeroYardColliderLeft,active);
+		ActivateCollider(zeroYardColliderRight,active);
 	}
 	
-	public void ActivateZoneColliders(bool yesno)
+	public void ActivateZoneColliders(bool active)
 	{
-		ActivateCollider(zoneColliders,yesno);
+		ActivateCollider(zoneColliders,active);
 	}
 	
-	public void ActivateLeftEndZoneCollider(bool yesno)
+	public void ActivateLeftEndZoneCollider(bool active)
 	{
-		ActivateCollider(left_EndZone,yesno);
+		ActivateCollider(left_EndZone,active);
 	}
 	
-	public void ActivateRightEndZoneCollider(bool yesno)
+	public void ActivateRightEndZoneCollider(bool active)
 	{
-		ActivateCollider(right_EndZone,yesno);
+		ActivateCollider(right_EndZone,active);
 	}
 	
-	public void ActivateYardColliders(bool yesno)
+	public void ActivateYardColliders(bool active)
 	{
 		Playfield.Log.t("GroundController", "GroundController :: ActivateYardColliders");
-		ActivateCollider(yardColliders,yesno);
+		ActivateCollider(yardColliders,active);
 	}
 	
-	public void ActivateRunColliders(bool yesno)
+	public void ActivateRunColliders(bool active)
 	{
 		Playfield.Log.t("GroundController", "GroundController :: ActivateRunColliders");
-		ActivateCollider(runColliders,yesno);
+		ActivateCollider(runColliders,active);
 	}
 	
-	public void ActivatePassColliders(bool yesno)
+	public void ActivatePassColliders(bool active)
 	{
 		Playfield.Log.t("GroundController", "GroundController :: ActivatePassColliders");
-		ActivateCollider(passColliders,yesno);
+		ActivateCollider(passColliders,active);
 	}
 	
 	/// <summary>
 	/// Whatever the flag, the pass colliders are always left active afterwards, even when this call
 	/// turns the onside collider off.
 	/// </summary>
-	public void ActivateOnsideKickCollidersLeft(bool yesno)
+	public void ActivateOnsideKickCollidersLeft(bool active)
 	{
-		ActivateCollider(onSideCollider_Left,yesno);
+		ActivateCollider(onSideCollider_Left,active);
 		// Only switches the pass colliders on, never off, so a later ActivatePassColliders(false)
 		// is needed to clear them.
 		if(!passColliders.activeSelf)
 			passColliders.SetActive(true);
 	}
 	
-	public void ActivateOnsideKickCollidersRight(bool yesno)
+	public void ActivateOnsideKickCollidersRight(bool active)
 	{
-		ActivateCollider(onSideCollider_Right,yesno);
+		ActivateCollider(onSideCollider_Right,active);
 		if(!passColliders.activeSelf)
 			passColliders.SetActive(true);
 	}
 	
-	public void ActiveAllPenaltyFlags(bool yesno)
+	public void ActiveAllPenaltyFlags(bool active)
 	{
-		ActivateCollider(Penalty_Flags,yesno);
+		ActivateCollider(Penalty_Flags,active);
 	}
 	
-	public void ActivateFumbles(bool yesno)
+	public void ActivateFumbles(bool active)
 	{
-		ActivateCollider(fumbles,yesno);
+		ActivateCollider(fumbles,active);
 	}
 	//end
 	

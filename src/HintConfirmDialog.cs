@@ -36,31 +36,31 @@ public class HintConfirmDialog : ConfirmDialog
 
 		GUI.Label(ticketCountRect.GetRectAR(), LocalizationManager.Instance["Dialog.Hint.TicketCount.Formatted", (string)LocalizationManager.Instance["App.TicketCurrency"]], ticketCountStyle);
 		// Read on every GUI pass, so the balance updates while the dialog is open.
-		string val = MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable.ToString("0");
-		GUI.Label(ticketValueRect.GetRectAR(), val, ticketValueStyle);
+		string ticketsText = MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable.ToString("0");
+		GUI.Label(ticketValueRect.GetRectAR(), ticketsText, ticketValueStyle);
 				
-		Rect b = okButtonARRect.GetRectAR();
+		Rect okRect = okButtonARRect.GetRectAR();
 		// Stacked layout swaps in separate rects for both buttons.
 		if(StackButtons)
 		{
-			b = okButtonStackedARRect.GetRectAR();
+			okRect = okButtonStackedARRect.GetRectAR();
 		}
 		
-		if(GUI.Button(b, Button1))
+		if(GUI.Button(okRect, Button1))
 		{
 			// Response fires before the dialog closes, so a handler may open another dialog.
 			ExecuteOnResponse(true);
 			setActive(false);
 		}
 			
-		Rect c = cancelButtonARRect.GetRectAR();
+		Rect cancelRect = cancelButtonARRect.GetRectAR();
 		
 		if(StackButtons)
 		{
-			c = cancelButtonStackedARRect.GetRectAR();
+			cancelRect = cancelButtonStackedARRect.GetRectAR();
 		}
 		
-		if(GUI.Button(c, Button2))
+		if(GUI.Button(cancelRect, Button2))
 		{
 			ExecuteOnResponse(false);
 			setActive(false);

@@ -643,34 +643,34 @@ public class LeaderboardMenu : MonoBehaviour, IShowsTutorialAtStartup {
 	
 	
 	private void SendLeaderboardAnalytic() {
-		string thisanalytic = string.Empty;
+		string tagName = string.Empty;
         // Any mode other than GLOBAL, including NONE, is reported as Local.
         if( mode == LeaderboardMode.GLOBAL ) {
-            thisanalytic += "Global_";
+            tagName += "Global_";
         } else {
-            thisanalytic += "Local_";
+            tagName += "Local_";
         }
         // Only the three shown types have analytic tags. Any other type throws before a tag name
         // is built.
         switch (this.type) {
             case RankType.POINTS:
-                thisanalytic += "Points_";
+                tagName += "Points_";
                 break;
             case RankType.ACTIONS:
-                thisanalytic += "Levels_";
+                tagName += "Levels_";
                 break;
             case RankType.INVITATIONS:
-                thisanalytic += "Invites_";
+                tagName += "Invites_";
                 break;
             default:
                 // If it falls down here this is a build-out problem and we cannot ship
                 throw new ArgumentOutOfRangeException("RankType", this.type, "This value is not allowed for analytics!");
         }
-        thisanalytic += "Leaderboard_Viewed";
+        tagName += "Leaderboard_Viewed";
         // The tag name is built from mode and type, for example
         // "Global_Points_Leaderboard_Viewed", and parsed ignoring case. Enum.Parse throws if no
         // enum member has that name.
-        AnalyticDefinedTags analytic = (AnalyticDefinedTags) System.Enum.Parse( typeof(AnalyticDefinedTags), thisanalytic, true );
+        AnalyticDefinedTags analytic = (AnalyticDefinedTags) System.Enum.Parse( typeof(AnalyticDefinedTags), tagName, true );
         ValtelorAPI.SendAnalytic( analytic );
 	}
 

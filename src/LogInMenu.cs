@@ -762,7 +762,7 @@ public class LogInMenu : MonoBehaviour {
     
     private bool loggedInViaTwitter = false;
 
-    private void LoginViaTwitter(string useless) {
+    private void LoginViaTwitter(string username) {
 
         //get the username
         _name = TwitterContainer.Instance.Username;

@@ -36,7 +36,7 @@ public class MPCoinToss : CoinToss {
 			// The message list is the enum index followed by its arguments; the sender ID is
 			// prepended by MessageHandler.
 			arrayList.Add(string.Empty+index);
-			arrayList.Add(string.Empty+ran);
+			arrayList.Add(string.Empty+upFace);
 
 
 			messageSender.sendMessage(messageListnerID,arrayList);

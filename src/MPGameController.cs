@@ -160,30 +160,30 @@ public class MPGameController : GameController {
 		{
 			Extensions.PostMessage("HidePauseDialog");
 			
-			MessageParams qyes = new MessageParams("CreateDialog");
+			MessageParams quitDialogParams = new MessageParams("CreateDialog");
 			
-			qyes["Prefab"] = QuitDialogPrefab;
-			qyes["Text"] = "Are you sure you want to quit the current game and return to the main menu?";
-			qyes["ChoiceOneText"] = "YES";
-			qyes["ChoiceTwoText"] = "NO";
-			qyes["ChoiceOneMessage"] = "OnClickQuitYes";
-			qyes["ChoiceTwoMessage"] = "OnClickQuitNo";
+			quitDialogParams["Prefab"] = QuitDialogPrefab;
+			quitDialogParams["Text"] = "Are you sure you want to quit the current game and return to the main menu?";
+			quitDialogParams["ChoiceOneText"] = "YES";
+			quitDialogParams["ChoiceTwoText"] = "NO";
+			quitDialogParams["ChoiceOneMessage"] = "OnClickQuitYes";
+			quitDialogParams["ChoiceTwoMessage"] = "OnClickQuitNo";
 			
 			// Only the active team's device can answer the quit dialog; the other device sees it
 			// with both buttons disabled.
 			if(teamController.getIsActiveTeamOnDevice())
 			{
-				qyes["ChoiceOneEnabled"] = true;
-				qyes["ChoiceTwoEnabled"] = true;
+				quitDialogParams["ChoiceOneEnabled"] = true;
+				quitDialogParams["ChoiceTwoEnabled"] = true;
 			}
 			else
 			{
-				qyes["ChoiceOneEnabled"] = false;
-				qyes["ChoiceTwoEnabled"] = false;
+				quitDialogParams["ChoiceOneEnabled"] = false;
+				quitDialogParams["ChoiceTwoEnabled"] = false;
 			}
 	
 			
-			MessengerService.Instance.PostMessage(qyes, MessageMode.Immediate);
+			MessengerService.Instance.PostMessage(quitDialogParams, MessageMode.Immediate);
 			isShowingQuitDialog=true;
 		}
 	}
@@ -206,8 +206,8 @@ public class MPGameController : GameController {
 		{
 			ArrayList arrayList = new ArrayList();
 			
-			int quitbuttonmessage = ((int)GameControllerMessageConditions.EXIT_GAME);
-			arrayList.Add(string.Empty+quitbuttonmessage);
+			int quitMessageType = ((int)GameControllerMessageConditions.EXIT_GAME);
+			arrayList.Add(string.Empty+quitMessageType);
 			
 			messageSender.sendMessage(messageListnerID,arrayList);
 		}
@@ -227,8 +227,8 @@ public class MPGameController : GameController {
 		{
 			ArrayList arrayList = new ArrayList();
 			
-			int backbuttonmessage = ((int)GameControllerMessageConditions.EXIT_PAUSE);
-			arrayList.Add(string.Empty+backbuttonmessage);
+			int backMessageType = ((int)GameControllerMessageConditions.EXIT_PAUSE);
+			arrayList.Add(string.Empty+backMessageType);
 			
 			messageSender.sendMessage(messageListnerID,arrayList);
 		}
@@ -237,27 +237,27 @@ public class MPGameController : GameController {
 
 	protected override void ConfirmPauseAction()
 	{
-		MessageParams pausenow = new MessageParams("ShowPauseDialog");
+		MessageParams pauseDialogParams = new MessageParams("ShowPauseDialog");
 
-		pausenow["Text"] = "Paused";
-		pausenow["ChoiceOneText"] ="QUIT";
-		pausenow["ChoiceTwoText"] ="BACK";
-		pausenow["ChoiceOneMessage"] ="OnClickPauseQuit";
-		pausenow["ChoiceTwoMessage"] ="OnClickPauseBack";
+		pauseDialogParams["Text"] = "Paused";
+		pauseDialogParams["ChoiceOneText"] ="QUIT";
+		pauseDialogParams["ChoiceTwoText"] ="BACK";
+		pauseDialogParams["ChoiceOneMessage"] ="OnClickPauseQuit";
+		pauseDialogParams["ChoiceTwoMessage"] ="OnClickPauseBack";
 		// A remotely started pause shows the dialog with its buttons disabled, so only the device
 		// that paused can resume or quit.
 		if(receivedMessageToPause)
 		{
-			pausenow["ChoiceOneEnabled"] = false;
-			pausenow["ChoiceTwoEnabled"] = false;
+			pauseDialogParams["ChoiceOneEnabled"] = false;
+			pauseDialogParams["ChoiceTwoEnabled"] = false;
 		}
 		else
 		{
-			pausenow["ChoiceOneEnabled"] = true;
-			pausenow["ChoiceTwoEnabled"] = true;
+			pauseDialogParams["ChoiceOneEnabled"] = true;
+			pauseDialogParams["ChoiceTwoEnabled"] = true;
 		}
 		
-		MessengerService.Instance.PostMessage(pausenow, MessageMode.Immediate);
+		MessengerService.Instance.PostMessage(pauseDialogParams, MessageMode.Immediate);
 	}
 
 	public override void pauseButtonAction ()
@@ -269,8 +269,8 @@ public class MPGameController : GameController {
 		if(!receivedMessageToPause)
 		{
 			ArrayList arrayList = new ArrayList();
-			int yesMessageType = ((int)GameControllerMessageConditions.PAUSE_GAME);
-			arrayList.Add(string.Empty+yesMessageType);
+			int pauseMessageType = ((int)GameControllerMessageConditions.PAUSE_GAME);
+			arrayList.Add(string.Empty+pauseMessageType);
 			messageSender.sendMessage(messageListnerID,arrayList);
 		}
 	}

@@ -6,7 +6,7 @@ using BDFramework;
 /// </summary>
 public class ProgressBarExtension : MonoBehaviour {
 
-	private float tempProgress = 0;
+	private float targetProgress = 0;
 	
 	// ===================================================================
 	//  Setup the Rects that will be used to render the GUI.
@@ -40,10 +40,10 @@ public class ProgressBarExtension : MonoBehaviour {
 		if (timedIncrement) {
 			// In timed mode Progress creeps up by timedIncrementAmount per frame and never passes
 			// the latest target.
-			Progress = Mathf.Min(tempProgress, Progress + timedIncrementAmount);
+			Progress = Mathf.Min(targetProgress, Progress + timedIncrementAmount);
 		}else{
 			// Without timed mode the bar jumps straight to the target.
-			Progress = tempProgress;
+			Progress = targetProgress;
 		}
 	}
 	
@@ -83,10 +83,10 @@ public class ProgressBarExtension : MonoBehaviour {
 		if (timedIncrement) {
 			// Snaps to the previous target first, so an unfinished animation is not carried into
 			// the new step.
-			Progress = tempProgress;
+			Progress = targetProgress;
 		}
 		// Targets are clamped to 0..1 so the clipped width never exceeds the underlay.
-		tempProgress = Mathf.Clamp01(progress);
+		targetProgress = Mathf.Clamp01(progress);
 		ProgressText = text;
 	}
 	

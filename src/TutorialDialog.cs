@@ -57,7 +57,7 @@ public class TutorialDialog : MonoBehaviour, IDialogRenderer
 		}
 	}
 
-	private int pageNumTemp = 0;
+	private int pendingPageNum = 0;
 	public int pageNum = 0;
 
 	public int getDialogId()
@@ -163,7 +163,7 @@ public class TutorialDialog : MonoBehaviour, IDialogRenderer
 		
 		// Resets only the requested page; Update copies it into pageNum on the next frame and
 		// resets the scroll.
-		pageNumTemp = 0;
+		pendingPageNum = 0;
 
 		if( tutorial != null )
 		{
@@ -239,7 +239,7 @@ public class TutorialDialog : MonoBehaviour, IDialogRenderer
 		viewer.Render();
 
 		rect = prevRect.GetRectAR();
-		// Page turns only set pageNumTemp; Update applies them, so the page never changes
+		// Page turns only set pendingPageNum; Update applies them, so the page never changes
 		// mid-draw.
 		if( pageNum > 0 && GUI.Button( rect, prevText ) )
 		{
@@ -271,21 +271,21 @@ public class TutorialDialog : MonoBehaviour, IDialogRenderer
 
 	private void PreviousPage()
 	{
-		this.pageNumTemp = pageNum-1;
+		this.pendingPageNum = pageNum-1;
 	}
 
 	private void NextPage()
 	{
-		this.pageNumTemp = ++pageNumTemp;
+		this.pendingPageNum = ++pendingPageNum;
 	}
 
 	void Update()
 	{
 		if( tutorial != null )
 		{
-			if( pageNumTemp != pageNum )
+			if( pendingPageNum != pageNum )
 			{
-				pageNum = pageNumTemp;
+				pageNum = pendingPageNum;
 				viewer.scrollPosition = Vector2.zero;
 			}
 

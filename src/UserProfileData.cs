@@ -58,13 +58,13 @@ public class UserProfileData {
 	
 	public static UserProfileData createProfileWithName(string name) {
         UserProfileData currentUser = UserData.sharedUser().GetActiveProfile();
-        string league = currentUser == null ? string.Empty : currentUser.pTeamLogo;
+        string currentLogo = currentUser == null ? string.Empty : currentUser.pTeamLogo;
         string randomLeague = SingletonScript<MascotAtlasHelper>.Instance.GetRandomLeagueIndex();
 
         string logo = string.Empty;
         do {
             logo = SingletonScript<MascotAtlasHelper>.Instance.GetRandomMascotName(randomLeague);
-        } while (league.Equals(logo));
+        } while (currentLogo.Equals(logo));
 
 
         UserProfileData retVal = new UserProfileData(name, randomLeague, logo);

@@ -79,18 +79,18 @@ namespace Valtelor
             
             if (!cachedAssets.ContainsKey(imageURL))
             {
-                ImageAsset dummyAsset = null;
+                ImageAsset assetToAdd = null;
                 
                 // A URL that matches a defined asset reuses that instance instead of creating a
                 // new one.
-                dummyAsset = DefinedAssets.Find(((obj) => { return obj.imageURL == imageURL; }));
-                if (dummyAsset == null)
+                assetToAdd = DefinedAssets.Find(((obj) => { return obj.imageURL == imageURL; }));
+                if (assetToAdd == null)
                 {
-                    dummyAsset = new ImageAsset(imageURL);
+                    assetToAdd = new ImageAsset(imageURL);
                 }
                 // Adding a URL can evict older assets straight away, before this one has been
                 // fetched.
-                AddAsset(dummyAsset);
+                AddAsset(assetToAdd);
             }
             asset = cachedAssets[imageURL];
             if (fetchIfUnfetched && asset.assetStatus == AssetStatus.UNFETCHED)
