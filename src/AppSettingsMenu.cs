@@ -325,7 +325,7 @@ public class AppSettingsMenu : MonoBehaviour
 		GUI.Label (textRect.GetRectAR(enableSFXTextPos), LocalizationManager.Instance["Menu.AppSettings.EnableSoundFX.Text"], titleStyle);
 
 		// A scrollbar with thumb size 0 over the range 0..1 acts as a plain slider.
-		sFXValue = (float)GUI.HorizontalScrollbar (sliderRect.GetRectAR(enableSFXPos), sFXValue, 0, 0, 1);
+		sFXValue = GUI.HorizontalScrollbar (sliderRect.GetRectAR(enableSFXPos), sFXValue, 0, 0, 1);
 
 		// The volume is stored and applied on every frame while this screen is drawn.
 		MenuManager.Instance.AppSettings.VolumeSFX = sFXValue;

@@ -71,7 +71,7 @@ public class ContentPreviewMenu : MonoBehaviour {
                 descriptionText = imageAsset.getCaption();
                 textureURL = imageAsset.fullURL;
                 thumbnailURL = imageAsset.thumbnailURL;
-                ValtelorAPI.SendAnalytic("Content_Preview_Menu_Photo_Item_Viewed", (long)imageAsset.assetId);
+                ValtelorAPI.SendAnalytic("Content_Preview_Menu_Photo_Item_Viewed", imageAsset.assetId);
                         
                 break;
             case "VIDEO":
@@ -82,7 +82,7 @@ public class ContentPreviewMenu : MonoBehaviour {
                 thumbnailURL = videoAsset.thumbnailURL;
                 movieURL = videoAsset.getAttachedAssetURL();
                 ValtelorAPI.SendAnalytic("Content_Preview_Menu_Video_Item_Viewed", 
-                    (long)videoAsset.assetId);
+                    videoAsset.assetId);
                     
                 break;
             case "BADGE":

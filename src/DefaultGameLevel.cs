@@ -83,7 +83,7 @@ public sealed class DefaultGameLevel : IDeletable, Valtelor.IGameLevel
     {
         // Unlike the other constructors there is no null check: a null level, a null owner or a
         // null comments list throws here.
-        this.gameLevelId = (int)level.gameLevelId;
+        this.gameLevelId = level.gameLevelId;
         this.levelName = level.getName();
         this.levelDescription = level.getDescription();
         this.winnerMessage = level.getWinnerMessage();

@@ -300,7 +300,7 @@ public class DialogManager : MonoBehaviour
 
     public void ShowLoading()
     {
-        string loadingMessage = (string)LocalizationManager.Instance["Dialog.Loading.DefaultMessage"];
+        string loadingMessage = LocalizationManager.Instance["Dialog.Loading.DefaultMessage"];
         ShowLoading(loadingMessage, "loadingComplete");
     }
 
@@ -540,13 +540,13 @@ public class DialogManager : MonoBehaviour
     public void ShowConfirm(ConfirmDialog.ConfirmResponse response, string title, string message)
     {
         ShowConfirm(response, title, message, false,
-            (string)LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], (string)LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
+            LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
     }
 
     public void ShowConfirm(ConfirmDialog.ConfirmResponse response, string message)
     {
         ShowConfirm(response, LocalizationManager.Instance["Dialog.Confirm.Default.Title"], message, false,
-            (string)LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], (string)LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
+            LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
     }
 
     public void ShowHintConfirm(ConfirmDialog.ConfirmResponse response, string title, string message, bool stackedButtons, string button1, string button2)
@@ -567,13 +567,13 @@ public class DialogManager : MonoBehaviour
     public void ShowHintConfirm(ConfirmDialog.ConfirmResponse response, string title, string message)
     {
         ShowHintConfirm(response, title, message, false,
-            (string)LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], (string)LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
+            LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
     }
 
     public void ShowHintConfirm(ConfirmDialog.ConfirmResponse response, string message)
     {
         ShowHintConfirm(response, LocalizationManager.Instance["Dialog.HintConfirm.Default.Title"], message, false,
-            (string)LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], (string)LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
+            LocalizationManager.Instance["Dialog.Confirm.Positive.OK"], LocalizationManager.Instance["Dialog.Confirm.Negative.Cancel"]);
     }
 
     #endregion
@@ -587,7 +587,7 @@ public class DialogManager : MonoBehaviour
     public void ShowLoading(Valtelor.APIRequest request)
     {
         APILoadingData data = request.GetExternalData<APILoadingData>();
-        string message = (string)LocalizationManager.Instance["Dialog.Loading.DefaultMessage"];
+        string message = LocalizationManager.Instance["Dialog.Loading.DefaultMessage"];
         if (data != null)
         {
             message = data.LoadingMessage;
@@ -750,7 +750,7 @@ public class DialogManager : MonoBehaviour
     private void LoadGameScene(MessageParams m)
     {
         // Loading is shown first and stays up while the coroutine waits for files on disk.
-        ShowLoading(true, true, false, (string)LocalizationManager.Instance["Dialog.LoadLevel.Loading.Formatted", string.Empty]);
+        ShowLoading(true, true, false, LocalizationManager.Instance["Dialog.LoadLevel.Loading.Formatted", string.Empty]);
 
         StartCoroutine(CheckLevelIsOnDisk(m));
     }

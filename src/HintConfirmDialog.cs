@@ -34,7 +34,7 @@ public class HintConfirmDialog : ConfirmDialog
 		GUI.BeginGroup(dialogARRect.GetRectAR(), getTitle(), dialogStyle);
 		GUI.Label(messageARRect.GetRectAR(), getMessage(), subtitleStyle);
 
-		GUI.Label(ticketCountRect.GetRectAR(), LocalizationManager.Instance["Dialog.Hint.TicketCount.Formatted", (string)LocalizationManager.Instance["App.TicketCurrency"]], ticketCountStyle);
+		GUI.Label(ticketCountRect.GetRectAR(), LocalizationManager.Instance["Dialog.Hint.TicketCount.Formatted", LocalizationManager.Instance["App.TicketCurrency"]], ticketCountStyle);
 		// Read on every GUI pass, so the balance updates while the dialog is open.
 		string ticketsText = MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable.ToString("0");
 		GUI.Label(ticketValueRect.GetRectAR(), ticketsText, ticketValueStyle);

@@ -370,7 +370,7 @@ public class LeaderboardMenu : MonoBehaviour, IShowsTutorialAtStartup {
 
         GUI.DrawTexture(userDividerRect.GetRectAR(), underline);
 
-        int count = (int)entries.Count;
+        int count = entries.Count;
         // The content height grows with the list. For example, 20 entries with a 60 px row give a
         // 1200 px view, and the scroll range is that minus the visible list height.
         float height = count * rowRect.height;

@@ -418,7 +418,7 @@ public class MissionViewExtension : MonoBehaviour {
         // The full-width invisible button makes the whole header row toggle the section. The
         // viewer's selected flag is also required, so a press ends up as a click rather than a
         // scroll drag.
-        if (GUI.Button(rowRect, (Texture2D)empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
+        if (GUI.Button(rowRect, empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
         {
             expandedActive = !expandedActive;
         }
@@ -430,14 +430,14 @@ public class MissionViewExtension : MonoBehaviour {
         {
             GUI.Label(dividerTitleRect, LocalizationManager.Instance["Menu.Mission.Active.Formatted", 0], middleCenterText);
         }
-        GUI.DrawTexture(underlineRect, (Texture2D)underline);
+        GUI.DrawTexture(underlineRect, underline);
         if (expandedActive)
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowDownForDivider);
+            GUI.DrawTexture(expandRect, arrowDownForDivider);
         }
         else
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowUpForDivider);
+            GUI.DrawTexture(expandRect, arrowUpForDivider);
         }
         stepDownByRowHeight();
         if (expandedActive)
@@ -455,7 +455,7 @@ public class MissionViewExtension : MonoBehaviour {
 
     private void RenderPendingMissions()
     {
-        if (GUI.Button(rowRect, (Texture2D)empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
+        if (GUI.Button(rowRect, empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
         {
             expandedPending = !expandedPending;
         }
@@ -467,14 +467,14 @@ public class MissionViewExtension : MonoBehaviour {
         {
             GUI.Label(dividerTitleRect, LocalizationManager.Instance["Menu.Mission.Pending.Formatted", 0], middleCenterText);
         }
-        GUI.DrawTexture(underlineRect, (Texture2D)underline);
+        GUI.DrawTexture(underlineRect, underline);
         if (expandedPending)
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowDownForDivider);
+            GUI.DrawTexture(expandRect, arrowDownForDivider);
         }
         else
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowUpForDivider);
+            GUI.DrawTexture(expandRect, arrowUpForDivider);
         }
         stepDownByRowHeight();
         if (expandedPending)
@@ -492,7 +492,7 @@ public class MissionViewExtension : MonoBehaviour {
         {
             return;
         }
-        if (GUI.Button(rowRect, (Texture2D)empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
+        if (GUI.Button(rowRect, empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
         {
             expandedAvailable = !expandedAvailable;
         }
@@ -504,14 +504,14 @@ public class MissionViewExtension : MonoBehaviour {
         {
             GUI.Label(dividerTitleRect, LocalizationManager.Instance["Menu.Mission.Available.Formatted", 0], middleCenterText);
         }
-        GUI.DrawTexture(underlineRect, (Texture2D)underline);
+        GUI.DrawTexture(underlineRect, underline);
         if (expandedAvailable)
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowDownForDivider);
+            GUI.DrawTexture(expandRect, arrowDownForDivider);
         }
         else
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowUpForDivider);
+            GUI.DrawTexture(expandRect, arrowUpForDivider);
         }
         stepDownByRowHeight();
         if (expandedAvailable)
@@ -525,7 +525,7 @@ public class MissionViewExtension : MonoBehaviour {
     
     private void RenderCompletedMissions()
     {
-        if (GUI.Button(rowRect, (Texture2D)empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
+        if (GUI.Button(rowRect, empty, emptyStyle) && scrollViewWindow.scrollViewer.viewer.selected)
         {
             expandedCompleted = !expandedCompleted;
         }
@@ -537,14 +537,14 @@ public class MissionViewExtension : MonoBehaviour {
         {
             GUI.Label(dividerTitleRect, LocalizationManager.Instance["Menu.Mission.Completed.Formatted", 0], middleCenterText);
         }
-        GUI.DrawTexture(underlineRect, (Texture2D)underline);
+        GUI.DrawTexture(underlineRect, underline);
         if (expandedCompleted)
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowDownForDivider);
+            GUI.DrawTexture(expandRect, arrowDownForDivider);
         }
         else
         {
-            GUI.DrawTexture(expandRect, (Texture2D)arrowUpForDivider);
+            GUI.DrawTexture(expandRect, arrowUpForDivider);
         }
         stepDownByRowHeight();
         if (expandedCompleted)
@@ -564,7 +564,7 @@ public class MissionViewExtension : MonoBehaviour {
             if (cycler != null && cycler.CurrentAd != null)
             {
                 cycler.Render(rowRect);
-                GUI.DrawTexture(underlineRect, (Texture2D)underline);
+                GUI.DrawTexture(underlineRect, underline);
                 stepDownByRowHeight();
             }
         }
@@ -654,15 +654,15 @@ public class MissionViewExtension : MonoBehaviour {
             ValtelorAPI.SendAnalytic("Mission_Quit_Pressed");
             MissionQuit(mission);
         }
-        GUI.DrawTexture(quitRect, (Texture2D)quit);
+        GUI.DrawTexture(quitRect, quit);
 
         if (GUI.Button(statusRect, String.Empty, GUIStyle.none))
         {
             MissionStatusCheck(mission);
         }
-        GUI.DrawTexture(statusRect, (Texture2D)status);
+        GUI.DrawTexture(statusRect, status);
 
-        GUI.DrawTexture(underlineRect, (Texture2D)underline);
+        GUI.DrawTexture(underlineRect, underline);
         stepDownByRowHeight();
     }
     

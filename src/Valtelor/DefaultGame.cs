@@ -75,7 +75,7 @@ namespace Valtelor
 
             this.title = game.title;
             this.description = game.description;
-            this.gameId = (int)game.gameId;
+            this.gameId = game.gameId;
 
             if (game.packs != null && game.packs.items != null)
             {

@@ -264,7 +264,7 @@ namespace Valtelor
                 }
                 int height = asset.actualImage.height;
                 int width = asset.actualImage.width;
-                cacheSize += (int)(width * height) * 4;
+                cacheSize += width * height * 4;
             }
             return cacheSize;
         }
@@ -286,7 +286,7 @@ namespace Valtelor
                 
                 int height = asset.actualImage.height;
                 int width = asset.actualImage.width;
-                cacheSize += (int)(width * height) * 4;
+                cacheSize += width * height * 4;
             }
             return cacheSize;
         }

@@ -100,7 +100,7 @@ namespace Valtelor
 			foreach (ScoreResponse score in scores)
 			{
 				CreateScoreRequest request = new CreateScoreRequest(APIHandler.Instance.AppSettings.AppKey, settings.TournamentId, settings.GameId,
-					settings.RoundId, settings.MatchId, (int)score.points, (int)score.timeTaken) { AccountID = score.accountId };
+					settings.RoundId, settings.MatchId, score.points, score.timeTaken) { AccountID = score.accountId };
 				Report<ValtelorResponse>(request, r => Raise(onSendTournamentScoreSuccess, r), r => Raise(onSendTournamentScoreInvalid, r),
 					e => Raise(onSendTournamentScoreFailure, e), x => Raise(onSendTournamentScoreException, x));
 				Send(request);
