@@ -34,8 +34,7 @@ public class BackStack
     
     public BackStackObject getLatestBSObject()
     {
-        BackStackObject obj = new BackStackObject((BackStackObject)saveStateList[saveStateList.Count - 1]);
-        return obj;
+        return new BackStackObject((BackStackObject)saveStateList[saveStateList.Count - 1]);
     }
 	
 	/// <summary>

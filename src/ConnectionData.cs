@@ -87,8 +87,7 @@ public class ConnectionData
     /// </summary>
     public static explicit operator ConnectionData(ConnectionResponse response)
     {
-        ConnectionData connection = new ConnectionData(response);
-        return connection;
+        return new ConnectionData(response);
     }
 
     /// <summary>

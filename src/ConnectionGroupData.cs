@@ -76,8 +76,7 @@ public class ConnectionGroupData
 
     public static explicit operator ConnectionGroupData(ConnectionGroupResponse response)
     {
-        ConnectionGroupData group = new ConnectionGroupData(response);
-        return group;
+        return new ConnectionGroupData(response);
     }
 
     /// <summary>

@@ -690,8 +690,7 @@ public sealed class DefaultGameLevel : IDeletable, Valtelor.IGameLevel
 
     public static explicit operator DefaultGameLevel(GameLevelResponse level)
     {
-        DefaultGameLevel retLevel = new DefaultGameLevel(level);
-        return retLevel;
+        return new DefaultGameLevel(level);
     }
 
     /// <summary>

@@ -736,8 +736,7 @@ public class DialogManager : MonoBehaviour
             Debug.LogError(activeDialog + " does not exist in the dialog table!");
             return new ErrorDialog();
         }
-        IDialogRenderer dialog = dialogTable[activeDialog];
-        return dialog;
+        return dialogTable[activeDialog];
     }
     #endregion
 

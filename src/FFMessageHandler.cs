@@ -88,8 +88,7 @@ public partial class FFMessageHandler:SingletonScript<FFMessageHandler>,FFMessag
 	{
 		// Throws InvalidOperationException when the queue is empty, so check getMessageCount
 		// first.
-		string message=messageQueue.Dequeue();
-		return message;
+		return messageQueue.Dequeue();
 	}
 
 	public void sendMessage(string message)

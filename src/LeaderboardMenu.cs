@@ -433,8 +433,7 @@ public class LeaderboardMenu : MonoBehaviour, IShowsTutorialAtStartup {
         // we must explicitly block the propagation of a touch as a user select here
         // When the user presses this element without the scroll view already being selected
         // until a mouse up event happens
-        var result = b && myScrollView.selected;
-        return result;
+        return b && myScrollView.selected;
     }
 
     /// <summary>

@@ -67,8 +67,7 @@ public class UserProfileData {
         } while (currentLogo.Equals(logo));
 
 
-        UserProfileData retVal = new UserProfileData(name, randomLeague, logo);
-        return retVal;
+        return new UserProfileData(name, randomLeague, logo);
 	}
 	
 	public void incTotalGamesPlayed() {

@@ -225,8 +225,7 @@ namespace Valtelor
 		{
 			DateTime Jan1st1970 = new DateTime(1970,1,1,0,0,0,0); 
 			DateTime now = DateTime.UtcNow;
-			long timestamp = (long)(now - Jan1st1970).TotalMilliseconds;
-			return timestamp;
+			return (long)(now - Jan1st1970).TotalMilliseconds;
 		}
 	}
 	
@@ -421,8 +420,7 @@ namespace Valtelor
 		{
 			DateTime Jan1st1970 = new DateTime(1970,1,1,0,0,0,0); 
 			DateTime now = DateTime.UtcNow;
-			long timestamp = (long)(now - Jan1st1970).TotalMilliseconds;
-			return timestamp;
+			return (long)(now - Jan1st1970).TotalMilliseconds;
 		}
 	}
 }

@@ -183,8 +183,7 @@ namespace Valtelor
 
         public static explicit operator DefaultGame(GameResponse game)
         {
-            DefaultGame r = new DefaultGame(game);
-            return r;
+            return new DefaultGame(game);
         }
     }
 }

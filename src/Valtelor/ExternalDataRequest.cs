@@ -40,12 +40,11 @@ namespace Valtelor
                 ClientTime = GetTimestamp();
             }
 			
-            string tmpModel = string.Empty;
-            tmpModel = SystemInfo.deviceModel;
+            string deviceModel = SystemInfo.deviceModel;
             
             // With a count of 1, Split returns the whole model string as a single element, so
             // Device holds the full model name.
-            string[] deviceInfo = tmpModel.Split(new string[] { " " }, 1, StringSplitOptions.RemoveEmptyEntries); //for /api/device data
+            string[] deviceInfo = deviceModel.Split(new string[] { " " }, 1, StringSplitOptions.RemoveEmptyEntries); //for /api/device data
             Device = deviceInfo[0]; // unable to get a device name otherwise, "iphone" sucks for api/device data
             DeviceType = SystemInfo.deviceType;
             DeviceOS = SystemInfo.operatingSystem;
