@@ -22,7 +22,7 @@ public class ChallengeGameController:GameController {
 	public int numberOfShotsRequired;
 	public double timeBonus;
 	public UITimer challengeTimer;
-	public int timeAlotted = 60;
+	public int timeAlotted = DEFAULT_TIMER;
 	public double timePenaltyRed = 5.0;
 	public double timePenaltyYellow = 3.0;
 	public int challengeTestCase;
