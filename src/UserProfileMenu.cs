@@ -1180,9 +1180,7 @@ public class UserProfileMenu : MonoBehaviour {
 		{
 			//no internet
 			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.NoInternet.Title"], LocalizationManager.Instance["Dialog.Alert.NoInternet.Message"]);
-			followSelected = false;
-			// These also reset tempFollowValue, so restoring the toggle is not read as a new click.
-			tempFollowValue = false;
+			setBothFollowValues(false);
 		};
 		
 		req.OnRequestCompletion += onFollowUserSuccess;
@@ -1190,8 +1188,7 @@ public class UserProfileMenu : MonoBehaviour {
 		req.OnRequestInvalid += (obj) =>
 		{
 			DialogManager.Instance.ShowTimedDialog(2.0f, LocalizationManager.Instance["Dialog.Timed.NoAccountOrDeviceID"], ()=>{});
-			followSelected = false;
-			tempFollowValue = false;
+			setBothFollowValues(false);
 		};
 		
 		req.OnRequestError += onFollowUserFailure;
