@@ -49,18 +49,17 @@ public class BackStack
     }
 	
 	/// <summary>
-	/// Returns a copy of the first entry. RemoveRange(1, Count - 2) drops every entry between the
-	/// first and the last, so with 4 entries it leaves two, the first and the last, and with 2
-	/// entries it removes none. Throws on an empty stack.
+	/// Returns a copy of the first entry and drops every entry above it, so only the first is
+	/// left. Throws on an empty stack.
 	/// </summary>
 	public BackStackObject popAll()
 	{
         if (menuNameList.Count > 1) {
-            menuNameList.RemoveRange(1, menuNameList.Count - 2);
+            menuNameList.RemoveRange(1, menuNameList.Count - 1);
         }
         BackStackObject obj = new BackStackObject((BackStackObject)saveStateList[0]);
         if (saveStateList.Count > 1) {
-            saveStateList.RemoveRange(1, saveStateList.Count - 2);
+            saveStateList.RemoveRange(1, saveStateList.Count - 1);
         }
 
         return obj;
