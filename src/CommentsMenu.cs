@@ -147,9 +147,8 @@ public class CommentsMenu : MonoBehaviour
 		    do
 		    {
                 Comment comment = searchResults[i];
-                // This unescapes the stored comment in place on every repaint, so text containing
-                // escape sequences is decoded again each frame.
-                comment.comment = WWW.UnEscapeURL( comment.comment );
+                // The stored comment stays as received; each repaint shows it unescaped once.
+                string commentText = WWW.UnEscapeURL( comment.comment );
 
                 GUILayout.Space( pir.width / 10.0f );
                 GUILayout.BeginVertical();
@@ -158,7 +157,7 @@ public class CommentsMenu : MonoBehaviour
                 GUILayout.Space( pir.width / 10.0f );
                 GUILayout.Label(asset.GetImage(), imageStyle, GUILayout.Width(pir.width), GUILayout.Height(pir.height));
                 GUILayout.Space( pir.width / 6.0f );
-                GUILayout.Label(string.Format(LocalizationManager.Instance["Menu.Comments.Comment.Formatted"], comment.owner.display, comment.comment), titleStyle);
+                GUILayout.Label(string.Format(LocalizationManager.Instance["Menu.Comments.Comment.Formatted"], comment.owner.display, commentText), titleStyle);
                 GUILayout.Space( pir.width / 6.0f );
                 GUILayout.Label(comment.createdDate.ToString(), dateStyle);
                 GUILayout.Space( pir.width / 10.0f );
