@@ -267,18 +267,18 @@ public class AppSettingsMenu : MonoBehaviour
 		{
 			GUI.Label (textRect.GetRectAR(enablePushTextPos), LocalizationManager.Instance["Menu.AppSettings.EnableAPNS.Text"], titleStyle);
 
-			// The toggle value goes into pushResult, not pushEnabled. pushEnabled only changes
-			// through AlertClicked or togglePushEnabled.
+			// The toggle value goes into pushResult; a change is taken into pushEnabled below, so a
+			// failed request's togglePushEnabled reverts it.
 			pushResult = GUI.Toggle (toggleRect.GetRectAR(enablePushPos), pushEnabled, pushEnabled ? LocalizationManager.Instance["Menu.AppSettings.APNSEnabled.On"] : LocalizationManager.Instance["Menu.AppSettings.APNSEnabled.Off"]); 
 			
 			// This is written on every frame while the row is visible, not only when the value
 			// changes.
 			MenuManager.Instance.AppSettings.EnablePushNotifications = pushEnabled;
 							
-			// The branch runs on every frame in which the toggle differs from pushComparison. It
-			// stops only once something brings pushComparison into line.
+			// The branch runs once per change: both fields take the new value at once.
 			if (pushResult != pushComparison) 
 			{
+				pushEnabled = pushComparison = pushResult;
 				if (pushResult) 
 				{
 					performAskIfEnableApns ();
